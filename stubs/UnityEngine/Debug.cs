@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine (UnityEngine): Debug (log lines go to the console). Plain.
+using System;
+
+namespace UnityEngine
+{
+    public class Debug
+    {
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
+        public static void LogError(object message) => Console.WriteLine("Error: " + message);
+        public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+    }
+}
