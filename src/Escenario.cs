@@ -1263,11 +1263,11 @@ public class Escenario : MonoBehaviour
         return objectsStatus.ContainsKey(name) && objectsStatus[name];
     }
 
-    public void SetObject(string name, bool value)
+    public void SetObject(string name, bool status = true)
     {
-        SetObjectState(name, value);
+        SetObjectState(name, status);
 
-        if (value)
+        if (status)
         {
             base.BroadcastMessage("TurnOnObject", name, SendMessageOptions.DontRequireReceiver);
         }
@@ -1345,12 +1345,12 @@ public class Escenario : MonoBehaviour
     /// <summary>
     /// TRIGGER PUERTA ANIMATION
     /// </summary>
-    public void SetTriggerPuerta(string target, bool value, string sender)
+    public void SetTriggerPuerta(string target, bool status, string sender)
     {
         TriggerPuertaParameters parameters = new TriggerPuertaParameters();
         parameters.target = target;
         parameters.sender = sender;
-        parameters.status = value;
+        parameters.status = status;
 
         ObjetoPuerta[] puertas = GetComponentsInChildren<ObjetoPuerta>();
         bool amigo = false;
@@ -1552,7 +1552,7 @@ public class Escenario : MonoBehaviour
     /// The group fires only if every light switch in the group is pressed; found switches are
     /// limited to backgrounds that are loaded.
     /// </summary>
-    public void SetTriggerGroup(string groupId, bool value, string sender)
+    public void SetTriggerGroup(string groupId, bool status, string sender)
     {
         ObjetoInterruptorLuz[] ils = GetComponentsInChildren<ObjetoInterruptorLuz>();
         bool canTriggerGroup = true;
@@ -1719,7 +1719,7 @@ public class Escenario : MonoBehaviour
                 CameraController.instance.camara.DOShakePosition(1.5f, 0.4f, 6, 90f, true);
             }
 
-            esc.transform.DOLocalRotate(new Vector3(0, 0, destino), 1.9f, RotateMode.Fast).SetEase(Ease.InOutSine).OnComplete(() => {
+            esc.transform.DOLocalRotate(new Vector3(0, 0, destino), 1.9f, RotateMode.Fast).SetEase(DG.Tweening.Ease.InOutSine).OnComplete(() => {
                 esc.SaveRotation();
                 personaja.EnableButtons();
             });
@@ -1779,7 +1779,7 @@ public class Escenario : MonoBehaviour
                 // Rounding the target to a quarter turn keeps repeated turns from adding drift.
                 destino = Mathf.RoundToInt(destino / 90f) * 90f;
 
-                aro.transform.DOLocalRotate(new Vector3(0, 0, destino), 1.9f, RotateMode.Fast).SetEase(Ease.InOutSine).OnComplete(() => {
+                aro.transform.DOLocalRotate(new Vector3(0, 0, destino), 1.9f, RotateMode.Fast).SetEase(DG.Tweening.Ease.InOutSine).OnComplete(() => {
                     float rot = aro.transform.localRotation.eulerAngles.z;
                     rot = Mathf.RoundToInt(rot / 90f) * 90f;
                     aro.transform.localRotation = Quaternion.Euler(0, 0, rot);
@@ -1916,7 +1916,7 @@ public class Escenario : MonoBehaviour
 
             if (withShake)
             {
-                CameraController.instance.camara.DOShakePosition(2f, 0.25f, 10, 90f, true).SetEase(Ease.Linear);
+                CameraController.instance.camara.DOShakePosition(2f, 0.25f, 10, 90f, true).SetEase(DG.Tweening.Ease.Linear);
             }
 
             CameraController.instance.camara.DOOrthoSize(2.5f, 1.5f).OnComplete(() => {

@@ -593,7 +593,7 @@ public class PuzzleStopAtTime : PuzzleBase
 			{
 				UnityEngine.Object.Destroy(flashpuerta);
 				CameraPuzzle.instance.DisableCamera();
-				Escenario.instance.ExitPuzzle(destroyPuzzle: true);
+				Escenario.instance.ExitPuzzle(true);
 				MainController.instance.interfaceJuego.HideBolas();
 			});
 			return;

@@ -155,7 +155,7 @@ public class TutorialBase : MonoBehaviour {
     /// <summary>
     /// The callback always runs, either at once or when the slide-out finishes.
     /// </summary>
-    public void HideTuto(UnityEngine.Events.UnityAction onComplete, bool inmediate = false)
+    public void HideTuto(UnityEngine.Events.UnityAction onComplete = null, bool inmediate = false)
     {
         _activo = false;
         imgTuto.GetComponent<CanvasGroup>().DOKill();

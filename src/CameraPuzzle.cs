@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// The second camera that shows the puzzles; puzzle objects are parented to its transform.
+/// </summary>
+public class CameraPuzzle : MonoBehaviour
+{
+    public static CameraPuzzle instance;
+
+    public Camera camara;
+
+    public Material materialBolaBien;
+    public Material materialBolaMal;
+    public Material materialPaloMal;
+    public Material bolaPuzzle5Bien;
+
+    // Door flash shown when a puzzle is solved (Animator state "flashpuertaanim").
+    public GameObject prefabFlashPuerta;
+    public GameObject prefabFlashPuerta2;
+
+    void Awake()
+    {
+        instance = this;
+        if (camara == null) camara = GetComponent<Camera>();
+    }
+
+    public void EnableCamera()
+    {
+        if (camara != null) camara.enabled = true;
+    }
+
+    public void DisableCamera()
+    {
+        if (camara != null) camara.enabled = false;
+    }
+
+    /// <summary>
+    /// Stops the camera's tweens and switches it off; safe to call again after DisableCamera.
+    /// </summary>
+    public void Reset()
+    {
+        if (camara == null) return;
+        DG.Tweening.DOTween.Kill(camara);
+        camara.enabled = false;
+    }
+}
