@@ -1,0 +1,73 @@
+// Test harness: starts the game through the player's own scenes (Scenes.Register + SceneManager) in a fresh temporary
+// data folder and steps the engine stand-in's frames with scripted keys.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+    public static string DataPath { get; private set; }
+    public static string SavePath => Path.Combine(DataPath, "..", "Saved");
+
+    /// <summary>A new game: engine cleared, an empty data folder, the player's scenes, from the intro or straight
+    /// into scene "escena" (keepSaves reuses the last data folder, as a restart of the program would).</summary>
+    public static void Start(bool intro = false, bool keepSaves = false)
+    {
+        EngineLoop.Clear();
+        if (!keepSaves || DataPath == null)
+            DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Data");
+        Directory.CreateDirectory(DataPath);
+        Application.dataPath = DataPath;
+        Scenes.Register();
+        SceneManager.LoadScene(intro ? "intro" : "escena");
+    }
+
+    /// <summary>Starts the level scene and plays past the title menu until the character can walk.</summary>
+    public static void StartPlaying(bool keepSaves = false)
+    {
+        Start(keepSaves: keepSaves);
+        Until(() => MainController.instance != null && MainController.instance.menuPrincipal.textoAnyKey.activeSelf, 20f);
+        Press(KeyCode.Space);
+        Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Escenario.instance.personaja.ButtonsEnabled, 20f);
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) EngineLoop.Step();
+    }
+
+    public static void Seconds(float s) => Frames(Mathf.CeilToInt(s * 60f));
+
+    /// <summary>Steps frames until the condition holds; fails the test after maxSeconds of game time.</summary>
+    public static void Until(Func<bool> condition, float maxSeconds)
+    {
+        for (int i = 0; i < maxSeconds * 60f; i++)
+        {
+            if (condition()) return;
+            EngineLoop.Step();
+        }
+        if (!condition()) throw new TimeoutException("condition not reached in " + maxSeconds + " s");
+    }
+
+    /// <summary>A tap: the key goes down for one frame, then up.</summary>
+    public static void Press(KeyCode key) => Hold(key, 1f / 60f);
+
+    public static void Hold(KeyCode key, float seconds)
+    {
+        Input.SetKey(key, true);
+        Seconds(seconds);
+        Input.SetKey(key, false);
+        EngineLoop.Step();
+    }
+
+    /// <summary>Holds a key until the condition holds (fails after maxSeconds), then lets go.</summary>
+    public static void HoldUntil(KeyCode key, Func<bool> condition, float maxSeconds)
+    {
+        Input.SetKey(key, true);
+        try { Until(condition, maxSeconds); }
+        finally { Input.SetKey(key, false); EngineLoop.Step(); }
+    }
+}
