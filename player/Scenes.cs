@@ -3,6 +3,7 @@
 // scripts load by path. Tests call the same code: Scenes.Boot() (or Register() + SceneManager.LoadScene), then
 // EngineLoop.Step() with Input.SetKey.
 using System;
+using System.Linq;
 using System.Reflection;
 using BrireTec.Utils;
 using DG.Tweening;
@@ -31,27 +32,47 @@ public static class Scenes
         Prefab("EntradaTeletransporte");
         Prefab("SalidaTeletransporte").AddComponent<Animator>().AddState("BASE_SALIR", 1f);
 
-        // The shipped rotation/unravel puzzles: "grupo" with rods (*Cylinder*) and two balls (*Sphere*), each a Renderer.
+        // The shipped rotation/unravel puzzles: "grupo" with rods (*Cylinder*) and two balls (*Sphere*), each a Renderer,
+        // the balls with colliders for the drop; 10 in front of the puzzle camera, turned to the drag's start (215, 200, 0).
         TextAsset datap = Resources.Load<TextAsset>("Levels/datap");
         if (datap != null)
             foreach (PuzzleData pd in JsonHelper.getJsonArray<PuzzleData>(datap.text))
                 if (pd.type == PuzzleData.TYPE.ROTATION || pd.type == PuzzleData.TYPE.UNRAVEL)
                 {
-                    Transform grupo = Go("grupo", Prefab("Puzzles/Rotation/" + pd.id).transform).transform;
-                    foreach (string n in new[] { "Cylinder", "Sphere1", "Sphere2" }) Go(n, grupo).AddComponent<Renderer>();
+                    Transform root = Prefab("Puzzles/Rotation/" + pd.id).transform;
+                    root.localPosition = new Vector3(0f, 0f, 10f);
+                    root.localRotation = Quaternion.Euler(215f, 200f, 0f);
+                    Transform grupo = Go("grupo", root).transform;
+                    Go("Cylinder", grupo).AddComponent<Renderer>();
+                    for (int i = 1; i <= 2; i++)
+                    {
+                        GameObject ball = Go("Sphere" + i, grupo);
+                        ball.AddComponent<Renderer>();
+                        ball.AddComponent<BoxCollider>();
+                        ball.transform.localPosition = new Vector3(0f, i == 1 ? 1.5f : -1.5f, 0f);
+                    }
                 }
 
-        // The ball puzzle: a Rigidbody sphere holding the three balls and their magnet zones.
+        // The ball puzzle: a Rigidbody sphere 10 in front of the puzzle camera, pulling its bodies to its centre, holding
+        // the three balls (Rigidbodies with colliders for the drop, one on each axis) and their magnet zones (triggers,
+        // each on the far side from its ball).
         GameObject sphere = Prefab("Puzzles/RotateBall/SpherePuzz");
+        sphere.transform.localPosition = new Vector3(0f, 0f, 10f);
         sphere.AddComponent<Rigidbody>();
         sphere.AddComponent<Renderer>();
+        sphere.AddComponent<PlanetaGravedad>();
         foreach (string n in new[] { "bolica_6", "bolica_7", "bolica_4" })
         {
             GameObject bola = Go(n, sphere.transform);
+            bola.transform.localPosition = n == "bolica_6" ? new Vector3(-2.5f, 0f, 0f) : n == "bolica_7" ? new Vector3(0f, -2.5f, 0f) : new Vector3(0f, 0f, -2.5f);
             bola.AddComponent<Renderer>();
+            bola.AddComponent<BoxCollider>();
             bola.AddComponent<RecuerdoGravedad>();
+            bola.AddComponent<Rigidbody>();
             GameObject zona = Go("zona_" + n, sphere.transform);
+            zona.transform.localPosition = -bola.transform.localPosition;
             zona.tag = "MAGNET";
+            zona.AddComponent<BoxCollider>().isTrigger = true;
             zona.AddComponent<ZonaGravedadRecuerdo>();
         }
 
@@ -217,18 +238,18 @@ public static class Scenes
         settingsPanel.Hide(true);
         creditsPanel.Hide(true);
 
-        // Loader, ending overlay, end text and image, end credits, cursor.
+        // Loader, ending overlay holding the end text, image and credits (hidden with it), cursor.
         main.loader = Ui("Loader", canvas.transform);
         main.loader.AddComponent<CanvasGroup>();
         main.overlayEnd = Ui("OverlayEnd", canvas.transform);
         main.overlayEnd.AddComponent<CanvasGroup>();
         main.overlayEnd.SetActive(false);
-        main.textEnd = Text("TextEnd", canvas.transform, "");
+        main.textEnd = Text("TextEnd", main.overlayEnd.transform, "");
         main.textEnd.gameObject.AddComponent<CanvasGroup>();
         main.textEnd.gameObject.SetActive(false);
-        main.goImgMnemosyne = Picture("ImgEnd", canvas.transform);
+        main.goImgMnemosyne = Picture("ImgEnd", main.overlayEnd.transform);
         main.goImgMnemosyne.SetActive(false);
-        main.goCreditosEnd = Ui("CreditosEnd", canvas.transform);
+        main.goCreditosEnd = Ui("CreditosEnd", main.overlayEnd.transform);
         Credits(main.goCreditosEnd);
         main.goCreditosEnd.SetActive(false);
         GameObject cursor = Ui("Cursor", canvas.transform);
@@ -276,8 +297,8 @@ public static class Scenes
 
     // ---- prefabs held by fields ----
 
-    /// <summary>SoundManager with its sources on children, blank clips named after the fields, the mixer, the audio
-    /// source pool item and the subtitle text.</summary>
+    /// <summary>SoundManager with its sources (each holding its clip) on children, blank clips named after the fields,
+    /// the mixer, the audio source pool item and the subtitle text.</summary>
     static GameObject SoundManagerPrefab()
     {
         GameObject go = Prefab(null, "SoundManager");
@@ -285,15 +306,31 @@ public static class Scenes
         sm.masterMixer = new AudioMixer();
         foreach (FieldInfo f in typeof(SoundManager).GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
-            if (f.FieldType == typeof(AudioSource) && f.Name != "prefabAudioSource") f.SetValue(sm, Go(f.Name, go.transform).AddComponent<AudioSource>());
+            if (f.FieldType == typeof(AudioSource) && f.Name != "prefabAudioSource")
+            {
+                AudioSource source = Go(f.Name, go.transform).AddComponent<AudioSource>();
+                source.clip = Resources.Load<AudioClip>(f.Name);   // the clip each source holds in the inspector
+                f.SetValue(sm, source);
+            }
             else if (f.FieldType == typeof(AudioClip)) f.SetValue(sm, Resources.Load<AudioClip>(f.Name));
         }
         sm.sonidoFlashBack = new[] { Resources.Load<AudioClip>("sonidoFlashBack") };
         sm.vocesOff = new AudioClip[0];
         sm.prefabAudioSource = Prefab(null, "AudioSource").AddComponent<AudioSource>();
-        SetPrivate(sm, "_SonidosObjetos", new DiccionarioSonidosObjetos());
+        SetPrivate(sm, "_SonidosObjetos", ObjectSounds());
         SetPrivate(sm, "prefabSubtitle", Prefab(null, "Subtitle", true).AddComponent<TextMeshProUGUI>());
         return go;
+    }
+
+    /// <summary>The inspector's table of object sounds: a clip for each note and each audioClipKey of the level.</summary>
+    static DiccionarioSonidosObjetos ObjectSounds()
+    {
+        DiccionarioSonidosObjetos sounds = new DiccionarioSonidosObjetos();
+        foreach (string nota in new[] { "do", "re", "mi", "fa", "sol", "la", "si" }) sounds[nota] = Resources.Load<AudioClip>("Sonidos/" + nota);
+        foreach (FondoData f in JsonHelper.getJsonArray<FondoData>(Resources.Load<TextAsset>("Levels/dataf").text))
+            foreach (string key in Array.ConvertAll(f.objetos, o => o.audioClipKey).Concat(Array.ConvertAll(f.palos, p => p.audioClipKey)).Concat(Array.ConvertAll(f.soundZones, z => z.audioClipKey)))
+                if (key != "") sounds[key] = Resources.Load<AudioClip>("Sonidos/" + key);
+        return sounds;
     }
 
     /// <summary>A HUD slot with the ball image child the HUD turns on and off.</summary>
@@ -337,6 +374,7 @@ public static class Scenes
         Button b = go.AddComponent<Button>();
         ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 40f);
         Text("Text", go.transform, label);
+        go.AddComponent<Boton>().marca = Ui("MarcaBotones", go.transform);   // hover selects; the selection's marker shows
         if (onClick != null) b.onClick.AddListener(onClick);
         return b;
     }

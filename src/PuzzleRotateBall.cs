@@ -376,7 +376,7 @@ public class PuzzleRotateBall : PuzzleBase
         Analytics.CustomEvent("EXIT_PUZZLE", new Dictionary<string, object>
         {
             {  "Solved" , solved },
-            {  "Name" , "PuzzleStopAtTime" },
+            {  "Name" , "PuzzleRotateBall" },
             {  "Time" , totalTime },
         });
 

@@ -652,6 +652,7 @@ public class PuzzleStopAtTime : PuzzleBase
 		{
 			UnityEngine.Object.Destroy(flashpuerta);
 		}
+		UnityEngine.Object.Destroy(fondoCuadricula);
 		TutorialBase.instance.HideTuto();
 	}
 }

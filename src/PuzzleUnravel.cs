@@ -179,6 +179,7 @@ public class PuzzleUnravel : PuzzleBase
 						if(hit.collider.name.Equals(bolas[0].name) && colocado1 == false){
 							colocado1 = true;
 							_data.ballsPositioned ++;
+							MainController.instance.userGameData.balls--;
 							bolas[0].GetComponent<Renderer>().material.DOKill(false);
 							bolas[0].GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
 							MainController.instance.interfaceJuego.Colocabola();
@@ -189,6 +190,7 @@ public class PuzzleUnravel : PuzzleBase
 						{
 							colocado2 = true;
 							_data.ballsPositioned ++;
+							MainController.instance.userGameData.balls--;
 							bolas[1].GetComponent<Renderer>().material.DOKill(false);
 							bolas[1].GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
 							MainController.instance.interfaceJuego.Colocabola();

@@ -29,7 +29,9 @@ public static class Game
     public static void StartPlaying(bool keepSaves = false)
     {
         Start(keepSaves: keepSaves);
-        Until(() => MainController.instance != null && MainController.instance.menuPrincipal.textoAnyKey.activeSelf, 20f);
+        // The title menu takes keys once the loader is gone.
+        Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf
+            && MainController.instance.menuPrincipal.textoAnyKey.activeSelf, 20f);
         Press(KeyCode.Space);
         Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Escenario.instance.personaja.ButtonsEnabled, 20f);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine, UnityEngine.Audio): AudioClip, AudioSource, AudioRolloffMode, AudioMixer. They keep their state; nothing is heard.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.Audio): AudioClip, AudioSource, AudioRolloffMode, AudioMixer. They keep their state; nothing is heard; AudioSource.Played records the clips started.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,10 +37,14 @@ namespace UnityEngine
         bool playing;
         public bool isPlaying => playing || oneShotLeft > 0f;
 
+        /// <summary>What played: every clip started by Play or PlayOneShot since the engine was last cleared.</summary>
+        public static readonly List<AudioClip> Played = new List<AudioClip>();
+
         public void Play()
         {
             if (playing) time = 0f;
             playing = clip != null;
+            if (playing) Played.Add(clip);
         }
 
         public void Stop()
@@ -54,6 +58,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
+            if (clip != null) Played.Add(clip);
             if (clip != null) oneShotLeft = System.Math.Max(oneShotLeft, clip.length / System.Math.Max(System.Math.Abs(pitch), 0.01f));
         }
 

@@ -88,8 +88,10 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Cursor.visible = true;
+            UI.Button.clicksDisabled = false;
             QuitRequested = false;
             Exceptions.Clear();
+            AudioSource.Played.Clear();
         }
 
         /// <summary>A new GameObject that is a prefab asset: outside the scene, no messages are sent to it or to the

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): colliders, Rigidbody, Physics, Ray, RaycastHit. They keep their values; no physics is simulated and no OnTrigger* message is sent.
+// Stand-in for the Unity engine (UnityEngine): colliders, Rigidbody, Physics, Ray, RaycastHit. They keep their values; no physics is simulated and no OnTrigger* message is sent; ray casts test collider boxes.
 namespace UnityEngine
 {
     public struct Ray
@@ -16,14 +16,40 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
+        public float distance { get; internal set; }
     }
 
-    /// <summary>No physics world: gravity is kept, ray casts hit nothing.</summary>
+    /// <summary>No physics world: gravity is kept; ray casts test the ray against the world boxes of the enabled
+    /// colliders on active objects, nearest first.</summary>
     public class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity) => new RaycastHit[0];
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity)
+        {
+            var hits = new System.Collections.Generic.List<RaycastHit>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.enabled) continue;
+                Bounds b = c.bounds;
+                float near = 0f, far = maxDistance;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    float o = Axis(ray.origin, i), d = Axis(ray.direction, i), lo = Axis(b.min, i), hi = Axis(b.max, i);
+                    if (d == 0f) { if (o < lo || o > hi) near = float.PositiveInfinity; continue; }
+                    float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                    near = System.Math.Max(near, System.Math.Min(t1, t2));
+                    far = System.Math.Min(far, System.Math.Max(t1, t2));
+                }
+                if (near <= far) hits.Add(new RaycastHit { collider = c, distance = near });
+            }
+            // Nearest first; boxes hit at the same distance: the one whose centre is nearest the ray first.
+            System.Func<RaycastHit, float> off = h => Vector3.Cross(h.collider.bounds.center - ray.origin, ray.direction).sqrMagnitude;
+            hits.Sort((x, y) => x.distance != y.distance ? x.distance.CompareTo(y.distance) : off(x).CompareTo(off(y)));
+            return hits.ToArray();
+        }
+
+        static float Axis(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
     }
 
     public class Collider : Component

@@ -1,0 +1,243 @@
+using System.Globalization;
+using System.IO;
+using BrireTec.Cookies;
+using BrireTec.Textos;
+using BrireTec.Utils;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Video;
+using Xunit;
+
+/// <summary>Issue 11, jobs 1–5: the intro, the first start, the pause menu, new game and exit.</summary>
+public class MenuTests
+{
+    const string UserKey = "YOUR_COOKIE_KEY", LevelKey = "<save-data-key>";
+
+    static MainController Main => MainController.instance;
+    static Escenario Esc => Escenario.instance;
+    static string DataDir => Path.Combine(Game.SavePath, "data");
+    static string Selected => EventSystem.current.currentSelectedGameObject?.name;
+    static GameObject Popup => GameObject.Find("PopUp");
+
+    /// <summary>Starts (or restarts, keeping the saves) and plays past the title menu once it takes keys.</summary>
+    static void Play(bool keepSaves = false)
+    {
+        Game.Start(keepSaves: keepSaves);
+        Game.Until(() => Main != null && !Main.loader.activeSelf, 20f);
+        Game.Press(KeyCode.Space);
+        Game.Until(() => !Main.menuPrincipal.gameObject.activeSelf && Esc.personaja.ButtonsEnabled, 20f);
+    }
+
+    /// <summary>Escape, wait for the focus, Down to the n-th pause button, Enter.</summary>
+    static void PauseMenu(int button)
+    {
+        Game.Press(KeyCode.Escape);
+        Game.Seconds(1f);
+        for (int i = 0; i < button; i++) Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);
+    }
+
+    static string Message => Popup.transform.Find("Message").GetComponent<TMP_Text>().text;
+
+    static string Read(string file, string key) => DGCookie.LoadCookieFromFile(Path.Combine(DataDir, file), true, true, key);
+
+    static void Write(string file, string key, string data) => DGCookie.SaveCookieToFile(Path.Combine(DataDir, file), data, true, true, key);
+
+    static T ReadJson<T>(string file, string key) => JsonUtility.FromJson<T>(Read(file, key));
+
+    static float MasterDb()
+    {
+        SoundManager.instance.masterMixer.GetFloat("MasterVolume", out float db);
+        return db;
+    }
+
+    static void WithCulture(string name, System.Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        try { CultureInfo.CurrentUICulture = new CultureInfo(name); action(); }
+        finally { CultureInfo.CurrentUICulture = culture; }
+    }
+
+    // ---- job 1: the intro ----
+
+    [Fact]
+    public void IntroFadesTheLoaderPlaysTheVideoThenLoadsTheLevelBehindTheOpaqueLoader()
+    {
+        Game.Start(intro: true);
+        VideoPlayer video = Object.FindObjectOfType<VideoPlayer>();
+        CanvasGroup loader = Object.FindObjectOfType<VideoIntro>().loader.GetComponent<CanvasGroup>();
+        Game.Frames(1);
+        Assert.Equal(1440, Screen.currentResolution.height);    // the tallest mode, full screen
+        Assert.False(video.isPlaying);
+
+        Game.Until(() => video.isPlaying, 2f);                  // after the loader's 1 s fade
+        Assert.Equal(0f, loader.alpha);
+        Assert.InRange(Time.time, 0.95f, 1.1f);
+
+        Game.Until(() => !video.isPlaying, 4f);                 // the 3 s clip ends
+        float end = Time.time;
+        Assert.True(Main == null);
+        Game.Until(() => Main != null, 2f);                      // the scene loads once the loader is opaque again
+        Assert.InRange(Time.time - end, 0.95f, 1.15f);
+        Assert.Null(Object.FindObjectOfType<VideoIntro>());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- job 2: the first start ----
+
+    [Fact]
+    public void FirstStartWritesSettingsInTheSystemLanguageAndTheLargestMode()
+    {
+        WithCulture("de-DE", () => { Game.Start(); Game.Frames(2); });
+        UserData saved = ReadJson<UserData>("datau.json", UserKey);
+        Assert.Equal(MainController.VERSION, saved.version);
+        Assert.Equal("de", saved.lang);
+        Assert.Equal(100, saved.volume);
+        Assert.Equal((2560, 1440, 60), (saved.screenWidth, saved.screenHeight, saved.refresh));
+        Assert.Equal((2560, 1440), (Screen.currentResolution.width, Screen.currentResolution.height));
+        Assert.Equal("Abbrechen", Textos.getText("Cancel"));
+        Assert.Equal(0f, MasterDb());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BrokenSettingsAreRewrittenAndSettingsOfAnOldVersionDiscardTheProgressOnce()
+    {
+        // Unreadable settings: fresh defaults, the language from the system (one the game lacks gives English).
+        Game.Start();
+        Game.Frames(2);
+        File.WriteAllText(Path.Combine(DataDir, "datau.json"), "not a cookie");
+        WithCulture("pt-BR", () => { Game.Start(keepSaves: true); Game.Frames(2); });
+        Assert.Equal("en", ReadJson<UserData>("datau.json", UserKey).lang);
+
+        // Settings of another version: progress is replaced by a new game, the version is stamped and the
+        // next start keeps progress again.
+        Write("datau.json", UserKey, JsonUtility.ToJson(new UserData { version = "0.9.1", lang = "es" }));
+        Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f }));
+        Game.Start(keepSaves: true);
+        Game.Frames(2);
+        Assert.Equal(UserGameData.START_Z, Esc.personaja.z);
+        Assert.Equal(MainController.VERSION, ReadJson<UserData>("datau.json", UserKey).version);
+        Assert.Equal("es", Main.userSettingsData.lang);
+        Assert.False(Main.forceClean);
+
+        Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f }));
+        Game.Start(keepSaves: true);
+        Game.Frames(2);
+        Assert.Equal(12f, Esc.personaja.z);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- job 3: the pause menu ----
+
+    [Fact]
+    public void EscapePausesWithTheCursorShownAndContinueResumes()
+    {
+        Game.Start();
+        Game.Until(() => Main != null && !Main.loader.activeSelf, 20f);
+        Game.Press(KeyCode.Escape);                              // on the title screen Escape is any key: no pause
+        Assert.False(Esc.Paused);
+        Game.Until(() => Esc.personaja.ButtonsEnabled, 20f);
+
+        Game.Press(KeyCode.Escape);
+        Assert.True(Esc.Paused);
+        Assert.True(Main.cursor.gameObject.activeSelf);
+        Game.Seconds(1f);
+        Assert.Equal("Continue", Selected);
+        float z = Esc.personaja.z;
+        Game.Hold(KeyCode.W, 1f);                                // the character stands still
+        Game.Press(KeyCode.Escape);                              // a second Escape changes nothing
+        Assert.Equal(z, Esc.personaja.z);
+        Assert.True(Esc.Paused);
+
+        Game.Press(KeyCode.Return);                              // Continue
+        Assert.False(Esc.Paused);
+        Assert.False(Main.cursor.gameObject.activeSelf);
+        Assert.False(Main.GetComponentInChildren<MenuIngame>().transform.Find("Continue").gameObject.activeSelf);
+        Game.Hold(KeyCode.W, 2f);
+        Assert.True(Esc.personaja.z > z + 0.5f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- job 4: new game ----
+
+    [Fact]
+    public void NewGameAsksThenCancelReturnsAndOkDeletesTheProgressAndStartsOverAtTheTitle()
+    {
+        Game.Start();
+        Game.Frames(2);
+        Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f, balls = 2 }));
+        Write("dataf.json", LevelKey, JsonHelper.arrayToJson(new FondoData[0]));
+        Write("datap.json", LevelKey, JsonHelper.arrayToJson(new PuzzleData[0]));
+        Play(keepSaves: true);
+        Assert.Equal(12f, Esc.personaja.z, 1);
+
+        PauseMenu(1);
+        Assert.Equal(Textos.getText("txtNewGameMessage"), Message);
+        Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);                              // Cancel
+        Assert.Null(Popup);
+        Assert.True(Esc.Paused);
+        Assert.Equal("Continue", Selected);
+
+        Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);                              // Ok
+        Game.Until(() => Main.menuPrincipal.gameObject.activeSelf && !Main.loader.activeSelf, 10f);
+        Assert.False(Esc.Paused);
+        Assert.Equal(UserGameData.START_Z, Esc.personaja.z);
+        UserGameData saved = ReadJson<UserGameData>("dataugd.json", UserKey);
+        Assert.Equal((UserGameData.START_Z, 0), (saved.lastZ, saved.balls));
+        Assert.Equal(Resources.Load<TextAsset>("Levels/dataf").text, Read("dataf.json", LevelKey));
+        Assert.Equal(Resources.Load<TextAsset>("Levels/datap").text, Read("datap.json", LevelKey));
+
+        Game.Press(KeyCode.Space);                               // the title takes a key again, and the new run's
+        Game.Until(() => Esc.personaja.ButtonsEnabled, 20f);     // pause menu takes clicks again
+        PauseMenu(0);
+        Assert.False(Esc.Paused);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- job 5: exit ----
+
+    [Fact]
+    public void ExitAsksThenOkSavesTheLevelAndQuitsAndTheNextStartResumesThere()
+    {
+        Play();
+        Game.Hold(KeyCode.W, 3f);
+        float z = Esc.personaja.z;
+
+        PauseMenu(4);
+        Assert.Equal(Textos.getText("txtExitGameMessage"), Message);
+        Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);                              // Cancel
+        Assert.Null(Popup);
+        Assert.False(EngineLoop.QuitRequested);
+        Assert.Equal("Continue", Selected);
+
+        for (int i = 0; i < 4; i++) Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);                              // Ok
+        Assert.True(EngineLoop.QuitRequested);
+        Assert.Equal(z, ReadJson<UserGameData>("dataugd.json", UserKey).lastZ);
+        Assert.Empty(EngineLoop.Exceptions);
+
+        Play(keepSaves: true);
+        Assert.Equal(z, Esc.personaja.z, 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheSaveSnapsTheBoardRotationToAQuarterTurn()
+    {
+        Game.Start();
+        Game.Frames(2);
+        foreach ((float turn, float saved) in new[] { (0f, 0f), (30f, 0f), (100f, 90f), (135f, 90f), (200f, 180f), (300f, 270f), (320f, 0f) })
+        {
+            Esc.transform.localRotation = Quaternion.Euler(0f, 0f, turn);
+            Main.SaveUserGameData();
+            Assert.Equal(saved, ReadJson<UserGameData>("dataugd.json", UserKey).rotation);
+        }
+    }
+}
