@@ -1,7 +1,6 @@
 // Puzzles 1-3 (rotation, unravel, lights out) played through the player's scenes with the keys and mouse a player
 // gives: a limit opens the puzzle, the carried balls are dragged in from the HUD, the puzzle's own rules are played,
 // solving opens its door and saves, and leaving gives control back.
-using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -14,25 +13,15 @@ public class PuzzleTests
     static Camera Cam => CameraPuzzle.instance.camara;
     static int Balls => MainController.instance.userGameData.balls;
 
-    /// <summary>Starts scene "escena" and plays past the title menu (a key once it takes keys).</summary>
-    static void Play(bool keepSaves = false)
-    {
-        Game.Start(keepSaves: keepSaves);
-        Game.Until(() => MainController.instance != null && MainController.instance.menuPrincipal.textoAnyKey.activeSelf, 20f);
-        Game.Seconds(3f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Esc.personaja.ButtonsEnabled, 20f);
-    }
-
     /// <summary>A save as the player's own would be: walked to z carrying the balls, the earlier puzzles solved.</summary>
     static void PlayFrom(float z, int balls, params string[] solved)
     {
-        Play();
+        Game.StartPlaying();
         foreach (string id in solved) Esc.GetPuzzleData(id).solved = true;
         MainController.instance.userGameData.balls = balls;
         Esc.personaja.z = z;
         Esc.SaveJSONEscenario();
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
     }
 
     /// <summary>Walks forward into the puzzle's limit and waits for the puzzle to take the mouse.</summary>
@@ -107,7 +96,7 @@ public class PuzzleTests
     [Fact]
     public void Puzzle1_RotationFromTheStart_BallsDraggedIn_BothPosesOpenTheDoorAndSave()
     {
-        Play();
+        Game.StartPlaying();
         WalkIntoPuzzle();                              // the poles on the way give the two balls
         PuzzleRotation puzzle = Esc._currentPuzzle.GetComponent<PuzzleRotation>();
         Assert.Equal("puzzle_1", Esc._currentPuzzle.name);
@@ -129,7 +118,7 @@ public class PuzzleTests
         AssertSolvedAndBack("puzzle_1", "PUERTA_7");
         float z = Esc.personaja.z;
 
-        Play(keepSaves: true);                          // the save: solved, balls spent, door open, limit lets by
+        Game.StartPlaying(keepSaves: true);                          // the save: solved, balls spent, door open, limit lets by
         Assert.Equal(z, Esc.personaja.z, 2);
         Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
         Assert.Equal(2, Esc.GetPuzzleData("puzzle_1").ballsPositioned);
