@@ -36,6 +36,34 @@ public static class Game
         Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Escenario.instance.personaja.ButtonsEnabled, 20f);
     }
 
+    /// <summary>A player's own save: the level loaded, <paramref name="before"/> sets what else the save holds, the
+    /// character stands at z and the game's save code writes it; then the game started again from it.</summary>
+    public static void PlayFrom(float z, Action before = null)
+    {
+        Start();
+        Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
+        before?.Invoke();
+        Escenario.instance.personaja.z = z;
+        Escenario.instance.SaveJSONEscenario();
+        StartPlaying(keepSaves: true);
+    }
+
+    /// <summary>Escape, wait for the focus, Down to the n-th pause button, Enter.</summary>
+    public static void PauseMenu(int button)
+    {
+        Press(KeyCode.Escape);
+        Seconds(1f);
+        for (int i = 0; i < button; i++) Press(KeyCode.DownArrow);
+        Press(KeyCode.Return);
+    }
+
+    /// <summary>The master volume the mixer holds, in dB.</summary>
+    public static float MasterDb()
+    {
+        SoundManager.instance.masterMixer.GetFloat("MasterVolume", out float db);
+        return db;
+    }
+
     public static void Frames(int n)
     {
         for (int i = 0; i < n; i++) EngineLoop.Step();

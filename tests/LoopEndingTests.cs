@@ -25,10 +25,7 @@ public class LoopEndingTests
             loop.ballsPicked = 3; loop.bola1 = loop.bola2 = loop.bola3 = true;
             DGCookie.SaveCookieToFile(Path.Combine(dir, "dataf.json"), JsonHelper.arrayToJson(level), true, true, "<save-data-key>");
         }
-        Game.Start(keepSaves: true);
-        Game.Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Escenario.instance.personaja.ButtonsEnabled, 20f);
+        Game.StartPlaying(keepSaves: true);
     }
 
     private static LevelLoopController Loop => Escenario.instance.escenarioLoop.GetComponent<LevelLoopController>();

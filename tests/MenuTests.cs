@@ -20,37 +20,24 @@ public class MenuTests
     static string Selected => EventSystem.current.currentSelectedGameObject?.name;
     static GameObject Popup => GameObject.Find("PopUp");
 
-    /// <summary>Starts (or restarts, keeping the saves) and plays past the title menu once it takes keys.</summary>
-    static void Play(bool keepSaves = false)
-    {
-        Game.Start(keepSaves: keepSaves);
-        Game.Until(() => Main != null && !Main.loader.activeSelf, 20f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !Main.menuPrincipal.gameObject.activeSelf && Esc.personaja.ButtonsEnabled, 20f);
-    }
-
-    /// <summary>Escape, wait for the focus, Down to the n-th pause button, Enter.</summary>
-    static void PauseMenu(int button)
-    {
-        Game.Press(KeyCode.Escape);
-        Game.Seconds(1f);
-        for (int i = 0; i < button; i++) Game.Press(KeyCode.DownArrow);
-        Game.Press(KeyCode.Return);
-    }
-
     static string Message => Popup.transform.Find("Message").GetComponent<TMP_Text>().text;
+
+    /// <summary>The n-th pause button asks with its message; Cancel closes the popup and gives the focus back.</summary>
+    static void AskThenCancel(int button, string message)
+    {
+        Game.PauseMenu(button);
+        Assert.Equal(Textos.getText(message), Message);
+        Game.Press(KeyCode.DownArrow);
+        Game.Press(KeyCode.Return);                              // Cancel
+        Assert.Null(Popup);
+        Assert.Equal("Continue", Selected);
+    }
 
     static string Read(string file, string key) => DGCookie.LoadCookieFromFile(Path.Combine(DataDir, file), true, true, key);
 
     static void Write(string file, string key, string data) => DGCookie.SaveCookieToFile(Path.Combine(DataDir, file), data, true, true, key);
 
     static T ReadJson<T>(string file, string key) => JsonUtility.FromJson<T>(Read(file, key));
-
-    static float MasterDb()
-    {
-        SoundManager.instance.masterMixer.GetFloat("MasterVolume", out float db);
-        return db;
-    }
 
     static void WithCulture(string name, System.Action action)
     {
@@ -97,7 +84,7 @@ public class MenuTests
         Assert.Equal((2560, 1440, 60), (saved.screenWidth, saved.screenHeight, saved.refresh));
         Assert.Equal((2560, 1440), (Screen.currentResolution.width, Screen.currentResolution.height));
         Assert.Equal("Abbrechen", Textos.getText("Cancel"));
-        Assert.Equal(0f, MasterDb());
+        Assert.Equal(0f, Game.MasterDb());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -170,16 +157,11 @@ public class MenuTests
         Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f, balls = 2 }));
         Write("dataf.json", LevelKey, JsonHelper.arrayToJson(new FondoData[0]));
         Write("datap.json", LevelKey, JsonHelper.arrayToJson(new PuzzleData[0]));
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
         Assert.Equal(12f, Esc.personaja.z, 1);
 
-        PauseMenu(1);
-        Assert.Equal(Textos.getText("txtNewGameMessage"), Message);
-        Game.Press(KeyCode.DownArrow);
-        Game.Press(KeyCode.Return);                              // Cancel
-        Assert.Null(Popup);
+        AskThenCancel(1, "txtNewGameMessage");
         Assert.True(Esc.Paused);
-        Assert.Equal("Continue", Selected);
 
         Game.Press(KeyCode.DownArrow);
         Game.Press(KeyCode.Return);
@@ -194,7 +176,7 @@ public class MenuTests
 
         Game.Press(KeyCode.Space);                               // the title takes a key again, and the new run's
         Game.Until(() => Esc.personaja.ButtonsEnabled, 20f);     // pause menu takes clicks again
-        PauseMenu(0);
+        Game.PauseMenu(0);
         Assert.False(Esc.Paused);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -204,17 +186,12 @@ public class MenuTests
     [Fact]
     public void ExitAsksThenOkSavesTheLevelAndQuitsAndTheNextStartResumesThere()
     {
-        Play();
+        Game.StartPlaying();
         Game.Hold(KeyCode.W, 3f);
         float z = Esc.personaja.z;
 
-        PauseMenu(4);
-        Assert.Equal(Textos.getText("txtExitGameMessage"), Message);
-        Game.Press(KeyCode.DownArrow);
-        Game.Press(KeyCode.Return);                              // Cancel
-        Assert.Null(Popup);
+        AskThenCancel(4, "txtExitGameMessage");
         Assert.False(EngineLoop.QuitRequested);
-        Assert.Equal("Continue", Selected);
 
         for (int i = 0; i < 4; i++) Game.Press(KeyCode.DownArrow);
         Game.Press(KeyCode.Return);
@@ -223,7 +200,7 @@ public class MenuTests
         Assert.Equal(z, ReadJson<UserGameData>("dataugd.json", UserKey).lastZ);
         Assert.Empty(EngineLoop.Exceptions);
 
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
         Assert.Equal(z, Esc.personaja.z, 3);
         Assert.Empty(EngineLoop.Exceptions);
     }

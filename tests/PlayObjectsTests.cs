@@ -7,25 +7,6 @@ using Xunit;
 
 public class PlayObjectsTests
 {
-    /// <summary>Starts scene "escena", waits until the title menu takes keys (loader gone), then a key starts the game.</summary>
-    static void Play(bool keepSaves = false)
-    {
-        Game.Start(keepSaves: keepSaves);
-        Game.Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Pj.ButtonsEnabled, 20f);
-    }
-
-    /// <summary>A player's own save at z (the game's save code), then the game started again from it.</summary>
-    static void PlayFrom(float z)
-    {
-        Game.Start();
-        Game.Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
-        Pj.z = z;
-        Escenario.instance.SaveJSONEscenario();
-        Play(keepSaves: true);
-    }
-
     static Personaja Pj => Escenario.instance.personaja;
     static UserGameData Ugd => MainController.instance.userGameData;
     static IntefaceJuego Hud => MainController.instance.interfaceJuego;
@@ -64,7 +45,7 @@ public class PlayObjectsTests
     [Fact]
     public void WalkingIntoATeleportEntranceTakesThePlayerToItsExit()
     {
-        PlayFrom(165.2f);
+        Game.PlayFrom(165.2f);
         Game.HoldUntil(KeyCode.W, () => !Pj.ButtonsEnabled, 10f);
         Assert.True(Find<ObjetoEntradaTeletransporte>("entrada_1").dentro);
         Assert.False(Pj.sombra.activeSelf);
@@ -84,7 +65,7 @@ public class PlayObjectsTests
     [Fact]
     public void AnEntranceTakesTheFirstDestinationWhoseConditionsHoldAndASlowOneTravelsSlowly()
     {
-        Play();
+        Game.StartPlaying();
         ObjetoEntradaTeletransporte Entrance(string extra)
         {
             var e = Build<ObjetoEntradaTeletransporte>("entrada");
@@ -130,7 +111,7 @@ public class PlayObjectsTests
     [Fact]
     public void WalkingPastLitPolesPutsTheirBallsInTheHud()
     {
-        Play();
+        Game.StartPlaying();
         GameObject panel = Hud.interfaceBolas;
         Game.HoldUntil(KeyCode.W, () => Ugd.balls == 1, 25f);
         Assert.True(Find<ObjetoPaloBola>("PALO_1").Data.recogido);
@@ -150,7 +131,7 @@ public class PlayObjectsTests
     [Fact]
     public void HudBallSlotsFollowTheNextPuzzleAndAPoleGivesItsBallOnceWhenLit()
     {
-        Play();
+        Game.StartPlaying();
         GameObject panel = Hud.interfaceBolas;
         PuzzleData puzzle = Escenario.instance.GetNextUnsolvedPuzzle();
         Ugd.balls = 1;
@@ -186,7 +167,7 @@ public class PlayObjectsTests
     [Fact]
     public void WalkingOverAMemoryFragmentFillsAMemorySlotAndTheVoiceSpeaks()
     {
-        PlayFrom(162f);
+        Game.PlayFrom(162f);
         GameObject panel = Hud.interfaceBolasRecuerdos;
         Game.HoldUntil(KeyCode.W, () => Ugd.recuerdos == 1, 8f);
         ObjetoFragmento fragment = Find<ObjetoFragmento>("fragmento_3");
@@ -209,7 +190,7 @@ public class PlayObjectsTests
     [Fact]
     public void AFlashbackShowsUnlocksItsAchievementSpeaksAndSavesTheGame()
     {
-        Play();
+        Game.StartPlaying();
         Game.Hold(KeyCode.W, 2f);
         Ugd.recuerdos = 2;
         bool done = false;
@@ -231,7 +212,7 @@ public class PlayObjectsTests
         Assert.Empty(EngineLoop.Exceptions);
 
         float z = Pj.z;
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
         Assert.Equal(2, Ugd.recuerdos);
         Assert.Equal(z, Pj.z, 2);
     }
@@ -241,7 +222,7 @@ public class PlayObjectsTests
     [Fact]
     public void NotesPlayedInOrderAndThreeSwitchesOpenTheirDoors()
     {
-        PlayFrom(84.5f);
+        Game.PlayFrom(84.5f);
         Game.HoldUntil(KeyCode.W, () => Find<ObjetoMusicTrigger>("music_1").Data.triggered, 8f);
         Assert.True(new[] { "nota_1", "nota_2", "nota_3" }.All(n => Find<ObjetoBoton>(n).Inactive));
         Assert.True(Played("do") && Played("mi") && Played("sol"));
@@ -259,7 +240,7 @@ public class PlayObjectsTests
     [Fact]
     public void AMusicTriggerFiresOnlyOnItsNotesInOrderAndOnce()
     {
-        Play();
+        Game.StartPlaying();
         var music = Build<ObjetoMusicTrigger>("m");
         music.Init(new MusicTriggerData { name = "m", conditions = new[] { "a", "b", "c" }, actions = new[] { TurnOn("abierto") } }, 1);
         bool Fired() => Escenario.instance.GetObjectState("abierto");
@@ -283,7 +264,7 @@ public class PlayObjectsTests
     [Fact]
     public void ATripleTriggerFiresOnceWhenItsThreeSendersHaveCome()
     {
-        Play();
+        Game.StartPlaying();
         var triple = Build<ObjetoTripleTrigger>("t");
         triple.Init(new TripleTriggerData { name = "t", trigger1 = "x", trigger2 = "y", trigger3 = "z", actions = new[] { TurnOn("abierto") } }, 1);
         bool Fired() => Escenario.instance.GetObjectState("abierto");
@@ -303,7 +284,7 @@ public class PlayObjectsTests
     [Fact]
     public void VoicesShowTheirSubtitlesAndStepsAndTheHeartbeatPlay()
     {
-        Play();
+        Game.StartPlaying();
         Game.Until(() => Subtitle != null, 2f);
         Assert.Equal(Textos.getText("subtitle_1"), Subtitle);
         Game.Seconds(0.3f);
@@ -326,7 +307,7 @@ public class PlayObjectsTests
     [Fact]
     public void ASoundZoneAndItsAreaLoopPlayAndFollowThePlayer()
     {
-        PlayFrom(54f);
+        Game.PlayFrom(54f);
         ObjetoSoundZone zone = Find<ObjetoSoundZone>("caras_23_murmullo");
         AudioSource source = zone.audioSource;
         Assert.True(source.isPlaying && source.loop && source.clip.name == "murmullo");
@@ -346,12 +327,19 @@ public class PlayObjectsTests
 
     // ---- 12. Tutorial hints ----
 
+    /// <summary>Plays past the title menu and waits for the first hint, the walk hint.</summary>
+    static TutorialBase PlayUntilTheWalkHint()
+    {
+        Game.StartPlaying();
+        TutorialBase tuto = TutorialBase.instance;
+        Game.Until(() => tuto.CurrentTutorial == TutorialBase.TUTO_AVANZAR_RETROCEDER, 10f);
+        return tuto;
+    }
+
     [Fact]
     public void TheWalkHintShowsAfterTheVoicesAndHidesOnWalkingAndTheJumpHintHidesOnAJump()
     {
-        Play();
-        TutorialBase tuto = TutorialBase.instance;
-        Game.Until(() => tuto.CurrentTutorial == TutorialBase.TUTO_AVANZAR_RETROCEDER, 10f);
+        TutorialBase tuto = PlayUntilTheWalkHint();
         Assert.True(tuto.imgTuto.gameObject.activeSelf);
         Game.Seconds(5f);   // the walk hint waits for the walk
         Assert.Equal(TutorialBase.TUTO_AVANZAR_RETROCEDER, tuto.CurrentTutorial);
@@ -373,9 +361,7 @@ public class PlayObjectsTests
     [Fact]
     public void OtherHintsHideThemselvesANewHintWaitsForTheOldAndADoneHintIsNotShownAgain()
     {
-        Play();
-        TutorialBase tuto = TutorialBase.instance;
-        Game.Until(() => tuto.CurrentTutorial == TutorialBase.TUTO_AVANZAR_RETROCEDER, 10f);
+        TutorialBase tuto = PlayUntilTheWalkHint();
         tuto.ShowTuto(TutorialBase.TUTO_LADOS);
         Assert.Equal(TutorialBase.TUTO_NINGUNO, tuto.CurrentTutorial);   // the walk hint slides out first
         Game.Seconds(1.1f);

@@ -7,25 +7,6 @@ using Xunit;
 
 public class PlayWalkTests
 {
-    /// <summary>Starts scene "escena", waits until the title menu is up (loader gone), then a key starts the game.</summary>
-    static void Play(bool keepSaves = false)
-    {
-        Game.Start(keepSaves: keepSaves);
-        Game.Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Pj.ButtonsEnabled, 20f);
-    }
-
-    /// <summary>A player's own save at z (the game's save on exit), then the game started again from it.</summary>
-    static void PlayFrom(float z)
-    {
-        Game.Start();
-        Game.Until(() => MainController.instance != null && !MainController.instance.loader.activeSelf, 20f);
-        Pj.z = z;
-        Escenario.instance.SaveJSONEscenario();
-        Play(keepSaves: true);
-    }
-
     static Personaja Pj => Escenario.instance.personaja;
 
     static ObjetoBoton Boton(string name) =>
@@ -45,6 +26,15 @@ public class PlayWalkTests
     }
 
     static void WaitControl() => Game.Until(() => Pj.ButtonsEnabled && Pj.CanMove, 20f);
+
+    /// <summary>Once control is back, waits for the opened door, then walks on and gets past z.</summary>
+    static void WalkOnPast(float z, float wait, float walk)
+    {
+        WaitControl();
+        Game.Seconds(wait);
+        Game.Hold(KeyCode.W, walk);
+        Assert.True(Pj.z > z);
+    }
 
     [Fact]
     public void TitleMenuWaitsForAKeyThenOpensTheEyesZoomsInStartsTheGameAndStopsTheMenuMusic()
@@ -91,7 +81,7 @@ public class PlayWalkTests
     [Fact]
     public void WalkingForwardAndBackRecyclesTheRingZoomsTheCameraAndStopsAtTheStartOfTheLevel()
     {
-        Play();
+        Game.StartPlaying();
         float z0 = Pj.z;
         Game.Hold(KeyCode.W, 4f);
         Assert.InRange(Pj.z, z0 + 4f, z0 + 4.8f);
@@ -121,7 +111,7 @@ public class PlayWalkTests
     [Fact]
     public void TheEndOfTheLevelStopsThePlayerAndTheRingWrapsPastTheLastBackground()
     {
-        PlayFrom(326.5f);
+        Game.PlayFrom(326.5f);
         Game.HoldUntil(KeyCode.W, () => !Escenario.instance.CanMoveForward, 5f);
         Game.Hold(KeyCode.W, 0.5f);
         Assert.Equal(330f, Pj.z);
@@ -132,7 +122,7 @@ public class PlayWalkTests
     [Fact]
     public void AClosedDoorAndALimitFacingThePlayerStopIt()
     {
-        PlayFrom(25.3f);
+        Game.PlayFrom(25.3f);
         Game.HoldUntil(KeyCode.W, () => !Escenario.instance.CanMoveForward, 3f);   // PUERTA_7, closed, at z 27
         Game.Hold(KeyCode.W, 0.5f);
         Assert.InRange(Pj.z, 27f, 27.1f);
@@ -151,7 +141,7 @@ public class PlayWalkTests
     [Fact]
     public void AJumpMovesThePlayerOnThroughTheClipEventsAndClearsAButton()
     {
-        PlayFrom(12f);
+        Game.PlayFrom(12f);
         Assert.False(Boton("boton_1").Pulsado);
         Game.Press(KeyCode.Space);
         Assert.True(Pj.Saltando);
@@ -181,7 +171,7 @@ public class PlayWalkTests
     [Fact]
     public void ButtonsOfEachKindArePressedAndReleasedByWalkingRunTheirActionsAndKeepTheirStates()
     {
-        PlayFrom(11.5f);
+        Game.PlayFrom(11.5f);
         Assert.False(Status("PALO_2"));
         Game.HoldUntil(KeyCode.W, () => Boton("boton_1").Pulsado, 3f);
         Assert.True(Status("boton_1"));
@@ -204,7 +194,7 @@ public class PlayWalkTests
 
         // States kept: the game's save, then a restart.
         Escenario.instance.SaveJSONEscenario();
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
         Game.HoldUntil(KeyCode.S, () => Pj.z < 13f, 8f);
         Assert.True(Boton("boton_1").Pulsado && Boton("boton_instant").Pulsado && Boton("interruptor_1").Pulsado);
         Assert.True(Status("PALO_2"));
@@ -214,7 +204,7 @@ public class PlayWalkTests
     [Fact]
     public void ATileAllowingASidestepTakesThePlayerToTheSideAndBack()
     {
-        PlayFrom(43.8f);
+        Game.PlayFrom(43.8f);
         StepOn("loseta_derecha");                                        // CAN_MOVE_RIGHT
         Assert.True(Pj.can_move_right);
         Assert.False(Pj.can_move_left);
@@ -235,7 +225,7 @@ public class PlayWalkTests
     [Fact]
     public void ASidestepOntoASideButtonOpensTheScalingDoorAhead()
     {
-        PlayFrom(129.8f);
+        Game.PlayFrom(129.8f);
         Assert.True(Puerta("Puerta_Ojo").Cerrada);
         StepOn("loseta_lados");                                          // CAN_MOVE_SIDES
         Assert.True(Pj.can_move_left && Pj.can_move_right);
@@ -243,17 +233,14 @@ public class PlayWalkTests
         Game.Until(() => Boton("boton_ojo").Pulsado, 1.5f);
         Assert.True(Pj.transform.localPosition.x < -1f);
         Assert.False(Puerta("Puerta_Ojo").Cerrada);                      // TURN_ON, CIERRE.ESCALA
-        WaitControl();
-        Game.Seconds(2f);
-        Game.Hold(KeyCode.W, 3.5f);
-        Assert.True(Pj.z > 134f);
+        WalkOnPast(134f, 2f, 3.5f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
     public void TurningTheSceneAtARotateTileReachesAButtonOnTheWallThatOpensTheDoor()
     {
-        PlayFrom(111.5f);
+        Game.PlayFrom(111.5f);
         StepOn("loseta_giro");                                           // CAN_ROTATE_BOTH
         Assert.True(Pj.can_rotate_left && Pj.can_rotate_right);
         Game.Press(KeyCode.A);
@@ -281,7 +268,7 @@ public class PlayWalkTests
     [Fact]
     public void TurningABackgroundBringsItsButtonUnderfootAndOpensTheSlidingDoor()
     {
-        PlayFrom(119.8f);
+        Game.PlayFrom(119.8f);
         StepOn("loseta_escenario");                                      // TURN_SCENERY 61
         Assert.Equal("61", Escenario.instance.turn_target);
         FondoEscenario fondo61 = Escenario.instance.GetComponentsInChildren<FondoEscenario>().First(f => f.Id == "61");
@@ -293,17 +280,14 @@ public class PlayWalkTests
         Game.HoldUntil(KeyCode.W, () => Boton("boton_escenario").Pulsado, 3f);
         Assert.Equal("", Escenario.instance.turn_target);                // left the tile
         Assert.False(Puerta("PUERTA_ESCENARIO").Cerrada);                // TURN_ON, CIERRE.LADOS
-        WaitControl();
-        Game.Seconds(2.5f);
-        Game.Hold(KeyCode.W, 3.5f);
-        Assert.True(Pj.z > 126f);
+        WalkOnPast(126f, 2.5f, 3.5f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
     public void TurningTheRingThroughItsFourStagesOpensTheDoorOfItsController()
     {
-        PlayFrom(59.6f);
+        Game.PlayFrom(59.6f);
         StepOn("loseta_aro");                                            // TURN_ARO
         Assert.Equal("aros_cara/aro_cara1", Escenario.instance.turn_aro);
         ObjetoAro aro = Escenario.instance.GetComponentsInChildren<ObjetoAro>().First();
@@ -333,7 +317,7 @@ public class PlayWalkTests
     [Fact]
     public void LightSwitchesOfAGroupOpenTheirDoorAndGoInactive()
     {
-        PlayFrom(33.2f);
+        Game.PlayFrom(33.2f);
         Assert.True(Puerta("PUERTA_LUCES").Cerrada);
         Game.HoldUntil(KeyCode.W, () => Boton("luz_1a").Pulsado, 2f);
         Assert.True(Status("luz_1a"));
@@ -352,7 +336,7 @@ public class PlayWalkTests
     [Fact]
     public void TheTriangleLampsOpenTheirDoorWhenTheRightOneIsLitAndTheOtherDark()
     {
-        PlayFrom(101.5f);
+        Game.PlayFrom(101.5f);
         ObjetoPuerta puerta = Puerta("PUERTA_86");
         Assert.NotNull(puerta.GetComponent<ObjetoControladorTriangulos>());
         Game.HoldUntil(KeyCode.W, () => Boton("1_TRIANG").Pulsado, 3f);
@@ -361,10 +345,7 @@ public class PlayWalkTests
         Game.HoldUntil(KeyCode.W, () => !Boton("2_TRIANG").Pulsado, 3f);   // stepping on the lit one puts it out
         Assert.False(puerta.Cerrada);
         Assert.False(puerta.transform.Find("LUZ_1_TRIANG").gameObject.activeSelf);
-        WaitControl();
-        Game.Seconds(2f);
-        Game.Hold(KeyCode.W, 4f);
-        Assert.True(Pj.z > 108f);
+        WalkOnPast(108f, 2f, 4f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -11,24 +11,11 @@ public class PuzzleBallTests
     static IntefaceJuego Hud => MainController.instance.interfaceJuego;
     static Camera Cam => CameraPuzzle.instance.camara;
 
-    static void Play(bool keepSaves = false)
-    {
-        Game.Start(keepSaves: keepSaves);
-        Game.Until(() => MainController.instance != null && MainController.instance.menuPrincipal.textoAnyKey.activeSelf, 20f);
-        Game.Seconds(3f);
-        Game.Press(KeyCode.Space);
-        Game.Until(() => !MainController.instance.menuPrincipal.gameObject.activeSelf && Esc.personaja.ButtonsEnabled, 20f);
-    }
-
     /// <summary>A player's save with the earlier puzzles solved, standing at z before the three poles of the puzzle;
     /// the program restarts from it and the player walks on (picking the balls) until the puzzle opens.</summary>
     static PuzzleData WalkIntoPuzzle(int number, float z)
     {
-        Play();
-        for (int i = 1; i < number; i++) Esc.GetPuzzleData("puzzle_" + i).solved = true;
-        Esc.personaja.z = z;
-        Esc.SaveJSONEscenario();
-        Play(keepSaves: true);
+        Game.PlayFrom(z, () => { for (int i = 1; i < number; i++) Esc.GetPuzzleData("puzzle_" + i).solved = true; });
         return OpenPuzzle(number);
     }
 
@@ -94,7 +81,7 @@ public class PuzzleBallTests
         Assert.True(Esc.personaja.z > z);
         Assert.Empty(EngineLoop.Exceptions);
 
-        Play(keepSaves: true);
+        Game.StartPlaying(keepSaves: true);
         Assert.True(Esc.GetPuzzleData(id).solved);
         Assert.Equal(3, Esc.GetPuzzleData(id).ballsPositioned);
         Assert.True(Esc.GetObjectState(door));

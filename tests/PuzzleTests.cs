@@ -14,15 +14,11 @@ public class PuzzleTests
     static int Balls => MainController.instance.userGameData.balls;
 
     /// <summary>A save as the player's own would be: walked to z carrying the balls, the earlier puzzles solved.</summary>
-    static void PlayFrom(float z, int balls, params string[] solved)
+    static void PlayFrom(float z, int balls, params string[] solved) => Game.PlayFrom(z, () =>
     {
-        Game.StartPlaying();
         foreach (string id in solved) Esc.GetPuzzleData(id).solved = true;
         MainController.instance.userGameData.balls = balls;
-        Esc.personaja.z = z;
-        Esc.SaveJSONEscenario();
-        Game.StartPlaying(keepSaves: true);
-    }
+    });
 
     /// <summary>Walks forward into the puzzle's limit and waits for the puzzle to take the mouse.</summary>
     static void WalkIntoPuzzle()

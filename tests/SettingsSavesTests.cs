@@ -18,21 +18,6 @@ public class SettingsSavesTests
     static string DataDir => Path.Combine(Game.SavePath, "data");
     static string Selected => EventSystem.current.currentSelectedGameObject.transform.parent.name + "/" + EventSystem.current.currentSelectedGameObject.name;
 
-    static float MasterDb()
-    {
-        SoundManager.instance.masterMixer.GetFloat("MasterVolume", out float db);
-        return db;
-    }
-
-    /// <summary>Escape, then Down to the n-th pause button and Enter.</summary>
-    static void PauseMenu(int button)
-    {
-        Game.Press(KeyCode.Escape);
-        Game.Seconds(1f);
-        for (int i = 0; i < button; i++) Game.Press(KeyCode.DownArrow);
-        Game.Press(KeyCode.Return);
-    }
-
     static void WriteSettings(UserData u) =>
         DGCookie.SaveCookieToFile(Path.Combine(DataDir, "datau.json"), JsonUtility.ToJson(u), true, true, UserKey);
 
@@ -45,7 +30,7 @@ public class SettingsSavesTests
     public void SettingsPanelCyclesLanguagesAndResolutionsSetsTheMixerAndSavesOnClose()
     {
         Game.StartPlaying();
-        PauseMenu(2);
+        Game.PauseMenu(2);
         Assert.Equal("Language/Left", Selected);
         UISettings settings = UnityEngine.Object.FindObjectOfType<UISettings>();
         Assert.Equal("en", Main.userSettingsData.lang);
@@ -75,10 +60,10 @@ public class SettingsSavesTests
         Assert.Equal("VolumeArrows/Left", Selected);
         for (int i = 0; i < 8; i++) Game.Press(KeyCode.A);
         Assert.Equal(19, Main.userSettingsData.volume);
-        Assert.Equal(-32.4f, MasterDb(), 3);
+        Assert.Equal(-32.4f, Game.MasterDb(), 3);
         Game.Press(KeyCode.A);
         Assert.Equal(9, Main.userSettingsData.volume);
-        Assert.Equal(-80f, MasterDb());
+        Assert.Equal(-80f, Game.MasterDb());
         Game.Press(KeyCode.DownArrow);
         Game.Press(KeyCode.D);
         Assert.Equal(19, Main.userSettingsData.volume);
@@ -95,7 +80,7 @@ public class SettingsSavesTests
         Assert.Equal("de", Main.userSettingsData.lang);
         Assert.Equal("Abbrechen", Textos.getText("Cancel"));
         Assert.Equal(19, Main.userSettingsData.volume);
-        Assert.Equal(-32.4f, MasterDb(), 3);
+        Assert.Equal(-32.4f, Game.MasterDb(), 3);
         Assert.Equal(1920, Screen.currentResolution.width);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -118,7 +103,7 @@ public class SettingsSavesTests
             Game.Frames(2);
         }
         finally { CultureInfo.CurrentUICulture = culture; }
-        Assert.Equal(-80f, MasterDb());
+        Assert.Equal(-80f, Game.MasterDb());
         Assert.Equal(2560, Screen.currentResolution.width);
         UserData saved = ReadSettings();
         Assert.Equal("ja", saved.lang);
@@ -130,7 +115,7 @@ public class SettingsSavesTests
         WriteSettings(new UserData { version = MainController.VERSION, lang = "fr", volume = 50, screenWidth = 1280, screenHeight = 720, refresh = 60 });
         Game.Start(keepSaves: true);
         Game.Frames(2);
-        Assert.Equal(-20f, MasterDb());
+        Assert.Equal(-20f, Game.MasterDb());
         Assert.Equal(1280, Screen.currentResolution.width);
         Assert.Equal("Annuler", Textos.getText("Cancel"));
         Assert.Empty(EngineLoop.Exceptions);
@@ -165,7 +150,7 @@ public class SettingsSavesTests
         Main.userGameData.recuerdos = 1;
         Esc.transform.localRotation = Quaternion.Euler(0f, 0f, 100f);
 
-        PauseMenu(4);                      // Exit, then OK on the popup: saves and quits
+        Game.PauseMenu(4);                      // Exit, then OK on the popup: saves and quits
         Game.Press(KeyCode.Return);
         Assert.True(EngineLoop.QuitRequested);
         Assert.Empty(EngineLoop.Exceptions);
