@@ -60,6 +60,53 @@ public class LoopEndingTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void TheThreeBallsAreCollectedInTheLoopByPlayingItsFlashesThenTheLoopLetsThePlayerOutInTheLight()
+    {
+        SteamUserStats.ClearAchievement("NEW_ACHIEVEMENT_1_9");
+        Game.PlayFrom(314f);
+        Escenario e = Escenario.instance;
+        Personaja p = e.personaja;
+        MainController m = MainController.instance;
+        Game.HoldUntil(KeyCode.W, () => e.enLoop, 10f);
+        Game.Seconds(2f);
+        float end = WalkUntilSentBack();   // past the three poles in the light: no button pressed, no ball
+        Assert.Equal(0, Loop.RecuerdosRecogidos);
+        Transform own = e.escenarioLoop.transform;
+
+        for (int n = 1; n <= 3; n++)
+        {
+            // At the far end as the dark flash shows button n ahead: the loop turns dark with button n.
+            GameObject ahead = e.GetNextEscenariosLoop()[0].transform.Find("PulsadorLoopBola" + n).gameObject;
+            StepIntoTheEndWhen(end, () => !Loop.IsBlanco && ahead.activeSelf, () => !Loop.IsBlancoPropio);
+            ObjetoBoton button = own.Find("PulsadorLoopBola" + n).GetComponent<ObjetoBoton>();
+            Assert.True(button.gameObject.activeSelf);
+            Assert.False(own.Find("PALO_LOOP_" + n).gameObject.activeSelf);
+            Game.HoldUntil(KeyCode.W, () => button.Pulsado, 5f);
+            Assert.Equal(n - 1, Loop.RecuerdosRecogidos);   // no pole in the dark
+            // At the far end as the light flashes back: the loop is light again, its pole n holds the ball.
+            StepIntoTheEndWhen(end, () => Loop.IsBlanco, () => Loop.IsBlancoPropio);
+            Game.HoldUntil(KeyCode.W, () => Loop.RecuerdosRecogidos == n, 5f);
+            Assert.False(own.Find("PALO_LOOP_" + n).GetChild(0).gameObject.activeSelf);   // the ball left the pole
+        }
+
+        // The third ball: the flashback plays with the character still, then the achievement and the controls.
+        Assert.False(p.ButtonsEnabled);
+        Game.Until(() => m.interfaceJuego.flashback.activeSelf, 10f);
+        Game.Until(() => p.ButtonsEnabled, 30f);
+        SteamUserStats.GetAchievement("NEW_ACHIEVEMENT_1_9", out bool got);
+        Assert.True(got);
+        Assert.True(m.userGameData.allBalls);
+
+        // With the three balls the far end still sends back in a dark flash; in the light it lets out.
+        StepIntoTheEndWhen(end, () => !Loop.IsBlanco, () => !Loop.IsBlancoPropio);
+        Assert.True(e.enLoop);
+        StepIntoTheEndWhen(end, () => Loop.IsBlanco, () => Loop.IsBlancoPropio);
+        Game.HoldUntil(KeyCode.W, () => p.z > 322f, 10f);
+        Assert.False(e.enLoop);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Theory]
     [InlineData(0)]
     [InlineData(7)]
@@ -125,6 +172,22 @@ public class LoopEndingTests
         float top = p.z;
         Game.HoldUntil(KeyCode.W, () => { bool back = p.z < top - 1f; top = Mathf.Max(top, p.z); return back; }, 10f);
         return top;
+    }
+
+    /// <summary>Walks up to just short of the loop's far end (reached at z = end), waits there until the state
+    /// shows, then steps in; a step that came too late (sent back in the wrong state) is tried again.</summary>
+    private static void StepIntoTheEndWhen(float end, System.Func<bool> shown, System.Func<bool> done)
+    {
+        Personaja p = Escenario.instance.personaja;
+        for (int tries = 0; tries < 5; tries++)
+        {
+            Game.HoldUntil(KeyCode.W, () => p.z >= end - 0.085f, 10f);
+            Game.Until(shown, 10f);
+            float z = p.z;
+            Game.HoldUntil(KeyCode.W, () => p.z < z - 1f, 2f);
+            if (done()) return;
+        }
+        Assert.Fail("never stepped into the far end in time");
     }
 
     private static string Selected()
