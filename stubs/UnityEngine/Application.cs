@@ -18,7 +18,6 @@ namespace UnityEngine
         /// <summary>Settable by the host (the player uses ./Data, tests a temporary folder).</summary>
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static void Quit() { EngineLoop.QuitRequested = true; }
 
         public static SystemLanguage systemLanguage
@@ -73,7 +72,6 @@ namespace UnityEngine
         public static int width => current.width;
         public static int height => current.height;
         public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen, 0);
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             current = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate > 0 ? preferredRefreshRate : 60 };

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic, Linear }
 
     /// <summary>A blank clip: every clip lasts <see cref="DefaultLength"/> seconds.</summary>
     public sealed class AudioClip : Object

@@ -4,7 +4,7 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         float a = 1f;
-        public float alpha { get { return a; } set { a = value < 0f ? 0f : value > 1f ? 1f : value; } }
+        public float alpha { get { return a; } set { a = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }

@@ -94,10 +94,6 @@ namespace UnityEngine
             AudioSource.Played.Clear();
         }
 
-        /// <summary>A new GameObject that is a prefab asset: outside the scene, no messages are sent to it or to the
-        /// children parented under it (build the prefab under it, then Instantiate copies it into the scene).</summary>
-        public static GameObject CreatePrefab(string name) => MarkPrefab(new GameObject(name));
-
         /// <summary>Turns an existing GameObject into a prefab asset (taken out of the scene; OnDisable if it was live).</summary>
         public static GameObject MarkPrefab(GameObject go)
         {

@@ -85,10 +85,10 @@ namespace UnityEngine.EventSystems
         {
             Selectable cur = selected != null ? selected.GetComponent<Selectable>() : null;
             if (cur == null || !cur.IsActive() || !cur.IsInteractable()) return;
-            Transform root = Root(cur.transform);
+            Transform root = cur.transform.root;
             List<Selectable> list = new List<Selectable>();
             foreach (Selectable s in FindObjectsOfType<Selectable>())
-                if (s != null && s.IsActive() && s.IsInteractable() && Root(s.transform) == root) list.Add(s);
+                if (s != null && s.IsActive() && s.IsInteractable() && s.transform.root == root) list.Add(s);
             list.Sort((a, b) => CompareHierarchy(a.transform, b.transform));
             int next = list.IndexOf(cur) + step;
             if (next >= 0 && next < list.Count) SetSelectedGameObject(list[next].gameObject);
@@ -154,12 +154,6 @@ namespace UnityEngine.EventSystems
             if (target == null) return;
             foreach (Component c in target.GetComponents<Component>())
                 if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled)) call(handler);
-        }
-
-        static Transform Root(Transform t)
-        {
-            while (t.parent != null) t = t.parent;
-            return t;
         }
 
         // Hierarchy order: roots by creation (instance id), then sibling indices from the root down.

@@ -45,7 +45,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string tag) => this.tag == tag;
 
-        internal bool InScene => !destroyed && !tr.root.gameObject.isPrefab;
         internal bool IsLive
         {
             get
@@ -158,17 +157,12 @@ namespace UnityEngine
         }
 
         // ---- messages by name ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool got = IsLive && Deliver(methodName, value);
             if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             bool got = IsLive && Broadcast(methodName, parameter);

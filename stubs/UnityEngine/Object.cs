@@ -44,7 +44,6 @@ namespace UnityEngine
             else EngineLoop.pendingDestroys.Add(obj);
         }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -67,18 +66,10 @@ namespace UnityEngine
         }
 
         // ---- instantiation ----
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, false, position, rotation);
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, false, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -93,14 +84,8 @@ namespace UnityEngine
             GameObject root = Cloner.CloneTree(srcGo, map);
             root.name = srcGo.name + "(Clone)";
             Transform st = srcGo.transform, rt = root.transform;
-            if (parent != null)
-            {
-                rt.AttachTo(parent);
-                if (worldStays) { rt.position = st.position; rt.rotation = st.rotation; }
-            }
+            if (parent != null) rt.AttachTo(parent);
             else { rt.localPosition = st.position; rt.localRotation = st.rotation; }
-            if (position.HasValue) rt.position = position.Value;
-            if (rotation.HasValue) rt.rotation = rotation.Value;
             if (root.IsLive) EngineLoop.Activate(root);
             return (Object)map[original];
         }

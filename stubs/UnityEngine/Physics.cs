@@ -86,11 +86,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 offset { get; set; }
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
-    }
+    public class BoxCollider2D : Collider2D { }
 
     /// <summary>Keeps velocity, angular velocity and mass; position is the transform's; forces do nothing.</summary>
     public class Rigidbody : Component

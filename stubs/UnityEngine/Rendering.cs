@@ -126,38 +126,22 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
     }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None }
 
     /// <summary>Keeps enabled, sortingOrder and material; bounds are the local shape (a unit cube here, the sprite
     /// in SpriteRenderer/SpriteMask) moved, scaled and rotated by the transform, as an axis-aligned box.</summary>
     public class Renderer : Component
     {
         Material mat;
-        bool ownMaterial;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
 
-        /// <summary>The renderer's own material: the first read copies a shared one (or makes a blank one).</summary>
+        /// <summary>The renderer's own material: the first read makes a blank one.</summary>
         public Material material
         {
-            get
-            {
-                if (!ownMaterial || mat == null)
-                {
-                    mat = mat != null ? new Material(mat) : new Material();
-                    ownMaterial = true;
-                }
-                return mat;
-            }
-            set { mat = value; ownMaterial = true; }
-        }
-
-        /// <summary>The material as assigned by the host (not copied on read).</summary>
-        public Material sharedMaterial
-        {
-            get => mat;
-            set { mat = value; ownMaterial = false; }
+            get { if (mat == null) mat = new Material(); return mat; }
+            set => mat = value;
         }
 
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, new Vector3(1f, 1f, 1f));

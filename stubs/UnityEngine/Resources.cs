@@ -14,11 +14,7 @@ namespace UnityEngine
         public override string ToString() => content;
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public sealed class Resources
     {
@@ -35,7 +31,6 @@ namespace UnityEngine
         static string Norm(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             path = Norm(path);

@@ -7,9 +7,7 @@ namespace UnityEngine
         internal static double timeD, unscaledD, fixedD;
 
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float realtimeSinceStartup => (float)unscaledD;
-        public static float fixedTime => (float)fixedD;
         public static float deltaTime { get; internal set; } = FrameLength;
         public static float unscaledDeltaTime { get; internal set; } = FrameLength;
         public static float fixedDeltaTime { get; set; } = 0.02f;

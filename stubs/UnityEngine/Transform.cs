@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 
         // ---- world values ----
         public Vector3 position
@@ -30,7 +29,6 @@ namespace UnityEngine
             get => parentField is not null ? parentField.rotation * localRot : localRot;
             set => localRot = parentField is not null ? Quaternion.Inverse(parentField.rotation) * value : value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentField is not null ? Vector3.Scale(parentField.lossyScale, localScl) : localScl;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -102,8 +100,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t is not null; t = t.parentField) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
         List<Transform> Siblings() => parentField is not null ? parentField.children : null;
         public int GetSiblingIndex()
@@ -143,8 +139,6 @@ namespace UnityEngine
         }
         public Vector2 sizeDelta { get => size; set => size = value; }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
     }
 }

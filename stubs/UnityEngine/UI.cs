@@ -14,7 +14,7 @@ namespace UnityEngine.UI
     {
         float fill = 1f;
         public Sprite sprite { get; set; }
-        public float fillAmount { get { return fill; } set { fill = value < 0f ? 0f : value > 1f ? 1f : value; } }
+        public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
     }
 
     public class ScrollRect : UIBehaviour { }
@@ -65,19 +65,17 @@ namespace UnityEngine.UI
     {
         [System.Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        float min, max = 1f, current;
+        float current;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get { return min; } set { min = value; this.value = current; } }
-        public float maxValue { get { return max; } set { max = value; this.value = current; } }
 
-        // Clamped to [minValue, maxValue]; onValueChanged is raised when the value changes.
+        // Clamped to [0, 1]; onValueChanged is raised when the value changes.
         public virtual float value
         {
             get { return current; }
             set
             {
-                float v = value < min ? min : value > max ? max : value;
+                float v = Mathf.Clamp01(value);
                 if (v == current) return;
                 current = v;
                 onValueChanged.Invoke(v);
