@@ -11,25 +11,18 @@ public class CameraController : MonoBehaviour
     public Camera camara;
     public bool zoomEnabled = false;
     // How fast the size closes on the target (fraction of the gap per second).
-    public float zoomSpeed = 2f;
+    private const float ZOOM_SPEED = 2f;
 
-    private float _zoom = 5f;
-
-    public float Zoom
-    {
-        get { return _zoom; }
-        set { _zoom = value; }
-    }
+    public float Zoom { get; set; } = 5f;
 
     void Awake()
     {
         instance = this;
-        if (camara == null) camara = GetComponent<Camera>();
     }
 
     void Update()
     {
-        if (!zoomEnabled || camara == null) return;
-        camara.orthographicSize = Mathf.Lerp(camara.orthographicSize, _zoom, Mathf.Clamp01(Time.deltaTime * zoomSpeed));
+        if (!zoomEnabled) return;
+        camara.orthographicSize = Mathf.Lerp(camara.orthographicSize, Zoom, Mathf.Clamp01(Time.deltaTime * ZOOM_SPEED));
     }
 }

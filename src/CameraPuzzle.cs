@@ -21,7 +21,6 @@ public class CameraPuzzle : MonoBehaviour
     void Awake()
     {
         instance = this;
-        if (camara == null) camara = GetComponent<Camera>();
     }
 
     public void EnableCamera()

@@ -7,15 +7,12 @@ using UnityEngine;
 public class ObjetoTripleTrigger : MonoBehaviour
 {
     private TripleTriggerData _data;
-    private int _ordenParent;
 
     public TripleTriggerData Data { get { return _data; } }
-    public int Orden { get { return _ordenParent; } }
 
     public void Init(TripleTriggerData data, int orderParent)
     {
         _data = data;
-        _ordenParent = orderParent;
         // Escenario finds the trigger by this name.
         name = _data.name;
     }

@@ -70,13 +70,7 @@ namespace BrireTec.Tweens
         /// </summary>
         public static DG.Tweening.Tween DelayCall(UnityAction action, float delay, bool timeScaled = false)
         {
-            return DG.Tweening.DOVirtual.DelayedCall(delay, () =>
-            {
-                if (action != null)
-                {
-                    action.Invoke();
-                }
-            }, !timeScaled);
+            return DG.Tweening.DOVirtual.DelayedCall(delay, () => action(), !timeScaled);
         }
 
         /// <summary>

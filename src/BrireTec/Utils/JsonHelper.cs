@@ -17,16 +17,11 @@ namespace BrireTec.Utils
         }
 
         /// <summary>
-        /// Reads {"array":[ ... ]}, or a bare [ ... ]. Broken text throws, as JsonUtility does.
+        /// Reads {"array":[ ... ]}. Broken text throws, as JsonUtility does.
         /// </summary>
         public static T[] getJsonArray<T>(string json)
         {
-            string text = json.Trim();
-            if (text.StartsWith("["))
-            {
-                text = "{\"array\":" + text + "}";
-            }
-            Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(text);
+            Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(json);
             if (wrapper == null || wrapper.array == null)
             {
                 return new T[0];
