@@ -18,7 +18,10 @@ public static class Game
     {
         EngineLoop.Clear();
         if (!keepSaves || DataPath == null)
+        {
+            if (DataPath != null) Directory.Delete(Path.GetDirectoryName(DataPath), true);   // the last test's saves
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Data");
+        }
         Directory.CreateDirectory(DataPath);
         Application.dataPath = DataPath;
         Scenes.Register();
