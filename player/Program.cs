@@ -5,7 +5,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using DoozyUI;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Video;
 
 public static class Program
@@ -79,6 +82,22 @@ public static class Program
         Console.WriteLine("[status] " + status + detail);
     }
 
+    /// <summary>The open popup's message, the selected button's panel and its label (on a settings arrow, its whole
+    /// row with the arrow in brackets).</summary>
+    static string Menu()
+    {
+        UINotification popup = UnityEngine.Object.FindObjectOfType<UINotification>();
+        GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+        string menu = popup != null ? "; popup: " + popup.transform.Find("Message").GetComponent<TMP_Text>().text : "";
+        if (selected == null) return menu;
+        UIElement panel = selected.GetComponentInParent<UIElement>();
+        Transform shown = selected.GetComponent<UIButtonLateral>() != null ? selected.transform.parent : selected.transform;
+        string label = "";
+        foreach (TMP_Text t in shown.GetComponentsInChildren<TMP_Text>())
+            if (t.text != "") label += " " + (shown != selected.transform && t.transform.parent == selected.transform ? "[" + t.text + "]" : t.text);
+        return menu + "; " + (panel != null ? panel.name + ", " : "") + "selected:" + (label != "" ? label : " " + selected.name);
+    }
+
     /// <summary>The game state (and the character's background while playing); detail adds the character's z.</summary>
     static string Status(out string detail)
     {
@@ -94,7 +113,7 @@ public static class Program
         if (main.overlayEnd.activeSelf) return "the end";
         if (main.menuPrincipal.gameObject.activeSelf)
             return main.menuPrincipal.textoAnyKey.activeSelf ? "title menu: press any key" : "title menu: entering the level";
-        if (esc.Paused) return "paused: Up/Down choose, Enter presses";
+        if (esc.Paused) return "paused: Up/Down choose, Enter presses" + Menu();
         if (esc._currentPuzzle != null) return "puzzle " + esc._currentPuzzle.name + " (Down leaves)";
         int order = Mathf.FloorToInt(esc.personaja.z / 2f) + 1;
         FondoData data = esc.GetEscenarioData(order - 1);

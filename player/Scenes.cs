@@ -80,7 +80,9 @@ public static class Scenes
         GameObject popup = Prefab("PopUp", true);
         Text("Title", popup.transform, "");
         Text("Message", popup.transform, "");
-        MakeButton("Button", Ui("Buttons", popup.transform).transform, "", null);
+        Transform buttons = Ui("Buttons", popup.transform).transform;
+        MakeButton("Button", buttons, "", null);
+        MakeButton("Button", buttons, "", null);
     }
 
     /// <summary>Registers everything and loads the intro (at once when called outside a frame).</summary>
@@ -169,7 +171,7 @@ public static class Scenes
         menu.animatorOjos = Ui("Ojos", menu.careto.transform).AddComponent<Animator>();
         menu.captura = Ui("Captura", menu.careto.transform).AddComponent<Image>();
         menu.renderTex = new RenderTexture(1920, 1080, 24);
-        menu.textoAnyKey = Text("AnyKey", menuGo.transform, "Press any key").gameObject;
+        menu.textoAnyKey = Text("txtPressAnyKey", menuGo.transform, "Press any key").gameObject;
         menu.textoAnyKey.AddComponent<CanvasGroup>();
         DOTweenAnimation blink = menu.textoAnyKey.AddComponent<DOTweenAnimation>();
         blink.animationType = DOTweenAnimation.AnimationType.Fade;
@@ -221,13 +223,13 @@ public static class Scenes
         Button toCredits = MakeButton("Credits", pauseGo.transform, "Credits", null);
         MakeButton("Exit", pauseGo.transform, "Exit", menuIngame.OnExitGame);
 
-        settings.txtLang = Row(settingsGo.transform, "Language", settings.DecreaseLanguage, settings.IncreaseLanguage);
-        settings.txtRes = Row(settingsGo.transform, "Resolution", settings.DecreaseResolution, settings.IncreaseResolution);
+        settings.txtLang = Row(settingsGo.transform, "Language", "Language", settings.DecreaseLanguage, settings.IncreaseLanguage);
+        settings.txtRes = Row(settingsGo.transform, "Resolution", "Resolution", settings.DecreaseResolution, settings.IncreaseResolution);
         GameObject sliderGo = Ui("Volume", settingsGo.transform);
         settings.sliderVolume = sliderGo.AddComponent<Slider>();
         settings.sliderVolume.onValueChanged.AddListener(v => settings.OnvolumeChanged());
         UISliderCustom sliderCustom = sliderGo.AddComponent<UISliderCustom>();
-        Row(settingsGo.transform, "VolumeArrows", sliderCustom.Decrease, sliderCustom.Increase);
+        Row(settingsGo.transform, "VolumeArrows", "Volume", sliderCustom.Decrease, sliderCustom.Increase);
         Button settingsBack = MakeButton("Back", settingsGo.transform, "Back", null);
         Button creditsBack = MakeButton("Back", creditsGo.transform, "Back", null);
 
@@ -352,13 +354,20 @@ public static class Scenes
 
     // ---- UI wiring ----
 
-    /// <summary>A settings row: left arrow, value text, right arrow; the arrows click on Left/Right while selected.</summary>
-    static TMP_Text Row(Transform parent, string name, UnityAction decrease, UnityAction increase)
+    /// <summary>A settings row under the one before: its label, left arrow, value text, right arrow; the arrows sit
+    /// left and right of the value and click on Left/Right while selected.</summary>
+    static TMP_Text Row(Transform parent, string name, string label, UnityAction decrease, UnityAction increase)
     {
-        Transform row = Ui(name, parent).transform;
-        MakeButton("Left", row, "<", decrease).gameObject.AddComponent<UIButtonLateral>().side = UIButtonLateral.SIDE.LEFT;
+        RectTransform row = (RectTransform)Ui(name, parent).transform;
+        row.anchoredPosition = new Vector2(0f, -50f * row.GetSiblingIndex());
+        Text("txt" + label, row, label);
+        Button left = MakeButton("Left", row, "<", decrease);
+        left.gameObject.AddComponent<UIButtonLateral>().side = UIButtonLateral.SIDE.LEFT;
+        ((RectTransform)left.transform).anchoredPosition = new Vector2(-150f, 0f);
         TMP_Text value = Text("Value", row, "");
-        MakeButton("Right", row, ">", increase).gameObject.AddComponent<UIButtonLateral>().side = UIButtonLateral.SIDE.RIGHT;
+        Button right = MakeButton("Right", row, ">", increase);
+        right.gameObject.AddComponent<UIButtonLateral>().side = UIButtonLateral.SIDE.RIGHT;
+        ((RectTransform)right.transform).anchoredPosition = new Vector2(150f, 0f);
         return value;
     }
 
@@ -368,12 +377,14 @@ public static class Scenes
         button.onClick.AddListener(() => { from.Hide(); to.Show(); select(); });
     }
 
+    /// <summary>A button under the one before it in its panel.</summary>
     static Button MakeButton(string name, Transform parent, string label, UnityAction onClick)
     {
         GameObject go = Ui(name, parent);
         Button b = go.AddComponent<Button>();
         ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 40f);
-        Text("Text", go.transform, label);
+        ((RectTransform)go.transform).anchoredPosition = new Vector2(0f, -50f * go.transform.GetSiblingIndex());
+        Text("txt" + name, go.transform, label);   // the texts key "txt" + name relabels it
         go.AddComponent<Boton>().marca = Ui("MarcaBotones", go.transform);   // hover selects; the selection's marker shows
         if (onClick != null) b.onClick.AddListener(onClick);
         return b;

@@ -4,6 +4,7 @@ using System.IO;
 using BrireTec.Cookies;
 using BrireTec.Textos;
 using Steamworks;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -41,6 +42,8 @@ public class SettingsSavesTests
         Game.Press(KeyCode.LeftArrow);
         Assert.Equal("ru", Main.userSettingsData.lang);
         Assert.Equal("Отмена", Textos.getText("Cancel"));
+        Assert.Equal("Русский", settings.txtLang.text);
+        Assert.Equal("Назад", settings.transform.Find("Back/txtBack").GetComponent<TMP_Text>().text);
         Game.Press(KeyCode.DownArrow);
         Assert.Equal("Language/Right", Selected);
         string seen = "";
@@ -288,13 +291,17 @@ public class SettingsSavesTests
         Assert.Equal("MenuIngame/Continue", Selected);
         Assert.Equal("MenuIngame/Continue ", Marked());
 
-        // The pause buttons sit one over another at the canvas centre: the pointer there hovers the topmost.
+        // The pause buttons stand one under another from the canvas centre: the pointer selects the one it hovers.
+        Game.Press(KeyCode.DownArrow);
         Input.SetMousePosition(new Vector3(30f, 10f, 0f));
+        Game.Frames(2);
+        Assert.Equal("MenuIngame/Continue", Selected);
+        Input.SetMousePosition(new Vector3(30f, -190f, 0f));
         Game.Frames(2);
         Assert.Equal("MenuIngame/Exit", Selected);
         Assert.Equal("MenuIngame/Exit ", Marked());
         Assert.True(Main.cursor.gameObject.activeSelf);
-        Assert.Equal(new Vector3(30f, 10f, 0f), Main.cursor.position);
+        Assert.Equal(new Vector3(30f, -190f, 0f), Main.cursor.position);
         Assert.Equal(Main.cursor.parent.childCount - 1, Main.cursor.GetSiblingIndex());
 
         // Keys move the selection and the marker with it; the pointer off every button leaves it.
