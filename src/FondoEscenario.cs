@@ -157,9 +157,7 @@ public class FondoEscenario : MonoBehaviour {
 				if (_data.objetos[i].tipo == BotonData.TIPO.BOTON ||
 					_data.objetos[i].tipo == BotonData.TIPO.NOTA_MUSICA ||
 					_data.objetos[i].tipo == BotonData.TIPO.INTERRUPTOR ||
-					_data.objetos[i].tipo == BotonData.TIPO.LOSETA ||
-					_data.objetos[i].tipo == BotonData.TIPO.SIMPLE ||
-					_data.objetos[i].tipo == BotonData.TIPO.INSTANT) {
+					_data.objetos[i].tipo == BotonData.TIPO.LOSETA) {
 
 					GameObject go = new GameObject("boton_" + i);
 					// Parenting before Init lets each object position itself relative to this

@@ -176,9 +176,6 @@ public class PlayWalkTests
         Game.HoldUntil(KeyCode.W, () => Boton("boton_1").Pulsado, 3f);
         Assert.True(Status("boton_1"));
         Assert.True(Status("PALO_2"));                                   // TURN_ON
-        Game.HoldUntil(KeyCode.W, () => Boton("boton_simple").Pulsado && Boton("boton_instant").Pulsado, 3f);
-        Game.HoldUntil(KeyCode.W, () => !Boton("boton_simple").Pulsado, 1f);  // SIMPLE lets go behind the player
-        Assert.True(Boton("boton_instant").Pulsado && Boton("boton_1").Pulsado);
         Game.HoldUntil(KeyCode.W, () => Boton("interruptor_1").Pulsado, 3f);
         Game.Seconds(0.5f);
         Assert.Equal(Textos.getText("subtitle_4"), SoundManager.instance.text.text);   // PLAY_OFF_VOICE 4
@@ -196,7 +193,7 @@ public class PlayWalkTests
         Escenario.instance.SaveJSONEscenario();
         Game.StartPlaying(keepSaves: true);
         Game.HoldUntil(KeyCode.S, () => Pj.z < 13f, 8f);
-        Assert.True(Boton("boton_1").Pulsado && Boton("boton_instant").Pulsado && Boton("interruptor_1").Pulsado);
+        Assert.True(Boton("boton_1").Pulsado && Boton("interruptor_1").Pulsado);
         Assert.True(Status("PALO_2"));
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -157,7 +157,7 @@ public class SettingsSavesTests
 
         Game.StartPlaying(keepSaves: true);
         Assert.Equal(z, Esc.personaja.z, 3);
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1") && !Pressed(6, "boton_simple"));
+        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
         Assert.True(Esc.GetObjectState("boton_1"));
         Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
         Assert.Equal(1, Esc.GetPuzzleData("puzzle_2").ballsPositioned);
