@@ -8,8 +8,6 @@ public class ObjetoTripleTrigger : MonoBehaviour
 {
     private TripleTriggerData _data;
 
-    public TripleTriggerData Data { get { return _data; } }
-
     public void Init(TripleTriggerData data, int orderParent)
     {
         _data = data;

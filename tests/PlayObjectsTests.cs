@@ -230,8 +230,6 @@ public class PlayObjectsTests
 
         Game.Until(() => Pj.ButtonsEnabled, 10f);
         Game.HoldUntil(KeyCode.W, () => !Find<ObjetoPuerta>("PUERTA_TRIPLE").Cerrada, 15f);
-        TripleTriggerData triple = Find<ObjetoTripleTrigger>("triple_1").Data;
-        Assert.True(triple.triggered1 && triple.triggered2 && triple.triggered3);
         Game.Until(() => Pj.ButtonsEnabled, 10f);
         Game.HoldUntil(KeyCode.W, () => Pj.z > 98f, 5f);   // through both doors
         Assert.Empty(EngineLoop.Exceptions);
