@@ -14,7 +14,7 @@ public class CameraPuzzle : MonoBehaviour
     public Material materialPaloMal;
     public Material bolaPuzzle5Bien;
 
-    // Door flash shown when a puzzle is solved (Animator state "flashpuertaanim").
+    // Door flash made when a puzzle opens (Animator state "flashpuertaanim").
     public GameObject prefabFlashPuerta;
     public GameObject prefabFlashPuerta2;
 
@@ -34,10 +34,15 @@ public class CameraPuzzle : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the camera's tweens and switches it off; safe to call again after DisableCamera.
+    /// Destroys what the puzzles left under the camera, stops the camera's tweens and switches it
+    /// off; safe to call again after DisableCamera.
     /// </summary>
     public void Reset()
     {
+        foreach (Transform child in transform)
+        {
+            Destroy(child.gameObject);
+        }
         if (camara == null) return;
         DG.Tweening.DOTween.Kill(camara);
         camara.enabled = false;

@@ -652,7 +652,6 @@ public class PuzzleStopAtTime : PuzzleBase
 		{
 			UnityEngine.Object.Destroy(flashpuerta);
 		}
-		UnityEngine.Object.Destroy(fondoCuadricula);
 		TutorialBase.instance.HideTuto();
 	}
 }
