@@ -19,10 +19,22 @@ public class ObjetoTripleTrigger : MonoBehaviour
     {
         bool wasDone = IsDone();
 
-        if (sender == _data.trigger1) _data.triggered1 = true;
-        else if (sender == _data.trigger2) _data.triggered2 = true;
-        else if (sender == _data.trigger3) _data.triggered3 = true;
-        else return;
+        if (sender == _data.trigger1)
+        {
+            _data.triggered1 = true;
+        }
+        else if (sender == _data.trigger2)
+        {
+            _data.triggered2 = true;
+        }
+        else if (sender == _data.trigger3)
+        {
+            _data.triggered3 = true;
+        }
+        else
+        {
+            return;
+        }
 
         // The actions run once, on the call that completes the three.
         if (wasDone || !IsDone()) return;
@@ -31,13 +43,21 @@ public class ObjetoTripleTrigger : MonoBehaviour
         {
             ActionData action = _data.actions[i];
             if (action.type == ActionData.ACTION_TYPE.TURN_ON)
+            {
                 Escenario.instance.SetObject(action.target, true);
+            }
             else if (action.type == ActionData.ACTION_TYPE.TURN_OFF)
+            {
                 Escenario.instance.SetObject(action.target, false);
+            }
             else if (action.type == ActionData.ACTION_TYPE.SET_INACTIVE)
+            {
                 Escenario.instance.SetObjectInactive(action.target);
+            }
             else if (action.type == ActionData.ACTION_TYPE.TRIGGER)
+            {
                 Escenario.instance.SetTrigger(action.target, _data.name, true);
+            }
         }
     }
 

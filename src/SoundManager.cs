@@ -880,7 +880,14 @@ public class SoundManager : MonoBehaviour
         });
     }
 
-    public static class TipoEventosPuzzle { public const int Puzzle_2_Entrar = 0, Puzzle_Salir = 1, Puzzle_Resuelto = 2, Puzzle_2_Movimiento = 3, Bola_Colocada = 4; }
+    public static class TipoEventosPuzzle
+    {
+        public const int Puzzle_2_Entrar = 0;
+        public const int Puzzle_Salir = 1;
+        public const int Puzzle_Resuelto = 2;
+        public const int Puzzle_2_Movimiento = 3;
+        public const int Bola_Colocada = 4;
+    }
 
     public static void OnPuzzle(int status)
     {
