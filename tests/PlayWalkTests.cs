@@ -47,6 +47,7 @@ public class PlayWalkTests
         Assert.False(menu.animatorOjos.GetBool("ABRIR"));
         Game.Until(() => !MainController.instance.loader.activeSelf, 5f);
         Assert.True(menu.textoAnyKey.activeSelf);
+        Assert.False(Pj.ButtonsEnabled);
         AudioSource music = SoundManager.instance.sourceMusica;
         Assert.True(music.isPlaying);
 
