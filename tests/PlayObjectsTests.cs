@@ -190,25 +190,32 @@ public class PlayObjectsTests
     [Fact]
     public void AFlashbackShowsUnlocksItsAchievementSpeaksAndSavesTheGame()
     {
+        for (int i = -1; i <= 12; i++) Steamworks.SteamUserStats.ClearAchievement(((PlatformManager.Achievement)i).ToString());
         Game.StartPlaying();
+        PlatformManager.UnlockAchievement(-1);   // numbers outside 0–11 unlock nothing
+        PlatformManager.UnlockAchievement(12);
+        Assert.False(Achieved((PlatformManager.Achievement)(-1)) || Achieved((PlatformManager.Achievement)12));
         Game.Hold(KeyCode.W, 2f);
         Ugd.recuerdos = 2;
         bool done = false;
         Hud.ShowFlashBack(1, () => done = true);
         Assert.True(Hud.flashback.activeSelf && SoundManager.instance.sonidoFlashBack[0] == AudioSource.Played.Last());
-        Game.Seconds(2.4f);
+        Game.Seconds(2f);
+        Assert.False(Achieved(PlatformManager.Achievement.NEW_ACHIEVEMENT_1_2));   // not before it ends
+        Game.Seconds(0.4f);
         Assert.False(Hud.flashback.activeSelf);
         Assert.True(Achieved(PlatformManager.Achievement.NEW_ACHIEVEMENT_1_2));
         Assert.Equal(Textos.getText("subtitle_11"), Subtitle);
         Assert.False(done);   // waits for the voice
         Game.Until(() => done, 3f);
 
-        // Flashback 5 unlocks achievement 7 and needs no voice.
+        // Flashback 5 needs no voice; 1–6 unlock 2, 3, 4, 5, 7, 8 (6 is the first fragment's).
         done = false;
         Hud.ShowFlashBack(5, () => done = true);
         Game.Seconds(2.6f);
         Assert.True(done);
-        Assert.True(Achieved(PlatformManager.Achievement.NEW_ACHIEVEMENT_1_7));
+        foreach (int n in new[] { 2, 3, 4, 6 }) { Hud.ShowFlashBack(n, null); Game.Seconds(2.5f); }
+        Assert.Equal("2 3 4 5 7 8", string.Join(" ", Enumerable.Range(0, 12).Where(i => Achieved((PlatformManager.Achievement)i))));
         Assert.Empty(EngineLoop.Exceptions);
 
         float z = Pj.z;

@@ -3,12 +3,12 @@ using System.Globalization;
 using System.IO;
 using BrireTec.Cookies;
 using BrireTec.Textos;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Issue 11, jobs 6–9: the settings panel, the saves, the achievements and the focus helpers.</summary>
+/// <summary>Issue 11, jobs 6–9: the settings panel, the saves and the focus helpers (the achievements, job 8, are
+/// checked with the flashbacks in PlayObjectsTests).</summary>
 public class SettingsSavesTests
 {
     const string UserKey = "YOUR_COOKIE_KEY", LevelKey = "<save-data-key>";
@@ -221,51 +221,6 @@ public class SettingsSavesTests
         Assert.NotNull(DGCookie.LoadCookieFromFile(datap, true, true, LevelKey));
         Assert.Equal(UserGameData.START_Z, Esc.personaja.z, 1);
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // ---- job 8: achievements ----
-
-    static bool Achieved(string name) => SteamUserStats.GetAchievement(name, out bool got) && got;
-
-    static string Unlocked()
-    {
-        string r = "";
-        for (int i = 0; i < 12; i++) if (Achieved("NEW_ACHIEVEMENT_1_" + i)) r += i + " ";
-        return r;
-    }
-
-    static void ClearAchievements()
-    {
-        for (int i = -1; i <= 12; i++) { SteamUserStats.ClearAchievement("NEW_ACHIEVEMENT_1_" + i); SteamUserStats.ClearAchievement(i.ToString()); }
-    }
-
-    [Fact]
-    public void EachFlashbackUnlocksItsAchievementWhenItEnds()
-    {
-        ClearAchievements();
-        try
-        {
-            Game.StartPlaying();
-            // Numbers outside 0–11 unlock nothing.
-            PlatformManager.UnlockAchievement(-1);
-            PlatformManager.UnlockAchievement(12);
-            Assert.False(Achieved("-1") || Achieved("12"));
-            Assert.Equal("", Unlocked());
-
-            // Flashbacks 1–6 unlock 2, 3, 4, 5, 7, 8 (6 is the first fragment's), each as it ends.
-            string got = "";
-            for (int n = 1; n <= 6; n++)
-            {
-                Main.interfaceJuego.ShowFlashBack(n, null);
-                Game.Seconds(2f);
-                Assert.Equal(got, Unlocked());
-                Game.Seconds(0.5f);
-                got = Unlocked();
-            }
-            Assert.Equal("2 3 4 5 7 8 ", got);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-        finally { ClearAchievements(); }
     }
 
     // ---- job 9: focus helpers ----
