@@ -37,6 +37,8 @@ public class MenuTests
 
     static void Write(string file, string key, string data) => DGCookie.SaveCookieToFile(Path.Combine(DataDir, file), data, true, true, key);
 
+    static bool Pressed(int fondo, string name) => System.Array.Find(Esc.GetEscenarioData(fondo).objetos, o => o.name == name).pulsado;
+
     static T ReadJson<T>(string file, string key) => JsonUtility.FromJson<T>(Read(file, key));
 
     static void WithCulture(string name, System.Action action)
@@ -187,8 +189,16 @@ public class MenuTests
     public void ExitAsksThenOkSavesTheLevelAndQuitsAndTheNextStartResumesThere()
     {
         Game.StartPlaying();
-        Game.Hold(KeyCode.W, 3f);
+        Game.HoldUntil(KeyCode.W, () => Esc.personaja.z > 18f, 30f);
+        Game.Seconds(0.5f);
         float z = Esc.personaja.z;
+        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
+        Assert.True(Esc.GetObjectState("boton_1"));
+        // What the puzzles, the balls and the fragments leave behind.
+        Esc.GetPuzzleData("puzzle_1").solved = true;
+        Esc.GetPuzzleData("puzzle_2").ballsPositioned = 1;
+        Main.userGameData.balls = 2;
+        Main.userGameData.recuerdos = 1;
 
         AskThenCancel(4, "txtExitGameMessage");
         Assert.False(EngineLoop.QuitRequested);
@@ -202,6 +212,12 @@ public class MenuTests
 
         Game.StartPlaying(keepSaves: true);
         Assert.Equal(z, Esc.personaja.z, 3);
+        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1") && !Pressed(6, "boton_simple"));
+        Assert.True(Esc.GetObjectState("boton_1"));
+        Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
+        Assert.Equal(1, Esc.GetPuzzleData("puzzle_2").ballsPositioned);
+        Assert.Equal(2, Main.userGameData.balls);
+        Assert.Equal(1, Main.userGameData.recuerdos);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -210,11 +226,15 @@ public class MenuTests
     {
         Game.Start();
         Game.Frames(2);
-        foreach ((float turn, float saved) in new[] { (0f, 0f), (30f, 0f), (100f, 90f), (135f, 90f), (200f, 180f), (300f, 270f), (320f, 0f) })
+        foreach ((float turn, float saved) in new[] { (0f, 0f), (30f, 0f), (320f, 0f), (135f, 90f), (200f, 180f), (300f, 270f), (100f, 90f) })
         {
             Esc.transform.localRotation = Quaternion.Euler(0f, 0f, turn);
             Main.SaveUserGameData();
             Assert.Equal(saved, ReadJson<UserGameData>("dataugd.json", UserKey).rotation);
         }
+        Game.Start(keepSaves: true);                             // the next start turns the board as saved
+        Game.Frames(2);
+        Assert.Equal(90f, Esc.transform.localRotation.eulerAngles.z, 2);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

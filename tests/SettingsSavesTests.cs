@@ -135,39 +135,6 @@ public class SettingsSavesTests
     }
 
     [Fact]
-    public void ProgressSurvivesLeavingAndRestarting()
-    {
-        Game.StartPlaying();
-        Game.HoldUntil(KeyCode.W, () => Esc.personaja.z > 18f, 30f);
-        Game.Seconds(0.5f);
-        float z = Esc.personaja.z;
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
-        Assert.True(Esc.GetObjectState("boton_1"));
-        // What the puzzles, the balls, the fragments and a turn of the board leave behind.
-        Esc.GetPuzzleData("puzzle_1").solved = true;
-        Esc.GetPuzzleData("puzzle_2").ballsPositioned = 1;
-        Main.userGameData.balls = 2;
-        Main.userGameData.recuerdos = 1;
-        Esc.transform.localRotation = Quaternion.Euler(0f, 0f, 100f);
-
-        Game.PauseMenu(4);                      // Exit, then OK on the popup: saves and quits
-        Game.Press(KeyCode.Return);
-        Assert.True(EngineLoop.QuitRequested);
-        Assert.Empty(EngineLoop.Exceptions);
-
-        Game.StartPlaying(keepSaves: true);
-        Assert.Equal(z, Esc.personaja.z, 3);
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1") && !Pressed(6, "boton_simple"));
-        Assert.True(Esc.GetObjectState("boton_1"));
-        Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
-        Assert.Equal(1, Esc.GetPuzzleData("puzzle_2").ballsPositioned);
-        Assert.Equal(2, Main.userGameData.balls);
-        Assert.Equal(1, Main.userGameData.recuerdos);
-        Assert.Equal(90f, Esc.transform.localRotation.eulerAngles.z, 2);   // snapped to the quarter turn
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
     public void ASaveFromAnotherVersionIsDiscardedOnce()
     {
         Game.StartPlaying();
