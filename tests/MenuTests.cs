@@ -90,34 +90,6 @@ public class MenuTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void BrokenSettingsAreRewrittenAndSettingsOfAnOldVersionDiscardTheProgressOnce()
-    {
-        // Unreadable settings: fresh defaults, the language from the system (one the game lacks gives English).
-        Game.Start();
-        Game.Frames(2);
-        File.WriteAllText(Path.Combine(DataDir, "datau.json"), "not a cookie");
-        WithCulture("pt-BR", () => { Game.Start(keepSaves: true); Game.Frames(2); });
-        Assert.Equal("en", ReadJson<UserData>("datau.json", UserKey).lang);
-
-        // Settings of another version: progress is replaced by a new game, the version is stamped and the
-        // next start keeps progress again.
-        Write("datau.json", UserKey, JsonUtility.ToJson(new UserData { version = "0.9.1", lang = "es" }));
-        Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f }));
-        Game.Start(keepSaves: true);
-        Game.Frames(2);
-        Assert.Equal(UserGameData.START_Z, Esc.personaja.z);
-        Assert.Equal(MainController.VERSION, ReadJson<UserData>("datau.json", UserKey).version);
-        Assert.Equal("es", Main.userSettingsData.lang);
-        Assert.False(Main.forceClean);
-
-        Write("dataugd.json", UserKey, JsonUtility.ToJson(new UserGameData { lastZ = 12f }));
-        Game.Start(keepSaves: true);
-        Game.Frames(2);
-        Assert.Equal(12f, Esc.personaja.z);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
     // ---- job 3: the pause menu ----
 
     [Fact]

@@ -168,10 +168,17 @@ public class SettingsSavesTests
         float z = Esc.personaja.z;
         string dataf = Path.Combine(DataDir, "dataf.json"), datap = Path.Combine(DataDir, "datap.json");
 
-        // Level save not Base64 → rebuilt from the shipped level; settings garbage → defaults; the rest kept.
+        // Level save not Base64 → rebuilt from the shipped level; settings garbage → defaults, the system's language
+        // (one the game lacks gives English); the rest kept.
         File.WriteAllText(dataf, "not a save");
         File.WriteAllText(Path.Combine(DataDir, "datau.json"), "garbage");
-        Game.StartPlaying(keepSaves: true);
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        try
+        {
+            CultureInfo.CurrentUICulture = new CultureInfo("pt-BR");
+            Game.StartPlaying(keepSaves: true);
+        }
+        finally { CultureInfo.CurrentUICulture = culture; }
         Assert.False(Pressed(6, "boton_1"));
         Assert.NotNull(DGCookie.LoadCookieFromFile(dataf, true, true, LevelKey));
         Assert.Equal("en", ReadSettings().lang);
