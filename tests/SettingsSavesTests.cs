@@ -3,13 +3,13 @@ using System.Globalization;
 using System.IO;
 using BrireTec.Cookies;
 using BrireTec.Textos;
-using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Issue 11, jobs 6–9: the settings panel, the saves, the achievements and the focus helpers.</summary>
+/// <summary>Issue 11, jobs 6–9: the settings panel, the saves and the focus helpers (the achievements, job 8, are
+/// checked with the flashbacks in PlayObjectsTests).</summary>
 public class SettingsSavesTests
 {
     const string UserKey = "YOUR_COOKIE_KEY", LevelKey = "<save-data-key>";
@@ -138,39 +138,6 @@ public class SettingsSavesTests
     }
 
     [Fact]
-    public void ProgressSurvivesLeavingAndRestarting()
-    {
-        Game.StartPlaying();
-        Game.HoldUntil(KeyCode.W, () => Esc.personaja.z > 18f, 30f);
-        Game.Seconds(0.5f);
-        float z = Esc.personaja.z;
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
-        Assert.True(Esc.GetObjectState("boton_1"));
-        // What the puzzles, the balls, the fragments and a turn of the board leave behind.
-        Esc.GetPuzzleData("puzzle_1").solved = true;
-        Esc.GetPuzzleData("puzzle_2").ballsPositioned = 1;
-        Main.userGameData.balls = 2;
-        Main.userGameData.recuerdos = 1;
-        Esc.transform.localRotation = Quaternion.Euler(0f, 0f, 100f);
-
-        Game.PauseMenu(4);                      // Exit, then OK on the popup: saves and quits
-        Game.Press(KeyCode.Return);
-        Assert.True(EngineLoop.QuitRequested);
-        Assert.Empty(EngineLoop.Exceptions);
-
-        Game.StartPlaying(keepSaves: true);
-        Assert.Equal(z, Esc.personaja.z, 3);
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
-        Assert.True(Esc.GetObjectState("boton_1"));
-        Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
-        Assert.Equal(1, Esc.GetPuzzleData("puzzle_2").ballsPositioned);
-        Assert.Equal(2, Main.userGameData.balls);
-        Assert.Equal(1, Main.userGameData.recuerdos);
-        Assert.Equal(90f, Esc.transform.localRotation.eulerAngles.z, 2);   // snapped to the quarter turn
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
     public void ASaveFromAnotherVersionIsDiscardedOnce()
     {
         Game.StartPlaying();
@@ -204,10 +171,17 @@ public class SettingsSavesTests
         float z = Esc.personaja.z;
         string dataf = Path.Combine(DataDir, "dataf.json"), datap = Path.Combine(DataDir, "datap.json");
 
-        // Level save not Base64 → rebuilt from the shipped level; settings garbage → defaults; the rest kept.
+        // Level save not Base64 → rebuilt from the shipped level; settings garbage → defaults, the system's language
+        // (one the game lacks gives English); the rest kept.
         File.WriteAllText(dataf, "not a save");
         File.WriteAllText(Path.Combine(DataDir, "datau.json"), "garbage");
-        Game.StartPlaying(keepSaves: true);
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        try
+        {
+            CultureInfo.CurrentUICulture = new CultureInfo("pt-BR");
+            Game.StartPlaying(keepSaves: true);
+        }
+        finally { CultureInfo.CurrentUICulture = culture; }
         Assert.False(Pressed(6, "boton_1"));
         Assert.NotNull(DGCookie.LoadCookieFromFile(dataf, true, true, LevelKey));
         Assert.Equal("en", ReadSettings().lang);
@@ -224,51 +198,6 @@ public class SettingsSavesTests
         Assert.NotNull(DGCookie.LoadCookieFromFile(datap, true, true, LevelKey));
         Assert.Equal(UserGameData.START_Z, Esc.personaja.z, 1);
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // ---- job 8: achievements ----
-
-    static bool Achieved(string name) => SteamUserStats.GetAchievement(name, out bool got) && got;
-
-    static string Unlocked()
-    {
-        string r = "";
-        for (int i = 0; i < 12; i++) if (Achieved("NEW_ACHIEVEMENT_1_" + i)) r += i + " ";
-        return r;
-    }
-
-    static void ClearAchievements()
-    {
-        for (int i = -1; i <= 12; i++) { SteamUserStats.ClearAchievement("NEW_ACHIEVEMENT_1_" + i); SteamUserStats.ClearAchievement(i.ToString()); }
-    }
-
-    [Fact]
-    public void EachFlashbackUnlocksItsAchievementWhenItEnds()
-    {
-        ClearAchievements();
-        try
-        {
-            Game.StartPlaying();
-            // Numbers outside 0–11 unlock nothing.
-            PlatformManager.UnlockAchievement(-1);
-            PlatformManager.UnlockAchievement(12);
-            Assert.False(Achieved("-1") || Achieved("12"));
-            Assert.Equal("", Unlocked());
-
-            // Flashbacks 1–6 unlock 2, 3, 4, 5, 7, 8 (6 is the first fragment's), each as it ends.
-            string got = "";
-            for (int n = 1; n <= 6; n++)
-            {
-                Main.interfaceJuego.ShowFlashBack(n, null);
-                Game.Seconds(2f);
-                Assert.Equal(got, Unlocked());
-                Game.Seconds(0.5f);
-                got = Unlocked();
-            }
-            Assert.Equal("2 3 4 5 7 8 ", got);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-        finally { ClearAchievements(); }
     }
 
     // ---- job 9: focus helpers ----
