@@ -19,9 +19,7 @@ namespace DoozyUI
 
         List<GameObject> hiddenChildren;
 
-        public void Show() { Show(false); }
-
-        public void Show(bool instantAction)
+        public void Show()
         {
             UIManager.EnableButtonClicks();
             if (!gameObject.activeSelf) gameObject.SetActive(true);
@@ -35,11 +33,9 @@ namespace DoozyUI
             OnInAnimationsStart.Invoke();
         }
 
-        public void Hide() { Hide(false, false); }
+        public void Hide() { Hide(false); }
 
-        public void Hide(bool instantAction) { Hide(instantAction, false); }
-
-        public void Hide(bool instantAction, bool shouldDisable)
+        public void Hide(bool instantAction)
         {
             OnOutAnimationsStart.Invoke();
             if (isVisible)
@@ -53,7 +49,6 @@ namespace DoozyUI
                 }
                 foreach (GameObject child in hiddenChildren) child.SetActive(false);
             }
-            if (shouldDisable) gameObject.SetActive(false);
         }
     }
 }

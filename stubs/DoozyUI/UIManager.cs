@@ -1,4 +1,4 @@
-// Stand-in for DoozyUI (DoozyUI.UIManager, UINotification): popups built from a registered prefab; button-click gate.
+// Stand-in for DoozyUI (DoozyUI.UIManager): popups built from a registered prefab; button-click gate.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -8,9 +8,6 @@ using UnityEngine.UI;
 
 namespace DoozyUI
 {
-    /// <summary>Marks a popup built by UIManager.ShowNotification.</summary>
-    public class UINotification : MonoBehaviour { }
-
     public class UIManager : MonoBehaviour
     {
         /// <summary>Gates the clicks the EventSystem makes (Enter, left mouse button) and popup buttons.</summary>
@@ -26,12 +23,12 @@ namespace DoozyUI
         /// buttons are cloned from the last one, unused ones deactivated. The first button is selected.
         /// _lifetime above 0 destroys the popup after that many seconds; queue and icon are ignored.
         /// </summary>
-        public static UINotification ShowNotification(string _prefabName, float _lifetime, bool _addToNotificationQueue,
+        public static void ShowNotification(string _prefabName, float _lifetime, bool _addToNotificationQueue,
             string _title, string _message, Sprite _icon, string[] _buttonNames, string[] _buttonTexts,
             UnityAction[] _buttonCallback = null, UnityAction _hideCallback = null)
         {
             GameObject prefab = Resources.Load<GameObject>(_prefabName);
-            if (prefab == null) { Debug.Log("UIManager: no prefab registered as " + _prefabName); return null; }
+            if (prefab == null) { Debug.Log("UIManager: no prefab registered as " + _prefabName); return; }
             GameObject popup = Instantiate(prefab);
             popup.name = _prefabName;
             popup.SetActive(true);
@@ -74,7 +71,6 @@ namespace DoozyUI
 
             if (_lifetime > 0f) Destroy(popup, _lifetime);
             if (first != null && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(first.gameObject);
-            return popup.GetComponent<UINotification>() ?? popup.AddComponent<UINotification>();
         }
 
         static void SetText(Transform t, string text)
