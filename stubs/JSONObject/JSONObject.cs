@@ -39,25 +39,15 @@ public class JSONObject
 
     public bool IsArray => Kind == JsonValueKind.Array;
 
-    public int Count
-    {
-        get
-        {
-            if (Kind == JsonValueKind.Array) return _e.GetArrayLength();
-            int n = 0;
-            if (Kind == JsonValueKind.Object) foreach (JsonProperty _ in _e.EnumerateObject()) n++;
-            return n;
-        }
-    }
+    public int Count => Kind == JsonValueKind.Array ? _e.GetArrayLength() : 0;
 
-    // Array item (or the index-th field's value of an object); null when out of range.
+    // Array item; null when out of range.
     public JSONObject this[int index]
     {
         get
         {
             int k = 0;
             if (Kind == JsonValueKind.Array) foreach (JsonElement e in _e.EnumerateArray()) { if (k++ == index) return new JSONObject(e); }
-            if (Kind == JsonValueKind.Object) foreach (JsonProperty p in _e.EnumerateObject()) { if (k++ == index) return new JSONObject(p.Value); }
             return null;
         }
     }
