@@ -72,7 +72,7 @@ public static class Game
         for (int i = 0; i < n; i++) EngineLoop.Step();
     }
 
-    public static void Seconds(float s) => Frames(Mathf.CeilToInt(s * 60f));
+    public static void Seconds(float s) => Frames((int)Math.Ceiling(s * 60f));
 
     /// <summary>Steps frames until the condition holds; fails the test after maxSeconds of game time.</summary>
     public static void Until(Func<bool> condition, float maxSeconds)

@@ -7,10 +7,7 @@ namespace UnityEngine
 {
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        English, French, German, Italian, Japanese, Russian, Spanish, ChineseSimplified, ChineseTraditional, Unknown
     }
 
     public class Application
@@ -35,14 +32,6 @@ namespace UnityEngine
                     case "fr": return SystemLanguage.French;
                     case "ja": return SystemLanguage.Japanese;
                     case "ru": return SystemLanguage.Russian;
-                    case "pt": return SystemLanguage.Portuguese;
-                    case "ko": return SystemLanguage.Korean;
-                    case "nl": return SystemLanguage.Dutch;
-                    case "pl": return SystemLanguage.Polish;
-                    case "ca": return SystemLanguage.Catalan;
-                    case "tr": return SystemLanguage.Turkish;
-                    case "uk": return SystemLanguage.Ukrainian;
-                    case "sv": return SystemLanguage.Swedish;
                     default: return SystemLanguage.Unknown;
                 }
             }
@@ -71,13 +60,11 @@ namespace UnityEngine
         public static Resolution currentResolution => current;
         public static int width => current.width;
         public static int height => current.height;
-        public static bool fullScreen { get; set; } = true;
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             current = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate > 0 ? preferredRefreshRate : 60 };
-            fullScreen = fullscreen;
         }
-        internal static void Reset() { current = modes[1]; fullScreen = true; }
+        internal static void Reset() { current = modes[1]; }
     }
 
     public class Cursor

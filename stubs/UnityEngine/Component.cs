@@ -52,18 +52,17 @@ namespace UnityEngine
     {
         internal bool awoken, started, enableCalled;
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
+        public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo m = Messages.FindByName(GetType(), methodName, value);
+            MethodInfo m = Messages.FindByName(GetType(), methodName, null);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            return Coroutines.Start(this, routine, methodName);
+            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[1]);
+            return Coroutines.Start(this, routine);
         }
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
         public void StopAllCoroutines() => Coroutines.StopMatching(this, c => true);

@@ -31,7 +31,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, EndOfFrame, Routine, Custom }
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal int frame = -1;
         internal Wait wait;
@@ -47,7 +46,7 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> all = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (Object.IsNull(owner) || !owner.gameObject.IsLive)
@@ -55,7 +54,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             all.Add(c);
             Advance(c);
             return c;

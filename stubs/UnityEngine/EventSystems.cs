@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
@@ -107,7 +106,7 @@ namespace UnityEngine.EventSystems
             GameObject now = over != null ? over.gameObject : null;
             if (now != hovered)
             {
-                PointerEventData data = new PointerEventData(this) { position = point };
+                PointerEventData data = new PointerEventData(this);
                 if (hovered != null && !lost) Send<IPointerExitHandler>(hovered, h => h.OnPointerExit(data));
                 hovered = now;
                 Send<IPointerEnterHandler>(now, h => h.OnPointerEnter(data));

@@ -18,7 +18,7 @@ namespace UnityEngine
             if (isDown == held.Contains(key)) return;
             if (isDown) { held.Add(key); down.Add(key); } else { held.Remove(key); up.Add(key); }
         }
-        /// <summary>Mouse buttons 0..6 are KeyCode.Mouse0..Mouse6.</summary>
+        /// <summary>Mouse button n is KeyCode.Mouse0 + n.</summary>
         public static void SetMouseButton(int button, bool isDown) => SetKey(KeyCode.Mouse0 + button, isDown);
         /// <summary>Moves the pointer; "Mouse X"/"Mouse Y" get the move (× 0.1) for this frame.</summary>
         public static void SetMousePosition(Vector3 position)
@@ -57,6 +57,6 @@ namespace UnityEngine
         A = 97, D = 100, S = 115, W = 119,
         KeypadEnter = 271,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+        Mouse0 = 323,
     }
 }

@@ -37,7 +37,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -176,7 +175,6 @@ namespace UnityEngine
         public static float Floor(float f) => (float)Math.Floor(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Min(float a, float b) => a < b ? a : b;
@@ -234,9 +232,8 @@ namespace UnityEngine
         public Vector3 center { get => c; set => c = value; }
         public Vector3 size { get => e * 2f; set => e = value * 0.5f; }
         public Vector3 extents { get => e; set => e = value; }
-        public Vector3 min { get => c - e; set => SetMinMax(value, max); }
-        public Vector3 max { get => c + e; set => SetMinMax(min, value); }
-        public void SetMinMax(Vector3 min, Vector3 max) { e = (max - min) * 0.5f; c = min + e; }
+        public Vector3 min => c - e;
+        public Vector3 max => c + e;
         public bool Intersects(Bounds o)
         {
             Vector3 a0 = min, a1 = max, b0 = o.min, b1 = o.max;

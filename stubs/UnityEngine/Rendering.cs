@@ -95,12 +95,6 @@ namespace UnityEngine
     {
         internal Material() { }
 
-        public Material(Material source)
-        {
-            name = source.name;
-            color = source.color;
-        }
-
         public Color color { get; set; } = Color.white;
     }
 
@@ -114,16 +108,13 @@ namespace UnityEngine
 
         Sprite(Rect rect, Vector2 pivot)
         {
-            this.rect = rect;
             float w = rect.width / PixelsPerUnit, h = rect.height / PixelsPerUnit;
             bounds = new Bounds(new Vector3((0.5f - pivot.x) * w, (0.5f - pivot.y) * h, 0f), new Vector3(w, h, 0f));
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(rect, pivot) { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(rect, pivot);
 
-        public Rect rect { get; }
         public Bounds bounds { get; }
-        public Texture2D texture { get; private set; }
     }
 
     public enum SpriteMaskInteraction { None }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources (text files beside the binaries, prefabs registered by the host, blank placeholders), TextAsset, AsyncOperation. Plain, no rendering.
+// Stand-in for the Unity engine (UnityEngine): Resources (text files beside the binaries, prefabs registered by the host, blank placeholders), TextAsset. Plain, no rendering.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,13 +8,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string content;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { content = text ?? ""; }
         public string text => content;
-        public override string ToString() => content;
     }
-
-    public class AsyncOperation : YieldInstruction { }
 
     public sealed class Resources
     {
@@ -65,6 +61,6 @@ namespace UnityEngine
             foreach (var kv in new List<KeyValuePair<(string, Type), Object>>(placeholders))
                 if (ReferenceEquals(kv.Value, assetToUnload)) placeholders.Remove(kv.Key);
         }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+        public static void UnloadUnusedAssets() { }
     }
 }
