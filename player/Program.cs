@@ -86,7 +86,7 @@ public static class Program
     /// row with the arrow in brackets).</summary>
     static string Menu()
     {
-        UINotification popup = UnityEngine.Object.FindObjectOfType<UINotification>();
+        GameObject popup = GameObject.Find("PopUp");
         GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
         string menu = popup != null ? "; popup: " + popup.transform.Find("Message").GetComponent<TMP_Text>().text : "";
         if (selected == null) return menu;
