@@ -60,6 +60,10 @@ public static class Game
         Press(KeyCode.Return);
     }
 
+    /// <summary>Whether the level data holds the button <paramref name="name"/> of background fondo as pressed.</summary>
+    public static bool Pressed(int fondo, string name) =>
+        Array.Find(Escenario.instance.GetEscenarioData(fondo).objetos, o => o.name == name).pulsado;
+
     /// <summary>The master volume the mixer holds, in dB.</summary>
     public static float MasterDb()
     {

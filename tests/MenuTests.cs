@@ -37,8 +37,6 @@ public class MenuTests
 
     static void Write(string file, string key, string data) => DGCookie.SaveCookieToFile(Path.Combine(DataDir, file), data, true, true, key);
 
-    static bool Pressed(int fondo, string name) => System.Array.Find(Esc.GetEscenarioData(fondo).objetos, o => o.name == name).pulsado;
-
     static T ReadJson<T>(string file, string key) => JsonUtility.FromJson<T>(Read(file, key));
 
     static void WithCulture(string name, System.Action action)
@@ -164,7 +162,7 @@ public class MenuTests
         Game.HoldUntil(KeyCode.W, () => Esc.personaja.z > 18f, 30f);
         Game.Seconds(0.5f);
         float z = Esc.personaja.z;
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
+        Assert.True(Game.Pressed(6, "boton_1") && Game.Pressed(7, "interruptor_1"));
         Assert.True(Esc.GetObjectState("boton_1"));
         // What the puzzles, the balls and the fragments leave behind.
         Esc.GetPuzzleData("puzzle_1").solved = true;
@@ -184,7 +182,7 @@ public class MenuTests
 
         Game.StartPlaying(keepSaves: true);
         Assert.Equal(z, Esc.personaja.z, 3);
-        Assert.True(Pressed(6, "boton_1") && Pressed(7, "interruptor_1"));
+        Assert.True(Game.Pressed(6, "boton_1") && Game.Pressed(7, "interruptor_1"));
         Assert.True(Esc.GetObjectState("boton_1"));
         Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
         Assert.Equal(1, Esc.GetPuzzleData("puzzle_2").ballsPositioned);

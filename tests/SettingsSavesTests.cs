@@ -126,14 +126,12 @@ public class SettingsSavesTests
 
     // ---- job 7: the saves ----
 
-    static bool Pressed(int fondo, string name) => Array.Find(Esc.GetEscenarioData(fondo).objetos, o => o.name == name).pulsado;
-
     /// <summary>Walks over the first buttons (background 6–7) and saves as leaving the game does.</summary>
     static void WalkAndSave()
     {
         Game.HoldUntil(KeyCode.W, () => Esc.personaja.z > 18f, 30f);
         Game.Seconds(0.5f);
-        Assert.True(Pressed(6, "boton_1"));
+        Assert.True(Game.Pressed(6, "boton_1"));
         Esc.SaveJSONEscenario();
     }
 
@@ -149,7 +147,7 @@ public class SettingsSavesTests
 
         Game.StartPlaying(keepSaves: true);
         Assert.Equal(UserGameData.START_Z, Esc.personaja.z, 1);
-        Assert.False(Pressed(6, "boton_1"));
+        Assert.False(Game.Pressed(6, "boton_1"));
         Assert.False(Esc.GetObjectState("boton_1"));
         Assert.False(Main.forceClean);
         Assert.Equal(MainController.VERSION, ReadSettings().version);
@@ -158,7 +156,7 @@ public class SettingsSavesTests
         WalkAndSave();
         Game.StartPlaying(keepSaves: true);
         Assert.True(Esc.personaja.z > 18f);
-        Assert.True(Pressed(6, "boton_1"));
+        Assert.True(Game.Pressed(6, "boton_1"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -182,7 +180,7 @@ public class SettingsSavesTests
             Game.StartPlaying(keepSaves: true);
         }
         finally { CultureInfo.CurrentUICulture = culture; }
-        Assert.False(Pressed(6, "boton_1"));
+        Assert.False(Game.Pressed(6, "boton_1"));
         Assert.NotNull(DGCookie.LoadCookieFromFile(dataf, true, true, LevelKey));
         Assert.Equal("en", ReadSettings().lang);
         Assert.True(Esc.GetPuzzleData("puzzle_1").solved);
