@@ -40,13 +40,21 @@ public class LoopEndingTests
         Assert.True(e.personaja.z < 318f);
         Game.Seconds(2f);
         Assert.Equal(0, Loop.RecuerdosRecogidos);
+        float top = 0;
         for (int lap = 0; lap < 2; lap++)
         {
-            float top = WalkUntilSentBack();
+            top = WalkUntilSentBack();
             Assert.InRange(top, 318.5f, 320f);
             Assert.InRange(e.personaja.z, top - 2.1f, top - 1.9f);
             Assert.True(e.enLoop);
         }
+        // Turned back at the entrance in the dark: the back wall moves z two units on, short of the far end, which
+        // still sends back.
+        StepIntoTheEndWhen(top, () => !Loop.IsBlanco, () => !Loop.IsBlancoPropio);
+        Game.HoldUntil(KeyCode.S, () => e.personaja.z > top - 1f, 3f);
+        Assert.True(e.personaja.z < top);
+        WalkUntilSentBack();
+        Assert.True(e.enLoop);
         Assert.Empty(EngineLoop.Exceptions);
 
         // A save inside the loop with the three poles' balls: resumed in the loop, its far end lets the player out.
