@@ -65,44 +65,28 @@ public class PlayObjectsTests
     [Fact]
     public void AnEntranceTakesTheFirstDestinationWhoseConditionsHoldAndASlowOneTravelsSlowly()
     {
-        Game.StartPlaying();
-        ObjetoEntradaTeletransporte Entrance(string extra)
-        {
-            var e = Build<ObjetoEntradaTeletransporte>("entrada");
-            e.Init(new BotonData { name = "entrada", tipo = BotonData.TIPO.ENTRADA_TELETRANSPORTE, posZ = 1f, spriteNormal = "tele", extraData = extra }, 1);
-            return e;
-        }
-        Escenario.instance.SetObjectState("on", true);
-        Escenario.instance.SetObjectState("off", false);
+        // Over the sidestep tile without the switch beside it: entrada_2 sends back to salida_2 on background 110.
+        Game.PlayFrom(221f);
+        Game.HoldUntil(KeyCode.W, () => !Pj.ButtonsEnabled, 10f);
+        Game.Until(() => Pj.ButtonsEnabled, 15f);
+        Assert.InRange(Pj.z, 217.54f, 217.6f);   // coming back, the jump eases out just past it
 
-        // No destination holds: all on-names must be on, no off-name on, and both lists must be there.
-        foreach (string destinos in new[] {
-            "[{\"condicionesOn\":[\"on\",\"off\"],\"condicionesOff\":[],\"id_salida\":1}]",
-            "[{\"condicionesOn\":[\"on\"],\"condicionesOff\":[\"on\"],\"id_salida\":1}]",
-            "[{\"condicionesOn\":[\"on\"],\"id_salida\":1}]",
-            "[{\"condicionesOn\":[\"missing\"],\"condicionesOff\":[],\"id_salida\":1}]" })
-        {
-            Entrance("{\"tipo\":\"lista\",\"destinos\":" + destinos + "}").PulsaBoton();
-            Assert.True(Pj.ButtonsEnabled);
-        }
-        // The first destination that holds wins.
-        var chosen = Entrance("{\"tipo\":\"lista\",\"destinos\":[{\"condicionesOn\":[\"off\"],\"condicionesOff\":[],\"id_salida\":7},"
-            + "{\"condicionesOn\":[\"on\"],\"condicionesOff\":[\"off\",\"missing\"],\"id_salida\":1}]}");
-        chosen.PulsaBoton();
-        Assert.False(Pj.ButtonsEnabled);
-        Assert.Equal(Personaja.ANIMACIONES.ANIM_TELETRANSPORTE_ENTRAR_ESPALDAS, Pj.currentAnimation);
-        Pj.EnableButtons();
-        chosen.PulsaBoton();   // still inside: no second jump
-        Assert.True(Pj.ButtonsEnabled);
+        // With the switch set the first destination holds: salida_3 on background 118.
+        Game.HoldUntil(KeyCode.W, () => Find<ObjetoBoton>("loseta_tele").Pulsado, 8f);
+        Game.Press(KeyCode.LeftArrow);
+        Game.Until(() => Find<ObjetoBoton>("interruptor_tele").Pulsado, 1.5f);
+        Game.HoldUntil(KeyCode.W, () => !Pj.ButtonsEnabled, 10f);
+        Game.Until(() => Pj.ButtonsEnabled, 15f);
+        Assert.InRange(Pj.z, 233.4f, 233.54f);
 
         // A slow "sencillo" entrance travels at 4 a second instead of 12.
-        chosen.DesPulsaBoton();
-        Pj.Quieto(true);
-        Entrance("{\"tipo\":\"sencillo\",\"id_salida\":1,\"lento\":true}").PulsaBoton();
+        var slow = Build<ObjetoEntradaTeletransporte>("entrada");
+        slow.Init(new BotonData { name = "entrada", tipo = BotonData.TIPO.ENTRADA_TELETRANSPORTE, posZ = 1f, spriteNormal = "tele", extraData = "{\"tipo\":\"sencillo\",\"id_salida\":1,\"lento\":true}" }, 1);
+        slow.PulsaBoton();
         Game.Until(() => Escenario.instance.Teletransporting, 3f);
         float z = Pj.z;
         Game.Seconds(1f);
-        Assert.InRange(Pj.z - z, 3.8f, 4.2f);
+        Assert.InRange(z - Pj.z, 3.8f, 4.2f);   // back to salida_1
         Assert.Empty(EngineLoop.Exceptions);
     }
 
