@@ -43,13 +43,18 @@ public class PlayObjectsTests
     // ---- 7. Teleports ----
 
     [Fact]
-    public void WalkingIntoATeleportEntranceTakesThePlayerToItsExit()
+    public void WalkingIntoASlowTeleportEntranceTakesThePlayerToItsExitSlowly()
     {
         Game.PlayFrom(165.2f);
         Game.HoldUntil(KeyCode.W, () => !Pj.ButtonsEnabled, 10f);
         Assert.True(Find<ObjetoEntradaTeletransporte>("entrada_1").dentro);
         Assert.False(Pj.sombra.activeSelf);
 
+        // A slow "sencillo" entrance travels at 4 a second instead of 12.
+        Game.Until(() => Escenario.instance.Teletransporting, 3f);
+        float z = Pj.z;
+        Game.Seconds(1f);
+        Assert.InRange(Pj.z - z, 3.8f, 4.2f);
         Game.Until(() => Pj.ButtonsEnabled, 15f);
         // Exit "1" is on background 89: 89 * 2 - 2.46, where the jump eases out just short of it.
         Assert.InRange(Pj.z, 175.4f, 175.54f);
@@ -63,7 +68,7 @@ public class PlayObjectsTests
     }
 
     [Fact]
-    public void AnEntranceTakesTheFirstDestinationWhoseConditionsHoldAndASlowOneTravelsSlowly()
+    public void AnEntranceTakesTheFirstDestinationWhoseConditionsHold()
     {
         // Over the sidestep tile without the switch beside it: entrada_2 sends back to salida_2 on background 110.
         Game.PlayFrom(221f);
@@ -78,15 +83,6 @@ public class PlayObjectsTests
         Game.HoldUntil(KeyCode.W, () => !Pj.ButtonsEnabled, 10f);
         Game.Until(() => Pj.ButtonsEnabled, 15f);
         Assert.InRange(Pj.z, 233.4f, 233.54f);
-
-        // A slow "sencillo" entrance travels at 4 a second instead of 12.
-        var slow = Build<ObjetoEntradaTeletransporte>("entrada");
-        slow.Init(new BotonData { name = "entrada", tipo = BotonData.TIPO.ENTRADA_TELETRANSPORTE, posZ = 1f, spriteNormal = "tele", extraData = "{\"tipo\":\"sencillo\",\"id_salida\":1,\"lento\":true}" }, 1);
-        slow.PulsaBoton();
-        Game.Until(() => Escenario.instance.Teletransporting, 3f);
-        float z = Pj.z;
-        Game.Seconds(1f);
-        Assert.InRange(z - Pj.z, 3.8f, 4.2f);   // back to salida_1
         Assert.Empty(EngineLoop.Exceptions);
     }
 
