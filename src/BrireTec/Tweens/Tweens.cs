@@ -187,7 +187,7 @@ namespace BrireTec.Tweens
             float rangeRotationX = 0.0f;
             if (tween.rotationX != null)
             {
-                startRotationX = tween.gameObject.GetComponent<RectTransform>().localRotation.x;
+                startRotationX = tween.gameObject.GetComponent<RectTransform>().localRotation.eulerAngles.x;
                 rangeRotationX = tween.rotationX.Value - startRotationX;
             }
 
@@ -195,7 +195,7 @@ namespace BrireTec.Tweens
             float rangeRotationY = 0.0f;
             if (tween.rotationY != null)
             {
-                startRotationY = tween.gameObject.GetComponent<RectTransform>().localRotation.y;
+                startRotationY = tween.gameObject.GetComponent<RectTransform>().localRotation.eulerAngles.y;
                 rangeRotationY = tween.rotationY.Value - startRotationY;
             }
 
@@ -538,41 +538,41 @@ namespace BrireTec.Tweens
                 if (tween.rotationX != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    if (rectTransform.localRotation.x == tween.rotationX.Value)
+                    if (rectTransform.localRotation.eulerAngles.x == tween.rotationX.Value)
                     {
                         if (reverse)
                         {
                             tween.rotationX = startRotationX;
-                            startRotationX = rectTransform.localRotation.x;
+                            startRotationX = rectTransform.localRotation.eulerAngles.x;
                             rangeRotationX = tween.rotationX.Value - startRotationX;
                         }
                         else
                         {
-                            rectTransform.localRotation = Quaternion.Euler(startRotationX, rectTransform.localRotation.y, rectTransform.localRotation.z);
+                            rectTransform.localRotation = Quaternion.Euler(startRotationX, rectTransform.localRotation.eulerAngles.y, rectTransform.localRotation.eulerAngles.z);
                         }
                     }
                 }
                 if (tween.rotationY != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    if (rectTransform.localRotation.y == tween.rotationY.Value)
+                    if (rectTransform.localRotation.eulerAngles.y == tween.rotationY.Value)
                     {
                         if (reverse)
                         {
                             tween.rotationY = startRotationY;
-                            startRotationY = rectTransform.localRotation.y;
+                            startRotationY = rectTransform.localRotation.eulerAngles.y;
                             rangeRotationY = tween.rotationY.Value - startRotationY;
                         }
                         else
                         {
-                            rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.x, startRotationY, rectTransform.localRotation.z);
+                            rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.eulerAngles.x, startRotationY, rectTransform.localRotation.eulerAngles.z);
                         }
                     }
                 }
                 if (tween.rotationZ != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    if (rectTransform.localRotation.z == tween.rotationZ.Value)
+                    if (rectTransform.localRotation.eulerAngles.z == tween.rotationZ.Value)
                     {
                         if (reverse)
                         {
@@ -955,19 +955,19 @@ namespace BrireTec.Tweens
                     {
                         RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
                         float rotationX = startRotationX + rangeRotationX * tween.ease(elapsed / tweenTime);
-                        rectTransform.localRotation = Quaternion.Euler(rotationX, rectTransform.localRotation.y, rectTransform.localRotation.z);
+                        rectTransform.localRotation = Quaternion.Euler(rotationX, rectTransform.localRotation.eulerAngles.y, rectTransform.localRotation.eulerAngles.z);
                     }
                     if (tween.rotationY != null)
                     {
                         RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
                         float rotationY = startRotationY + rangeRotationY * tween.ease(elapsed / tweenTime);
-                        rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.x, rotationY, rectTransform.localRotation.z);
+                        rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.eulerAngles.x, rotationY, rectTransform.localRotation.eulerAngles.z);
                     }
                     if (tween.rotationZ != null)
                     {
                         RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
                         float rotationZ = startRotationZ + rangeRotationZ * tween.ease(elapsed / tweenTime);
-                        rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.x, rectTransform.localRotation.y, rotationZ);
+                        rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.eulerAngles.x, rectTransform.localRotation.eulerAngles.y, rotationZ);
                     }
                     if (tween.trRotationX != null)
                     {
@@ -1113,17 +1113,17 @@ namespace BrireTec.Tweens
                 if (tween.rotationX != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    rectTransform.localRotation = Quaternion.Euler(tween.rotationX.Value, rectTransform.localRotation.y, rectTransform.localRotation.z);
+                    rectTransform.localRotation = Quaternion.Euler(tween.rotationX.Value, rectTransform.localRotation.eulerAngles.y, rectTransform.localRotation.eulerAngles.z);
                 }
                 if (tween.rotationY != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.x, tween.rotationY.Value, rectTransform.localRotation.z);
+                    rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.eulerAngles.x, tween.rotationY.Value, rectTransform.localRotation.eulerAngles.z);
                 }
                 if (tween.rotationZ != null)
                 {
                     RectTransform rectTransform = tween.gameObject.GetComponent<RectTransform>();
-                    rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.x, rectTransform.localRotation.y, tween.rotationZ.Value);
+                    rectTransform.localRotation = Quaternion.Euler(rectTransform.localRotation.eulerAngles.x, rectTransform.localRotation.eulerAngles.y, tween.rotationZ.Value);
                 }
                 if (tween.trRotationX != null)
                 {
