@@ -15,6 +15,7 @@ public class CreditsCont : MonoBehaviour
     bool enmarcha;
     bool _isEndScreen;
     UnityEngine.Events.UnityAction _onEndCallback;
+    Tween _delayEmpieza;
 
     // Use this for initialization
     void Start()
@@ -58,6 +59,7 @@ public class CreditsCont : MonoBehaviour
     {
         // Stops scrolling when hidden; a restart needs EmpiezaScroll again.
         enmarcha = false;
+        _delayEmpieza?.Kill();
     }
 
     public void EmpiezaScrollMenu()
@@ -86,9 +88,9 @@ public class CreditsCont : MonoBehaviour
             container.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -500);
         }
 
-        // Scrolling begins a quarter second after setup; disabling within that delay does not
-        // cancel it.
-        DOVirtual.DelayedCall(.25f, () =>
+        // Scrolling begins a quarter second after setup; disabling or AcabaScroll within that
+        // delay cancels it.
+        _delayEmpieza = DOVirtual.DelayedCall(.25f, () =>
         {
 
             enmarcha = true;
@@ -98,5 +100,6 @@ public class CreditsCont : MonoBehaviour
     public void AcabaScroll()
     {
         enmarcha = false;
+        _delayEmpieza?.Kill();
     }
 }

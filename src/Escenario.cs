@@ -1625,7 +1625,7 @@ public class Escenario : MonoBehaviour
 
     public string GetIdFondoPersonaja()
     {
-        return _fondosBase[GetIdEscenarioPersonaja()].id;
+        return _fondosBase[GetIdEscenarioPersonaja() - 1].id;
     }
 
     public FondoData GetEscenarioData(int index)

@@ -50,8 +50,9 @@ public class FondoEscenario : MonoBehaviour {
 			if (gameObject.GetComponent<Transform>().localRotation.z == 0) {
 				angulo = 0;
 			}
-			// Rounding absorbs float drift, so 89.9997 is read as 90 and still matches IZQUIERDA.
-			angulo = Mathf.Round(angulo);
+			// Rounding absorbs float drift, so 89.9997 is read as 90 and still matches IZQUIERDA,
+			// and 359.9997 as 0.
+			angulo = Mathf.Round(angulo) % 360;
 
 			if (angulo == 0) {
 				return BotonData.ROT_POS.NORMAL;
@@ -290,15 +291,13 @@ public class FondoEscenario : MonoBehaviour {
 
 		// A loop controller is added only when there is exactly one loop entry.
 		if (_data.loopData.Length == 1 && !_isClone) {
-            gameObject.AddComponent<LevelLoopController>();
-            gameObject.GetComponent<LevelLoopController>().InitResources(_data.loopData[0]);
+            gameObject.AddComponent<LevelLoopController>().InitResources(_data.loopData[0]);
 		}
 
 		// Any id containing game_end_ gets the ending behaviour, whose Init parses the rest of the
 		// id as a number.
 		if (_data.id.Contains("game_end_")) {
-            gameObject.AddComponent<LevelGameEnd>();
-            gameObject.GetComponent<LevelGameEnd>().Init();
+            gameObject.AddComponent<LevelGameEnd>().Init();
 		}
 
 		// Runs after all sprites and prefabs are loaded, releasing assets no longer referenced.
@@ -351,8 +350,9 @@ public class FondoEscenario : MonoBehaviour {
 			puerta = null;
 		}
 
+		// The mask goes at once, so an Init in the same frame adds and sets up a new one.
 		if(gameObject.GetComponent<SpriteMask>()) {
-            Destroy(gameObject.GetComponent<SpriteMask>());
+            DestroyImmediate(gameObject.GetComponent<SpriteMask>());
 		}
 
 		// Leaves the renderer empty until Init or ResetSprite assigns it again.

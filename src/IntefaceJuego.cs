@@ -92,13 +92,14 @@ public class IntefaceJuego : MonoBehaviour
                     dragging = false;
 
                     // On release the ball tweens back to the slot centre, and only then is its
-                    // starting offset restored. dragingObj is cleared inside the callback, not
-                    // here, because the callback reads the field. A new drag started within the
-                    // 0.5 s would be overwritten when this callback runs.
-                    dragingObj.DOAnchorPos(Vector2.zero, 0.5f).OnComplete(() =>
+                    // starting offset restored. The callback keeps its own ball and offset, so a
+                    // new drag started within the 0.5 s is left alone.
+                    RectTransform soltado = dragingObj;
+                    Vector2 posInicial = objInitialAnchoredPosition;
+                    dragingObj = null;
+                    soltado.DOAnchorPos(Vector2.zero, 0.5f).OnComplete(() =>
                     {
-                        dragingObj.anchoredPosition = objInitialAnchoredPosition;
-                        dragingObj = null;
+                        soltado.anchoredPosition = posInicial;
                     });
                 }
             }
@@ -120,12 +121,13 @@ public class IntefaceJuego : MonoBehaviour
         {
             dragging = false;
 
-            // The slot (the parent of the dragged ball) is removed and destroyed only after the
+            // The slot (the parent of the placed ball) is removed and destroyed only after the
             // shrink finishes. Hiding the panel waits until the last slot is gone.
-            dragingObj.DOScale(0, 0.25f).OnComplete(() =>
+            RectTransform colocado = dragingObj;
+            colocado.DOScale(0, 0.25f).OnComplete(() =>
             {
-                bolicas.Remove(dragingObj.parent.gameObject);
-                Destroy(dragingObj.parent.gameObject);
+                bolicas.Remove(colocado.parent.gameObject);
+                Destroy(colocado.parent.gameObject);
 
                 if (bolicas.Count <= 0)
                 {

@@ -42,7 +42,7 @@ public class LevelGameEnd : MonoBehaviour {
             _modeL = false;
             
             sprite += "_M";
-			foreach (ObjetoBoton boton in GetComponentsInChildren<ObjetoBoton>() ) {
+			foreach (ObjetoBoton boton in GetComponentsInChildren<ObjetoBoton>(true) ) {
 				boton.gameObject.SetActive(true);
 			}
         } else {

@@ -1054,6 +1054,11 @@ public class LevelLoopController : MonoBehaviour
 			_data.bola3 = true;
 			_data.ballsPicked += 1;
 		}
+		else
+		{
+			// Nothing new was picked, so the three-ball sequence does not start again.
+			return;
+		}
 
 		// Once the count reaches three, the character is frozen and the flash timer is stopped
 		// before the ball animation and flashback begin. Otherwise flashes would keep swapping

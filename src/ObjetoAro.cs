@@ -45,8 +45,8 @@ public class ObjetoAro : MonoBehaviour
             float num;
             num = this.GetComponent<Transform>().localRotation.eulerAngles.z;
             // Snaps the euler angle to the nearest quarter turn, e.g. 88.7 becomes 90 and 359
-            // becomes 360, which falls through to NINGUNA below.
-            num = Mathf.RoundToInt(num / 90) * 90;
+            // becomes 0 (a full turn is upright).
+            num = Mathf.RoundToInt(num / 90) % 4 * 90;
             // A zero quaternion z component means no rotation about z, so this forces NORMAL even
             // when eulerAngles reports a near-zero remainder.
             if (this.GetComponent<Transform>().localRotation.z == 0)

@@ -396,7 +396,7 @@ public class ObjetoBoton : MonoBehaviour
         {
             // Killing the pending call first means repeated notes restart the light timing, so an
             // older off-callback cannot turn off a newer light.
-            if (_delayCall != null) { DOTween.Kill(_delayCall, false); _delayCall = null; }
+            if (_delayCall != null) { _delayCall.Kill(); _delayCall = null; }
             // Lights up after 0.1 s and goes dark 0.4 s later. The pressed flag is changed too, so
             // it reads true only while the light is on.
             _delayCall = DOVirtual.DelayedCall(.1f, () =>
@@ -626,7 +626,7 @@ public class ObjetoBoton : MonoBehaviour
 	void OnDestroy() {
         // Kills the pending note-light callbacks so they do not touch a destroyed SpriteRenderer,
         // then hands the pooled audio source back.
-        if (_delayCall != null) { DOTween.Kill(_delayCall, false); _delayCall = null; }
+        if (_delayCall != null) { _delayCall.Kill(); _delayCall = null; }
         DOTween.Kill(gameObject);
         SoundManager.returnAudioSource(audioSource);
         audioSource = null;

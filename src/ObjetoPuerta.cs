@@ -260,9 +260,10 @@ public class ObjetoPuerta : MonoBehaviour
     public void Abre(bool init = false, UnityAction onComplete = null)
     {
         // Reopening an open door is ignored, except during init where the open pose still has to
-        // be applied.
+        // be applied. A caller waiting on the opening goes on at once.
         if (!_data.cerrada && !init)
         {
+            if (onComplete != null) onComplete();
             return;
         }
 
@@ -339,6 +340,11 @@ public class ObjetoPuerta : MonoBehaviour
         {
             CameraController.instance.camara.DOShakePosition(2f, 0.25f, 10, 90, true).SetEase(Ease.Linear).SetDelay(0.75f);
         }
+        // Without the first-opening camera sequence there is nothing to wait for.
+        if ((_data.abriertaPrimeraVez || Escenario.instance.Teletransporting) && onComplete != null)
+        {
+            onComplete();
+        }
 
         if (!init)
         {
@@ -393,8 +399,9 @@ public class ObjetoPuerta : MonoBehaviour
             }
             else if (_data.cierre == PuertaData.CIERRE.LADOS)
             {
-                // Only the right half's tweener is stored; the left half's tween is not killed by
-                // later calls.
+                // Only the right half's tweener is stored; the left half's tweens are killed on
+                // its transform.
+                puertaIzq.GetComponent<Transform>().DOKill();
                 puertaIzq.GetComponent<Transform>().DOLocalMoveX(-8, 1 ).SetEase(Ease.InCubic);
                 _tweenerPuerta = puertaDer.GetComponent<Transform>().DOLocalMoveX(8, 1 ).SetEase(Ease.InCubic).OnComplete(() =>
                 {
@@ -460,6 +467,7 @@ public class ObjetoPuerta : MonoBehaviour
             }
             else if (_data.cierre == PuertaData.CIERRE.LADOS)
             {
+                puertaIzq.GetComponent<Transform>().DOKill();
                 puertaIzq.GetComponent<Transform>().DOLocalMoveX(-2.2f, 0.75f ).SetEase(Ease.OutBounce);
                 _tweenerPuerta = puertaDer.GetComponent<Transform>().DOLocalMoveX(2.2f, 0.75f ).SetEase(Ease.OutBounce).OnComplete(() =>
                 {

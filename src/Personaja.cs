@@ -1070,12 +1070,15 @@ public class Personaja : MonoBehaviour {
 
     /// <summary>
     /// DOTween.KillAll stops every tween in the game, including pending stage rotations and delayed
-    /// calls. State is then forced back to backward-facing idle.
+    /// calls. State is then forced back to backward-facing idle, with a killed sidestep's offset
+    /// and input lock undone.
     /// </summary>
     public void Reset()
     {
         DisableButtons();
         DOTween.KillAll();
+        _auto = false;
+        transform.localPosition = new Vector3(0f, transform.localPosition.y, transform.localPosition.z);
         GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
         sombra.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
         can_move_left = false;

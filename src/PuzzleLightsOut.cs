@@ -42,9 +42,9 @@ public class PuzzleLightsOut : PuzzleBase
 			this.colocado3 = true;
 		}
 		SoundManager.OnPuzzle(Cases.COMENZAR_PUZZLE);
-		this.sprBolaAzul = Resources.Load<Sprite>("Puzzles/LightsOut/bola_gris_puzzle3");
-		this.sprBolaBlanca = Resources.Load<Sprite>("Puzzles/LightsOut/bola_azul_puzzle3");
-		this.sprBolaGris = Resources.Load<Sprite>("Puzzles/LightsOut/bola_blanca_puzzle3");
+		this.sprBolaAzul = Resources.Load<Sprite>("Puzzles/LightsOut/bola_azul_puzzle3");
+		this.sprBolaBlanca = Resources.Load<Sprite>("Puzzles/LightsOut/bola_blanca_puzzle3");
+		this.sprBolaGris = Resources.Load<Sprite>("Puzzles/LightsOut/bola_gris_puzzle3");
 		this.sprCuadriculaAzul = Resources.Load<Sprite>("Puzzles/LightsOut/cuadricula_azul_puzzle3");
 		this.sprCuadriculaBlanca = Resources.Load<Sprite>("Puzzles/LightsOut/cuadricula_puzzle3");
 		this.flashpuerta = UnityEngine.Object.Instantiate<GameObject>(CameraPuzzle.instance.prefabFlashPuerta2, CameraPuzzle.instance.GetComponent<Transform>());
@@ -200,7 +200,7 @@ public class PuzzleLightsOut : PuzzleBase
 			}
 			MainController.instance.interfaceJuego.EnableDrag();
 			MainController.instance.EnableCursor();
-		}, true);
+		}, true).SetTarget(CameraPuzzle.instance.camara);
 	}
 
 	public void Update()

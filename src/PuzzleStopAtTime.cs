@@ -281,7 +281,8 @@ public class PuzzleStopAtTime : PuzzleBase
 			spriteRenderer.DOFade(1f, 1f).SetDelay(1f);
 		}
 		// Runs after the 1 s delay plus the 1 s fade-in. The sweep or dragging is only enabled
-		// once the sprites are visible.
+		// once the sprites are visible. It targets the puzzle camera, so leaving before then
+		// kills it with the camera's tweens.
 		DOVirtual.DelayedCall(2f, delegate
 		{
 			if (_data.ballsPositioned == _data.requiredBalls || MainController.instance.userGameData.balls >= 1)
@@ -298,7 +299,7 @@ public class PuzzleStopAtTime : PuzzleBase
 				MainController.instance.interfaceJuego.EnableDrag();
 			}
 			MainController.instance.EnableCursor();
-		});
+		}).SetTarget(CameraPuzzle.instance.camara);
 	}
 
 	public void Update()

@@ -368,6 +368,7 @@ public class PuzzleUnravel : PuzzleBase
 			if (bolas.Count > 0) {
 				foreach (GameObject go in bolas) {
 					if (go) {
+						go.GetComponent<Renderer>().material.DOKill(false);
 						Destroy (go);
 					}
 				}

@@ -128,6 +128,8 @@ public class SoundManager : MonoBehaviour
             initTween.Kill();
             initTween = null;
         }
+        CancelVoiceOff26Repeat(false);
+        CancelVoiceOff40Repeat(false);
 
         currentFondoData = null;
         idEscenario = -1;
@@ -297,6 +299,8 @@ public class SoundManager : MonoBehaviour
     {
         if (state)
         {
+            // A fade-out still running from turning it off would stop the music again.
+            DOTween.Kill(instance.sourceMusica);
             instance.sourceMusica.clip = instance.musicaMenu;
             instance.sourceMusica.volume = 0.7f;
             instance.sourceMusica.Play();
@@ -810,6 +814,7 @@ public class SoundManager : MonoBehaviour
                     {
                         audioSourceLoop1.Stop();
                         returnAudioSource(audioSourceLoop1);
+                        audioSourceLoop1 = null;
                     });
                     audioSourceLoop1b.DOFade(0, 2).OnComplete(() =>
                     {
@@ -837,6 +842,7 @@ public class SoundManager : MonoBehaviour
                     {
                         audioSourceLoop1.Stop();
                         returnAudioSource(audioSourceLoop1);
+                        audioSourceLoop1 = null;
                     });
                     audioSourceLoop1b.DOFade(0, 2).OnComplete(() =>
                     {
@@ -1187,8 +1193,9 @@ public class SoundManager : MonoBehaviour
         else if (voice == 26)
         {
             // Voice 26 repeats itself every 15 s after it ends until CancelVoiceOff26Repeat is
-            // called. Any earlier pending repeat is cleared first so only one timer exists.
-            DOVirtual.DelayedCall(audio.length + 0.25f, () =>
+            // called, which also cancels this wait while the voice plays. Any earlier pending
+            // repeat is cleared first so only one timer exists.
+            _delayedCallVoice26 = DOVirtual.DelayedCall(audio.length + 0.25f, () =>
             {
                 CancelVoiceOff26Repeat(false);
                 const float delay = 15f;
@@ -1634,6 +1641,8 @@ public class SoundManager : MonoBehaviour
             {
                 audioSourceLoop1.Stop();
                 returnAudioSource(audioSourceLoop1);
+                // Forgotten once back in the pool, so the next loop does not return it again.
+                audioSourceLoop1 = null;
             });
         }
     }
