@@ -958,6 +958,7 @@ public class SoundManager : MonoBehaviour
                 {
                     bola.audioSource.Stop();
                     returnAudioSource(bola.audioSource);
+                    bola.audioSource = null;
                 }
             }
         }
@@ -969,6 +970,7 @@ public class SoundManager : MonoBehaviour
                 {
                     bola.audioSource.Stop();
                     returnAudioSource(bola.audioSource);
+                    bola.audioSource = null;
                 }
             }
 

@@ -1,6 +1,8 @@
 // Issue 8, jobs 7-12: teleports, balls, memory fragments and flashbacks, music and triple triggers, sound, tutorial
 // hints, played through the player's scenes on the shipped level with the keys a player gives.
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BrireTec.Textos;
 using UnityEngine;
 using Xunit;
@@ -307,6 +309,15 @@ public class PlayObjectsTests
         Assert.True(source.transform.position.z < far - 8f);
         Assert.Equal(0f, source.transform.position.x);
         Assert.True(Played("acLoopCaras"));
+        Assert.Empty(EngineLoop.Exceptions);
+
+        // On past the faces to the notes, picking a pole's ball: the faces loop and the pole give their sources back
+        // once, so the pool never holds one twice for two users to share.
+        Game.PlayFrom(64.5f, () => { foreach (string id in new[] { "puzzle_1", "puzzle_2" }) Escenario.instance.GetPuzzleData(id).solved = true; });
+        Game.Hold(KeyCode.W, 15f);
+        Assert.True(Played("acLoopNotasMusicales"));
+        var pool = (List<AudioSource>)typeof(SoundManager).GetField("poolAvailableAudioSources", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Equal(pool.Count, pool.Distinct().Count());
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -218,6 +218,19 @@ public class PlayWalkTests
         Assert.True(Boton("loseta_derecha").Pulsado && Pj.can_move_right);    // back on the tile
         Assert.True(MainController.instance.userGameData.tutoLados);
         Assert.Empty(EngineLoop.Exceptions);
+
+        // A new game chosen in the pause menu mid-step: the new run starts in the middle and takes the keys.
+        Game.Press(KeyCode.D);
+        Game.Seconds(0.3f);
+        Game.PauseMenu(1);
+        Game.Press(KeyCode.Return);                                      // Ok
+        Game.Until(() => MainController.instance.menuPrincipal.gameObject.activeSelf && !MainController.instance.loader.activeSelf, 10f);
+        Game.Press(KeyCode.Space);
+        Game.Until(() => Pj.ButtonsEnabled, 20f);
+        Assert.Equal(0f, Pj.transform.localPosition.x);
+        Game.Hold(KeyCode.W, 1f);
+        Assert.True(Pj.z > UserGameData.START_Z + 0.5f);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -282,10 +295,12 @@ public class PlayWalkTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void TurningTheRingThroughItsFourStagesOpensTheDoorOfItsController()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]   // a save whose door was opened once before: no camera show, the stages go on all the same
+    public void TurningTheRingThroughItsFourStagesOpensTheDoorOfItsController(bool openedBefore)
     {
-        Game.PlayFrom(59.6f);
+        Game.PlayFrom(59.6f, () => Escenario.instance.GetEscenarioData(32).puerta[0].abriertaPrimeraVez = openedBefore);
         StepOn("loseta_aro");                                            // TURN_ARO
         Assert.Equal("aros_cara/aro_cara1", Escenario.instance.turn_aro);
         ObjetoAro aro = Escenario.instance.GetComponentsInChildren<ObjetoAro>().First();

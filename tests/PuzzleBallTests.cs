@@ -34,14 +34,19 @@ public class PuzzleBallTests
     /// <summary>Mouse down on the HUD's ball slot, straight over the target on screen, let go.</summary>
     static void DragBall(string target)
     {
-        Vector3 to = Cam.WorldToScreenPoint(Part(target).position);
+        Grab(Cam.WorldToScreenPoint(Part(target).position));
+        Input.SetMouseButton(0, false);
+        Game.Frames(40);
+    }
+
+    /// <summary>Mouse down on the HUD's ball slot and over the screen point, held.</summary>
+    static void Grab(Vector3 to)
+    {
         Input.SetMousePosition(new Vector3(10f, 10f, 0f));
         Input.SetMouseButton(0, true);
         Game.Frames(1);
         Input.SetMousePosition(to);
         Game.Frames(5);
-        Input.SetMouseButton(0, false);
-        Game.Frames(40);
     }
 
     static void Click()
@@ -130,11 +135,26 @@ public class PuzzleBallTests
         Assert.False(pd.solved);
         Assert.Equal(1, pd.ballsPositioned);
 
+        // Back in and out again before the puzzle takes the mouse: its start does not run outside it.
+        Game.HoldUntil(KeyCode.W, () => Esc._currentPuzzle != null, 30f);
+        Game.Seconds(0.5f);
+        LeaveUnsolved();
+        Game.Seconds(1f);
+        Assert.False(MainController.instance.cursor.gameObject.activeSelf);
+
         // Back in: the placed ball stays placed, two white targets wait, and the sweep starts with the third ball.
         pd = OpenPuzzle(4);
         Assert.Equal(2, Hud.interfaceBolas.transform.childCount);
         Assert.Equal(new[] { "ball1", "ball2" }, Grid.GetComponentsInChildren<BoxCollider>().Select(b => b.name).OrderBy(n => n));
+        Vector3 off = new Vector3(1280f, 200f, 0f);
+        Grab(off);                                        // let go off the targets, grabbed again on its way back,
+        Input.SetMouseButton(0, false);                   // held off them past its return, then over a target
+        Game.Seconds(0.2f);
+        Grab(off);
+        Game.Seconds(0.5f);
         DragBall("ball1");
+        Assert.Equal(2, pd.ballsPositioned);
+        Assert.Equal(1, Hud.interfaceBolas.transform.childCount);
         Assert.False(RowBlue(0));
         Game.Seconds(1f);
         Assert.False(RowBlue(0));

@@ -200,6 +200,9 @@ public class PuzzleTests
         PuzzleLightsOut puzzle = Esc._currentPuzzle.GetComponent<PuzzleLightsOut>();
         Assert.Equal("puzzle_3", Esc._currentPuzzle.name);
         Assert.Equal(new string('1', 12) + "0" + new string('1', 12), Lights(puzzle));   // all lit but the middle
+        Assert.All(Tiles.Select((t, i) => (t, i)), x => Assert.Equal(   // lit blue, dark white, the balls' slots grey
+            x.t.name.StartsWith("ball") ? "bola_gris_puzzle3" : x.i == 12 ? "bola_blanca_puzzle3" : "bola_azul_puzzle3",
+            x.t.GetComponent<SpriteRenderer>().sprite.name));
 
         foreach (string slot in new[] { "ball1", "ball2", "ball3" }) DragBall(Slot(slot));
         Assert.Equal(0, Balls);
