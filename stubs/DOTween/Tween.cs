@@ -153,11 +153,11 @@ namespace DG.Tweening
             }
         }
 
-        // A Tween passed matches itself; a GameObject matches tweens on it or on its components; anything else matches by target.
+        // A GameObject matches tweens on it or on its components; anything else matches by target.
         internal static bool Matches(Tween t, object key)
         {
             if (key == null) return false;
-            if (ReferenceEquals(t, key) || ReferenceEquals(t.target, key)) return true;
+            if (ReferenceEquals(t.target, key)) return true;
             return key is GameObject go && t.target is Component c && (c == null || ReferenceEquals(c.gameObject, go));
         }
 
