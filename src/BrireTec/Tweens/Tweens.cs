@@ -415,8 +415,8 @@ namespace BrireTec.Tweens
                 //reverse
                 if (tween.alpha != null)
                 {
-                    CanvasGroup alpha = tween.gameObject.GetComponent<CanvasGroup>();
-                    if (alpha.alpha == tween.alpha.Value)
+                    CanvasGroup canvasGroup = tween.gameObject.GetComponent<CanvasGroup>();
+                    if (canvasGroup.alpha == tween.alpha.Value)
                     {
                         if (reverse)
                         {
@@ -424,12 +424,12 @@ namespace BrireTec.Tweens
                             // stored targets no longer match what was passed in, so reusing the
                             // same Tween object starts from the swapped values.
                             tween.alpha = startAlpha;
-                            startAlpha = alpha.alpha;
+                            startAlpha = canvasGroup.alpha;
                             rangeAlpha = tween.alpha.Value - startAlpha;
                         }
                         else
                         {
-                            alpha.alpha = startAlpha;
+                            canvasGroup.alpha = startAlpha;
                         }
                     }
                 }
@@ -909,11 +909,11 @@ namespace BrireTec.Tweens
                     }
                     if (tween.alpha != null)
                     {
-                        CanvasGroup alpha = tween.gameObject.GetComponent<CanvasGroup>();
+                        CanvasGroup canvasGroup = tween.gameObject.GetComponent<CanvasGroup>();
                         // ease is evaluated at elapsed before this frame's delta is added. The
                         // first frame therefore shows t = 0, and the final frame in this loop
                         // never shows t = 1. The snap after the loop supplies the end value.
-                        alpha.alpha = startAlpha + rangeAlpha * tween.ease(elapsed / tweenTime);
+                        canvasGroup.alpha = startAlpha + rangeAlpha * tween.ease(elapsed / tweenTime);
                     }
                     if (tween.anchoredX != null)
                     {
@@ -1078,8 +1078,8 @@ namespace BrireTec.Tweens
                 // of the next pass depend on this.
                 if (tween.alpha != null)
                 {
-                    CanvasGroup alpha = tween.gameObject.GetComponent<CanvasGroup>();
-                    alpha.alpha = tween.alpha.Value;
+                    CanvasGroup canvasGroup = tween.gameObject.GetComponent<CanvasGroup>();
+                    canvasGroup.alpha = tween.alpha.Value;
                 }
                 if (tween.anchoredX != null)
                 {
