@@ -569,18 +569,18 @@ public class Personaja : MonoBehaviour {
 	public void Andar(POSICION pos) {
 
 		if (pos==_posicion) {
-			float sp = _speed;
+			float previousSpeed = _speed;
 			if (Posicion==POSICION.FRENTE) {
 				_speed = -1.1f;
                 // The footstep loop only starts when coming from a standstill, so holding the key
                 // does not restart the sound every frame.
-                if (PlayAnimation(ANIMACIONES.ANIM_CORRER_FRENTE)&&sp==0)
+                if (PlayAnimation(ANIMACIONES.ANIM_CORRER_FRENTE)&&previousSpeed==0)
                 {
                     SoundManager.OnWalk(1);
                 }
 			} else if (_posicion==POSICION.ESPALDAS) {
 				_speed = 1.1f;
-                if (PlayAnimation(ANIMACIONES.ANIM_CORRER_ESPALDAS)&&sp==0)
+                if (PlayAnimation(ANIMACIONES.ANIM_CORRER_ESPALDAS)&&previousSpeed==0)
                 {
                     SoundManager.OnWalk(1);
                 }
@@ -599,7 +599,7 @@ public class Personaja : MonoBehaviour {
 	/// speed. The walk sound stops only on a change from moving to still.
 	/// </summary>
 	public void Quieto(bool force = false) {
-        float sp = _speed;
+        float previousSpeed = _speed;
         if (force) {
 			_saltando = false;
 			waitingAnimEnd = false;
@@ -609,7 +609,7 @@ public class Personaja : MonoBehaviour {
 		if (Posicion==POSICION.FRENTE) {
 			if (PlayAnimation(ANIMACIONES.ANIM_QUIETO_FRENTE,force)) {
 				_speed = 0f;
-                if (sp != 0)
+                if (previousSpeed != 0)
                 {
                     SoundManager.OnWalk(0);
                 }
@@ -618,7 +618,7 @@ public class Personaja : MonoBehaviour {
 		} else if (_posicion==POSICION.ESPALDAS) {
 			if (PlayAnimation(ANIMACIONES.ANIM_QUIETO_ESPALDAS,force)) {
 				_speed = 0f;
-                if (sp != 0)
+                if (previousSpeed != 0)
                 {
                     SoundManager.OnWalk(0);
                 }
@@ -627,13 +627,13 @@ public class Personaja : MonoBehaviour {
 		}
 	}
 
-	public void SetSpeed(float sp) {
+	public void SetSpeed(float speed) {
         
-        if (sp == 0 && _speed!=0)
+        if (speed == 0 && _speed!=0)
         {
             SoundManager.OnWalk(0);
         }
-		_speed = sp;
+		_speed = speed;
 	}
 
 	/// <summary>
