@@ -330,25 +330,25 @@ public class Personaja : MonoBehaviour {
 	/// GetRotation().
 	/// </summary>
 	public ObjetoBoton GetBotonCercano(bool sameRotation=false) {
-		var arr = Escenario.instance.GetComponentsInChildren<ObjetoBoton>();
+		var botones = Escenario.instance.GetComponentsInChildren<ObjetoBoton>();
 		ObjetoBoton target = null;
-        BotonData.ROT_POS referrot = Escenario.instance.Rotacion;
+        BotonData.ROT_POS referenceRotation = Escenario.instance.Rotacion;
         if (sameRotation)
         {
-            referrot = Escenario.instance.GetRotation();
+            referenceRotation = Escenario.instance.GetRotation();
         }
 
-		if (arr.Length>0) {
+		if (botones.Length>0) {
 
 			float min_len_z = 2f;
-			for (int i=0; i<arr.Length; ++i) {
-                if (!sameRotation || arr[i].Rotacion == referrot)
+			for (int i=0; i<botones.Length; ++i) {
+                if (!sameRotation || botones[i].Rotacion == referenceRotation)
                 {
-                    float len_z = Mathf.Abs(arr[i].GlobalZ - GlobalZ);
+                    float len_z = Mathf.Abs(botones[i].GlobalZ - GlobalZ);
                     if (len_z < min_len_z)
                     {
                         min_len_z = len_z;
-                        target = arr[i];
+                        target = botones[i];
                     }
                 }
 			}
@@ -501,16 +501,16 @@ public class Personaja : MonoBehaviour {
     /// </summary>
     public void CheckTriggersButtonsInPlace()
     {
-        var btons = Escenario.instance.GetBotonesCercanos();
-        if(btons.Length>0)
+        var botones = Escenario.instance.GetBotonesCercanos();
+        if(botones.Length>0)
         {
-        for (int i = 0; i < btons.Length; ++i)
+        for (int i = 0; i < botones.Length; ++i)
         {
-                if (btons[i].Inactive==false && btons[i].Rotacion == Escenario.instance.Rotacion && Saltando==false)
+                if (botones[i].Inactive==false && botones[i].Rotacion == Escenario.instance.Rotacion && Saltando==false)
                 {
-                    if (btons[i].GetBounds().Intersects(GetFeetBounds()))
+                    if (botones[i].GetBounds().Intersects(GetFeetBounds()))
                     {
-                        btons[i].PulsaBoton(true);
+                        botones[i].PulsaBoton(true);
                         
                     }
                 }
