@@ -737,13 +737,13 @@ public class Personaja : MonoBehaviour {
 		return true;
 	}
 
-    float ttt;
+    float _jumpTime;
 	/// <summary>
 	/// Mid-jump speed is 1.65 in the facing direction. OnEndSalto drops it to 0.15 until the jump
 	/// clip completes and sets it to 0.
 	/// </summary>
 	public void OnBeginSalto() {
-        ttt = Time.realtimeSinceStartup;
+        _jumpTime = Time.realtimeSinceStartup;
         SoundManager.OnSalto(1);
         if (Posicion == POSICION.FRENTE) {
 			_speed = -1.65f;
@@ -753,7 +753,7 @@ public class Personaja : MonoBehaviour {
 	}
 
 	public void OnEndSalto() {
-        ttt = Time.realtimeSinceStartup - ttt;
+        _jumpTime = Time.realtimeSinceStartup - _jumpTime;
         SoundManager.OnSalto(2);
         if (Posicion == POSICION.FRENTE) {
 			_speed =  -0.15f;
