@@ -879,8 +879,8 @@ public class Personaja : MonoBehaviour {
         {
             Gizmos.DrawWireCube(transform.position, GetComponent<Renderer>().bounds.size);
         }
-        var col = GetFeetBounds();
-		Gizmos.DrawWireCube(col.center, GetFeetBounds().size);
+        var feet = GetFeetBounds();
+		Gizmos.DrawWireCube(feet.center, GetFeetBounds().size);
 		Gizmos.color = Color.black;
 	}
 
@@ -888,30 +888,28 @@ public class Personaja : MonoBehaviour {
     /// A box 1.25 wide and 2 high. For example, a sprite 3 tall centers it at y = -1.
     /// </summary>
     public Bounds GetBoundsAlphaTest() {
-        Vector3 s = GetComponent<Renderer>().bounds.size;
+        Vector3 size = GetComponent<Renderer>().bounds.size;
 
 
-        Vector3 p = GetComponent<Transform>().localPosition;
-        p.y = (-s.y+1f+1f);
-        s.y = 2f;
-        s.x = 1.25f;
-        Bounds r = new Bounds(p,s);
-        return r;
+        Vector3 center = GetComponent<Transform>().localPosition;
+        center.y = (-size.y+1f+1f);
+        size.y = 2f;
+        size.x = 1.25f;
+        return new Bounds(center,size);
     }
     /// <summary>
     /// A slab 1.25 wide and 0.02 high at the sprite's bottom edge. For example, a sprite 3 units
     /// tall centers it at y = -2.9. X comes from the local position.
     /// </summary>
     public Bounds GetFeetBounds() {
-        Vector3 s = GetComponent<Renderer>().bounds.size;
+        Vector3 size = GetComponent<Renderer>().bounds.size;
 
 
-        Vector3 p = GetComponent<Transform>().localPosition;
-        p.y = (-s.y + 0.1f);
-        s.y = 0.02f;
-        s.x = 1.25f;
-        Bounds r = new Bounds(p, s);
-        return r;
+        Vector3 center = GetComponent<Transform>().localPosition;
+        center.y = (-size.y + 0.1f);
+        size.y = 0.02f;
+        size.x = 1.25f;
+        return new Bounds(center, size);
     }
     public int _cols;
     bool _trans;
