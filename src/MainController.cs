@@ -105,9 +105,9 @@ public class MainController : MonoBehaviour {
 			SoundManager.instance.masterMixer.SetFloat ("MasterVolume", -80);
 		} else {
 			// Maps 10..100 onto -36..0 dB. For example, volume 50 gives (1 - 0.5) * -40 = -20 dB.
-			float v1 = (userSettingsData.volume) / 100.0f; 
-			float v2 = (1 - v1) * -40; 
-			SoundManager.instance.masterMixer.SetFloat ("MasterVolume", v2);
+			float volumeFraction = (userSettingsData.volume) / 100.0f; 
+			float volumeDb = (1 - volumeFraction) * -40; 
+			SoundManager.instance.masterMixer.SetFloat ("MasterVolume", volumeDb);
 		}
 
 		// SET SCREEN
@@ -438,7 +438,7 @@ public class MainController : MonoBehaviour {
 
 		string dataPath = MainController.DATA_PATH + "/data/"; 
 
-		UnityAction newDatau = delegate {
+		UnityAction newDataugd = delegate {
 
 			userGameData = null; 
 
@@ -458,13 +458,13 @@ public class MainController : MonoBehaviour {
 
 		if (!File.Exists (dataPath + "dataugd.json")) {
 
-			newDatau.Invoke (); 
+			newDataugd.Invoke (); 
 
 		} else {
 
 			// With forceClean set, existing progress is replaced by defaults without being read.
 			if (forceClean) {
-				newDatau.Invoke (); 
+				newDataugd.Invoke (); 
 				return; 
 			}
 
@@ -473,12 +473,12 @@ public class MainController : MonoBehaviour {
 				data = DGCookie.LoadCookieFromFile (dataPath + "dataugd.json", true, true, "YOUR_COOKIE_KEY"); 
 			}catch(System.Exception e){
 				Debug.Log ("Exception : " + e);
-				newDatau.Invoke (); 
+				newDataugd.Invoke (); 
 				return; 
 			}
 
 			if (data == null) {
-				newDatau.Invoke (); 
+				newDataugd.Invoke (); 
 			} else {
 
 				userGameData = JsonUtility.FromJson<UserGameData>(data); 
