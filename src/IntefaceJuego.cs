@@ -105,12 +105,12 @@ public class IntefaceJuego : MonoBehaviour
             }
             else if (dragging && dragingObj != null)
             {
-                var lp = Vector2.zero;
+                var localPoint = Vector2.zero;
                 // A null camera is what RectTransformUtility expects for a Screen Space Overlay
                 // canvas. The pointer is converted into the parent's local space, so the ball
                 // follows it inside its slot.
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(dragingObj.parent.GetComponent<RectTransform>(), GameInputManager.GetPointerPosition(), null, out lp);
-                dragingObj.localPosition = lp;
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(dragingObj.parent.GetComponent<RectTransform>(), GameInputManager.GetPointerPosition(), null, out localPoint);
+                dragingObj.localPosition = localPoint;
             }
         }
     }
@@ -603,36 +603,36 @@ public class IntefaceJuego : MonoBehaviour
             foreach (GameObject bolica in bolicas)
             {
                 int pos = index;
-                GameObject gos = bolica.GetComponent<RectTransform>().Find("bola").gameObject;
+                GameObject bola = bolica.GetComponent<RectTransform>().Find("bola").gameObject;
                 // Each ball starts 0.8 s after the previous one. Only indices 0-2 get a follow-up,
                 // and onComplete fires only from index 2, so fewer than three slots means it never
                 // fires.
-                Juggler.TweenTo(gos, 1, Ease.QuadOut, false, 0.8f * pos, fx: fx, fy: fy, onComplete: () =>
+                Juggler.TweenTo(bola, 1, Ease.QuadOut, false, 0.8f * pos, fx: fx, fy: fy, onComplete: () =>
                 {
                     if (pos == 0)
                     {
                         SoundManager.PlayEffect(SoundManager.instance.sonidoSecuencia1);
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 0.9f, scaleY: 0.9f, onComplete: () =>
+                        Juggler.TweenTo(bola, 1, Ease.QuadOut, false, scaleX: 0.9f, scaleY: 0.9f, onComplete: () =>
                         {
-                            gos.SetActive(false);
+                            bola.SetActive(false);
                         });
                     }
                     else if (pos == 1)
                     {
 
                         SoundManager.PlayEffect(SoundManager.instance.sonidoSecuencia2);
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 1, scaleY: 1, onComplete: () =>
+                        Juggler.TweenTo(bola, 1, Ease.QuadOut, false, scaleX: 1, scaleY: 1, onComplete: () =>
                         {
-                            gos.SetActive(false);
+                            bola.SetActive(false);
                         });
                     }
                     else if (pos == 2)
                     {
                         SoundManager.PlayEffect(SoundManager.instance.sonidoSecuencia3);
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 1.2f, scaleY: 1.2f, onComplete: () =>
+                        Juggler.TweenTo(bola, 1, Ease.QuadOut, false, scaleX: 1.2f, scaleY: 1.2f, onComplete: () =>
                         {
                             SoundManager.PlayEffect(SoundManager.instance.sonidoPuzzleWin);
-                            Juggler.TweenTo(gos, 0.3f, Ease.QuadOut, false, scaleX: 0, scaleY: 0, fx: Screen.width / 2f, fy: (Screen.height / 2f), onComplete: () =>
+                            Juggler.TweenTo(bola, 0.3f, Ease.QuadOut, false, scaleX: 0, scaleY: 0, fx: Screen.width / 2f, fy: (Screen.height / 2f), onComplete: () =>
                             {
                                 // The PonBlancos call needs escenarioLoop to be present at this
                                 // point. Unlike in AddBolaRecuerdo, there is no null check.
@@ -641,7 +641,7 @@ public class IntefaceJuego : MonoBehaviour
                                 Juggler.DelayCall(() =>
                                 {
                                     HideBolas();
-                                    gos.SetActive(false);
+                                    bola.SetActive(false);
 
                                     if (onComplete != null) onComplete();
 
@@ -675,11 +675,11 @@ public class IntefaceJuego : MonoBehaviour
             foreach (GameObject bolica in bolicasRecuerdos)
             {
                 int pos = index;
-                GameObject gos = bolica.GetComponent<RectTransform>().Find("bolaRecuerdo").gameObject;
+                GameObject bolaRecuerdo = bolica.GetComponent<RectTransform>().Find("bolaRecuerdo").gameObject;
 
                 // Fragments are staggered by 0.2 s each. Sounds play at indices 1, 3 and 6, and
                 // index 6 alone ends the sequence and calls onComplete, so all 7 slots must exist.
-                Juggler.TweenTo(gos, 1, Ease.QuadOut, false, 0.2f * pos, fx: fx, fy: fy, onComplete: () =>
+                Juggler.TweenTo(bolaRecuerdo, 1, Ease.QuadOut, false, 0.2f * pos, fx: fx, fy: fy, onComplete: () =>
                 {
                     if (pos == 1)
                     {
@@ -701,30 +701,30 @@ public class IntefaceJuego : MonoBehaviour
                     // before collapsing to the screen centre.
                     if (pos <= 2)
                     {
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 0.9f, scaleY: 0.9f, onComplete: () =>
+                        Juggler.TweenTo(bolaRecuerdo, 1, Ease.QuadOut, false, scaleX: 0.9f, scaleY: 0.9f, onComplete: () =>
                         {
-                            gos.SetActive(false);
+                            bolaRecuerdo.SetActive(false);
                         });
                     }
                     else if (pos <= 5)
                     {
 
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 1f, scaleY: 1f, onComplete: () =>
+                        Juggler.TweenTo(bolaRecuerdo, 1, Ease.QuadOut, false, scaleX: 1f, scaleY: 1f, onComplete: () =>
                         {
-                            gos.SetActive(false);
+                            bolaRecuerdo.SetActive(false);
                         });
                     }
                     else if (pos == 6)
                     {
-                        Juggler.TweenTo(gos, 1, Ease.QuadOut, false, scaleX: 1.2f, scaleY: 1.2f, onComplete: () =>
+                        Juggler.TweenTo(bolaRecuerdo, 1, Ease.QuadOut, false, scaleX: 1.2f, scaleY: 1.2f, onComplete: () =>
                         {
                             SoundManager.PlayEffect(SoundManager.instance.sonidoPuzzleWin);
-                            Juggler.TweenTo(gos, 0.3f, Ease.QuadOut, false, scaleX: 0, scaleY: 0, fx: Screen.width / 2f, fy: (Screen.height / 2f), onComplete: () =>
+                            Juggler.TweenTo(bolaRecuerdo, 0.3f, Ease.QuadOut, false, scaleX: 0, scaleY: 0, fx: Screen.width / 2f, fy: (Screen.height / 2f), onComplete: () =>
                             {
                                 Juggler.DelayCall(() =>
                                 {
                                     HideBolasRecuerdos();
-                                    gos.SetActive(false);
+                                    bolaRecuerdo.SetActive(false);
                                     if (onComplete != null) onComplete();
                                 }, 1.0f);
 
