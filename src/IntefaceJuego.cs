@@ -11,7 +11,7 @@ public class IntefaceJuego : MonoBehaviour
 {
     /// <summary>
     /// Cap on memory fragments. AddBolaRecuerdo stops counting at this value, and reaching it
-    /// starts the final sequence. CheckHuecosRecuerdos hard-codes the same number of slots.
+    /// starts the final sequence. CheckHuecosRecuerdos shows the same number of slots.
     /// </summary>
     public const int MAX_RECUERDOS= 7;
     public TutorialBase tutoriales;
@@ -408,8 +408,8 @@ public class IntefaceJuego : MonoBehaviour
 
     public void CheckHuecosRecuerdos()
     {
-        // Always 7 slots, equal to MAX_RECUERDOS.
-        int bolasDisponibles = 7;
+        // Always MAX_RECUERDOS slots.
+        int bolasDisponibles = MAX_RECUERDOS;
         int bolasASacar = bolicasRecuerdos.Count - bolasDisponibles;
 
         int bolasActivas = MainController.instance.userGameData.recuerdos;
