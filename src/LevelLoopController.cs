@@ -31,10 +31,10 @@ public class LevelLoopController : MonoBehaviour
 	private Tween _delayCallFlash;
 	private AudioSource _audioSourceBlanco;
 	private AudioSource _audioSourceNegro;
-    bool p1 = false;
-    bool p2 = false;
-    bool p3 = false;
-    bool p4 = false;
+    bool flash1Done = false;
+    bool flash2Done = false;
+    bool flash3Done = false;
+    bool flash4Done = false;
 
     public bool BolasRecogidas
 	{
@@ -139,10 +139,10 @@ public class LevelLoopController : MonoBehaviour
 	/// </summary>
 	public void StartParpadeoCounter()
 	{
-        p1 = false;
-        p2 = false;
-        p3 = false;
-        p4 = false;
+        flash1Done = false;
+        flash2Done = false;
+        flash3Done = false;
+        flash4Done = false;
         timeMiliSec = 0.0f;
 		// Each restart fetches the current clones again. PonNegros and ResetSubScreenClones then
 		// go through this array.
@@ -186,25 +186,25 @@ public class LevelLoopController : MonoBehaviour
 		// long frame the later flashes follow one per frame.
 		if (_isPropioBlanco)
 		{
-			if (!p1 && timeMiliSec >= PARPADEO_1)
+			if (!flash1Done && timeMiliSec >= PARPADEO_1)
 			{
 				PonFlash(PARPADEO_1);
-				p1 = true;
+				flash1Done = true;
 			}
-			else if (!p2 && timeMiliSec >= PARPADEO_2)
+			else if (!flash2Done && timeMiliSec >= PARPADEO_2)
 			{
 				PonFlash(PARPADEO_2);
-				p2 = true;
+				flash2Done = true;
 			}
-			else if (!p3 && timeMiliSec >= PARPADEO_3)
+			else if (!flash3Done && timeMiliSec >= PARPADEO_3)
 			{
 				PonFlash(PARPADEO_3);
-				p3 = true;
+				flash3Done = true;
 			}
-			else if (!p4 && timeMiliSec >= PARPADEO_4)
+			else if (!flash4Done && timeMiliSec >= PARPADEO_4)
 			{
 				PonFlash(PARPADEO_4);
-				p4 = true;
+				flash4Done = true;
 			}
 
 			// The reset check comes after the flash checks and clears every flag. On the next
@@ -213,22 +213,22 @@ public class LevelLoopController : MonoBehaviour
 			if (timeMiliSec >= RESET)
 			{
 				timeMiliSec = 0;
-				p1 = p2 = p3 = p4 = false;
+				flash1Done = flash2Done = flash3Done = flash4Done = false;
 			}
 			
 		}
 		else
 		{
-			if (timeMiliSec >= PARPADEO_1  && !p1)
+			if (timeMiliSec >= PARPADEO_1  && !flash1Done)
 			{
 				PonFlash(PARPADEO_1);
-				p1 = true;
+				flash1Done = true;
 			}
 
 			if (timeMiliSec >= RESET_NEGRO)
 			{
 				timeMiliSec = 0;
-				p1 = p2 = p3 = p4 = false;
+				flash1Done = flash2Done = flash3Done = flash4Done = false;
 			}
 		}
 	}
@@ -242,14 +242,14 @@ public class LevelLoopController : MonoBehaviour
 	{
 		if (_nextFondos != null)
 		{
-			bool inBolas = false;
+			bool allBallsPicked = false;
 			if (_data.ballsPicked >= 3)
 			{
-				inBolas = true;
+				allBallsPicked = true;
 			}
 			foreach (var fondo in _nextFondos)
 			{
-				if (inBolas && IsBlancoPropio)
+				if (allBallsPicked && IsBlancoPropio)
 				{
 					Escenario.instance.SetSpriteLoopRelative(fondo);
 					SetSubScreen(fondo.gameObject, 10);
@@ -396,7 +396,7 @@ public class LevelLoopController : MonoBehaviour
 	public void ResetFlash()
 	{
 		_timerEnabled = false;
-		p1 = p2 = p3 = p4 = false;
+		flash1Done = flash2Done = flash3Done = flash4Done = false;
 		timeMiliSec = 0.0f;
 		
 		if (_delayCallFlash != null)
