@@ -440,9 +440,9 @@ public class LevelLoopController : MonoBehaviour
 		GameObject goNegro01 = null;
 		GameObject goNegro02 = null;
 		GameObject goNegro03 = null;
-		GameObject goBlanco01_11 = null;
-		GameObject goBlanco01_12 = null;
-		GameObject goBlanco01_13 = null;
+		GameObject goLimite01 = null;
+		GameObject goLimite02 = null;
+		GameObject goLimite03 = null;
 		GameObject goFragment01 = null;
 		GameObject goFragment02 = null;
 		GameObject goFragment03 = null;
@@ -477,15 +477,15 @@ public class LevelLoopController : MonoBehaviour
 		}
 		if (goLevelLoop.transform.Find("Limite_160_9"))
 		{
-			goBlanco01_11 = goLevelLoop.transform.Find("Limite_160_9").gameObject;
+			goLimite01 = goLevelLoop.transform.Find("Limite_160_9").gameObject;
 		}
 		if (goLevelLoop.transform.Find("Limite_160_10"))
 		{
-			goBlanco01_12 = goLevelLoop.transform.Find("Limite_160_10").gameObject;
+			goLimite02 = goLevelLoop.transform.Find("Limite_160_10").gameObject;
 		}
 		if (goLevelLoop.transform.Find("Limite_160_11"))
 		{
-			goBlanco01_13 = goLevelLoop.transform.Find("Limite_160_11").gameObject;
+			goLimite03 = goLevelLoop.transform.Find("Limite_160_11").gameObject;
 		}
 		if (goLevelLoop.transform.Find("FragmentoLoop1"))
 		{
@@ -558,19 +558,19 @@ public class LevelLoopController : MonoBehaviour
 			}
 
 
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(true);
+				goLimite01.SetActive(true);
 			}
 			
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(true);
+				goLimite02.SetActive(true);
 			}
 			
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(true);
+				goLimite03.SetActive(true);
 			}
 
 			if (goFragment01)
@@ -654,19 +654,19 @@ public class LevelLoopController : MonoBehaviour
 				goFragment03.SetActive(false);
 			}
 
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(false);
+				goLimite01.SetActive(false);
 			}
 
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(false);
+				goLimite02.SetActive(false);
 			}
 
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(false);
+				goLimite03.SetActive(false);
 			}
 			
 			
@@ -737,19 +737,19 @@ public class LevelLoopController : MonoBehaviour
 			}
 			
 			
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(false);
+				goLimite01.SetActive(false);
 			}
 
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(false);
+				goLimite02.SetActive(false);
 			}
 
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(false);
+				goLimite03.SetActive(false);
 			}
 			
 			if (goGirar01)
@@ -819,19 +819,19 @@ public class LevelLoopController : MonoBehaviour
 			}
 			
 			
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(false);
+				goLimite01.SetActive(false);
 			}
 
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(false);
+				goLimite02.SetActive(false);
 			}
 
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(false);
+				goLimite03.SetActive(false);
 			}
 			
 			if (goGirar01)
@@ -903,19 +903,19 @@ public class LevelLoopController : MonoBehaviour
 			}
 
 
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(false);
+				goLimite01.SetActive(false);
 			}
 
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(false);
+				goLimite02.SetActive(false);
 			}
 
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(false);
+				goLimite03.SetActive(false);
 			}
 			
 			if (goGirar01)
@@ -983,19 +983,19 @@ public class LevelLoopController : MonoBehaviour
 			}
 
 
-			if (goBlanco01_11)
+			if (goLimite01)
 			{
-				goBlanco01_11.SetActive(false);
+				goLimite01.SetActive(false);
 			}
 
-			if (goBlanco01_12)
+			if (goLimite02)
 			{
-				goBlanco01_12.SetActive(false);
+				goLimite02.SetActive(false);
 			}
 
-			if (goBlanco01_13)
+			if (goLimite03)
 			{
-				goBlanco01_13.SetActive(false);
+				goLimite03.SetActive(false);
 			}
 			
 			if (goGirar01)
