@@ -42,31 +42,31 @@ public class ObjetoAro : MonoBehaviour
     {
         get
         {
-            float num;
-            num = this.GetComponent<Transform>().localRotation.eulerAngles.z;
+            float angle;
+            angle = this.GetComponent<Transform>().localRotation.eulerAngles.z;
             // Snaps the euler angle to the nearest quarter turn, e.g. 88.7 becomes 90 and 359
             // becomes 0 (a full turn is upright).
-            num = Mathf.RoundToInt(num / 90) % 4 * 90;
+            angle = Mathf.RoundToInt(angle / 90) % 4 * 90;
             // A zero quaternion z component means no rotation about z, so this forces NORMAL even
             // when eulerAngles reports a near-zero remainder.
             if (this.GetComponent<Transform>().localRotation.z == 0)
             {
-                num = 0;
+                angle = 0;
             }
-            num = Mathf.Round(num);
-            if (num == 0)
+            angle = Mathf.Round(angle);
+            if (angle == 0)
             {
                 return BotonData.ROT_POS.NORMAL;
             }
-            else if (num == 90f)
+            else if (angle == 90f)
             {
                 return BotonData.ROT_POS.IZQUIERDA;
             }
-            else if (num == 270)
+            else if (angle == 270)
             {
                 return BotonData.ROT_POS.DERECHA;
             }
-            else if (num == 180)
+            else if (angle == 180)
             {
                 return BotonData.ROT_POS.BOCABAJO;
             }
