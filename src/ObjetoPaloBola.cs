@@ -67,11 +67,11 @@ public class ObjetoPaloBola : MonoBehaviour
         Vector3 pos = new Vector3();
         Vector3 scale = Vector3.one;
 
-        float xTemp = (2F - _data.posZ) / 2f;
+        float depthFactor = (2F - _data.posZ) / 2f;
 
-        pos.y = -(3 + (6 * xTemp) + xTemp*1);
+        pos.y = -(3 + (6 * depthFactor) + depthFactor*1);
 
-        pos.x = 2.6f + (5.7f * xTemp);
+        pos.x = 2.6f + (5.7f * depthFactor);
 
         // Only the sign of posX is used: it places the pole left, right, or at zero for a centered
         // pole.
@@ -95,15 +95,15 @@ public class ObjetoPaloBola : MonoBehaviour
         gameObject.AddComponent<BoxCollider2D>();
         gameObject.GetComponent<BoxCollider2D>().isTrigger = true;
 
-        scale.x = scale.y = scale.z = 0.4f + (xTemp * 1f);
+        scale.x = scale.y = scale.z = 0.4f + (depthFactor * 1f);
         transform.localScale = scale;
 
         gameObject.AddComponent<SpriteRenderer>();
 
         GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Escenarios/elementos/palo_bola2");
-        // Poles farther back (higher posZ, lower xTemp) get a higher base sorting order;
+        // Poles farther back (higher posZ, lower depthFactor) get a higher base sorting order;
         // LateUpdate overwrites this value every frame.
-        GetComponent<SpriteRenderer>().sortingOrder = (int)((1f - xTemp) * 10f);
+        GetComponent<SpriteRenderer>().sortingOrder = (int)((1f - depthFactor) * 10f);
 
         bola = GameObject.Instantiate(Escenario.instance.prefabBola, transform);
         bola.transform.localPosition = new Vector3(0, 4.7f, 0);
