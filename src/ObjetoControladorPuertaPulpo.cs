@@ -237,10 +237,10 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
     /// </summary>
     private void RotaArosAleatorio(bool last = false)
     {
-        List<float> list;
+        List<float> angles;
         if (last)
         {
-            list = new List<float>
+            angles = new List<float>
             {
                 180f,
                 180f,
@@ -250,7 +250,7 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
         }
         else
         {
-            list = new List<float>
+            angles = new List<float>
             {
                 0f,
                 90f,
@@ -260,23 +260,23 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
         }
         // Rings are found by id_name over the whole scenario, so any ObjetoAro whose id contains
         // "aros_cara" is included.
-        ObjetoAro[] componentsInChildren = Escenario.instance.GetComponentsInChildren<ObjetoAro>();
-        List<ObjetoAro> list2 = new List<ObjetoAro>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        ObjetoAro[] aros = Escenario.instance.GetComponentsInChildren<ObjetoAro>();
+        List<ObjetoAro> arosCara = new List<ObjetoAro>();
+        for (int i = 0; i < aros.Length; i++)
         {
-            if (componentsInChildren[i].id_name.Contains("aros_cara"))
+            if (aros[i].id_name.Contains("aros_cara"))
             {
-                list2.Add(componentsInChildren[i]);
+                arosCara.Add(aros[i]);
             }
         }
-        for (int j = 0; j < list2.Count; j++)
+        for (int j = 0; j < arosCara.Count; j++)
         {
             // The list holds four angles; a fifth matching ring would read an empty list and
             // throw.
-            float nextRota = list[0];
+            float nextRota = angles[0];
             // Remove drops the first equal value; with the all-180 list each call takes one copy.
-            list.Remove(nextRota);
-            ObjetoAro objAro = list2[j];
+            angles.Remove(nextRota);
+            ObjetoAro objAro = arosCara[j];
             objAro.GetComponent<Transform>().DOLocalRotate(new Vector3(0f, 0f, nextRota), 1f).SetEase(Ease.InOutSine).OnStart(delegate
             {
                 SoundManager.OnGiro(0, true);
