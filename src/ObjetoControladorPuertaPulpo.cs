@@ -37,28 +37,28 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
         // Hint objects are parented to this door's parent, not to the door, so they are not
         // children of it; OnDestroy removes them by hand.
         _goArriba = new GameObject("Arriba");
-        _goArriba.GetComponent<Transform>().parent = base.GetComponent<Transform>().parent;
+        _goArriba.GetComponent<Transform>().parent = GetComponent<Transform>().parent;
         _goArriba.AddComponent<SpriteRenderer>().sprite = _sprCirculo;
         _goArriba.GetComponent<SpriteRenderer>().sortingOrder = 1;
         _goArriba.GetComponent<Transform>().localScale = 1.5f * Vector3.one;
         _goArriba.GetComponent<Transform>().localPosition = new Vector3(0f, 5.8f, 0f);
         _goArriba.GetComponent<Transform>().localRotation = Quaternion.identity;
         _goAbajo = new GameObject("Abajo");
-        _goAbajo.GetComponent<Transform>().parent = base.GetComponent<Transform>().parent;
+        _goAbajo.GetComponent<Transform>().parent = GetComponent<Transform>().parent;
         _goAbajo.AddComponent<SpriteRenderer>().sprite = _sprCirculo;
         _goAbajo.GetComponent<SpriteRenderer>().sortingOrder = 1;
         _goAbajo.GetComponent<Transform>().localScale = 1.5f * Vector3.one;
         _goAbajo.GetComponent<Transform>().localPosition = new Vector3(0f, 4.5f, 0f);
         _goAbajo.GetComponent<Transform>().localRotation = Quaternion.identity;
         _goDerecha = new GameObject("Derecha");
-        _goDerecha.GetComponent<Transform>().parent = base.GetComponent<Transform>().parent;
+        _goDerecha.GetComponent<Transform>().parent = GetComponent<Transform>().parent;
         _goDerecha.AddComponent<SpriteRenderer>().sprite = _sprCirculo;
         _goDerecha.GetComponent<SpriteRenderer>().sortingOrder = 1;
         _goDerecha.GetComponent<Transform>().localScale = 1.5f * Vector3.one;
         _goDerecha.GetComponent<Transform>().localPosition = new Vector3(0.7f, 5.1f, 0f);
         _goDerecha.GetComponent<Transform>().localRotation = Quaternion.identity;
         _goIzquierda = new GameObject("Izquierda");
-        _goIzquierda.GetComponent<Transform>().parent = base.GetComponent<Transform>().parent;
+        _goIzquierda.GetComponent<Transform>().parent = GetComponent<Transform>().parent;
         _goIzquierda.AddComponent<SpriteRenderer>().sprite = _sprCirculo;
         _goIzquierda.GetComponent<SpriteRenderer>().sortingOrder = 1;
         _goIzquierda.GetComponent<Transform>().localScale = 1.5f * Vector3.one;
@@ -93,10 +93,10 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
         // all stages done still shows them, with null sprites from SetImages.
         if (!data.cerrada && _currentTrigger >= 4)
         {
-            _goIzquierda.SetActive(value: false);
-            _goDerecha.SetActive(value: false);
-            _goArriba.SetActive(value: false);
-            _goAbajo.SetActive(value: false);
+            _goIzquierda.SetActive(false);
+            _goDerecha.SetActive(false);
+            _goArriba.SetActive(false);
+            _goAbajo.SetActive(false);
         }
         else
         {
@@ -289,7 +289,7 @@ public class ObjetoControladorPuertaPulpo : MonoBehaviour
 
                     objAro.SaveRotation();
                 })
-                .SetDelay((float)j * 0.5f + 1.5f);
+                .SetDelay(j * 0.5f + 1.5f);
         }
     }
 
