@@ -73,12 +73,12 @@ public class ObjetoBoton : MonoBehaviour
             // Cancels the scenery rotation against the button's base rotation. For example scenery
             // 90 and base 0 gives 270, and scenery 0 gives 360, which wraps to 0. The cast back
             // only yields a valid ROT_POS if the enum values are these degree numbers.
-            float calc = 360f - (int)scenRot + (int)_data.baseRotationZ;
-            if (calc >= 360f)
+            float relativeAngle = 360f - (int)scenRot + (int)_data.baseRotationZ;
+            if (relativeAngle >= 360f)
             {
-                calc -= 360f;
+                relativeAngle -= 360f;
             }
-            return (BotonData.ROT_POS)(int)calc;
+            return (BotonData.ROT_POS)(int)relativeAngle;
         }
     }
 
