@@ -30,7 +30,7 @@ public class ObjetoBoton : MonoBehaviour
         {
             // Depth slot from the parent's order: Orden 1 gives -2.46, and each step further from
             // the camera adds 2, so Orden 7 gives 9.54.
-            float BASE_Z = (float)(this.Orden - 1) * (2f) - 2.46f;
+            float BASE_Z = (this.Orden - 1) * 2f - 2.46f;
 
             // Offset of posZ around 1, with three nonlinear bands. For example posZ 0.5 gives
             // -0.5, which becomes -0.5 + 0.175 = -0.325; posZ 1.5 gives 0.5, which becomes 0.45.
