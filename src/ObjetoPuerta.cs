@@ -315,9 +315,8 @@ public class ObjetoPuerta : MonoBehaviour
             }
             else
             {
-                // currentZ is reused here to hold the ortho size so the zoom can be restored
-                // afterwards.
-                currentZ = CameraController.instance.camara.orthographicSize;
+                // Keeps the ortho size so the zoom can be restored afterwards.
+                float orthoSize = CameraController.instance.camara.orthographicSize;
                 Escenario.instance.personaja.DisableButtons();
                 Escenario.instance.personaja.Quieto(true);
                 CameraController.instance.zoomEnabled = false;
@@ -329,7 +328,7 @@ public class ObjetoPuerta : MonoBehaviour
                     {
                         Escenario.instance.personaja.EnableButtons();
                     }
-                    CameraController.instance.camara.DOOrthoSize(currentZ, 2.5f).OnComplete(() => {
+                    CameraController.instance.camara.DOOrthoSize(orthoSize, 2.5f).OnComplete(() => {
                         CameraController.instance.zoomEnabled = true;
                         if (onComplete != null) onComplete();
                     });
