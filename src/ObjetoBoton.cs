@@ -30,7 +30,7 @@ public class ObjetoBoton : MonoBehaviour
         {
             // Depth slot from the parent's order: Orden 1 gives -2.46, and each step further from
             // the camera adds 2, so Orden 7 gives 9.54.
-            float BASE_Z = (float)(this.Orden - 1) * (2f) - 2.46f;
+            float BASE_Z = (this.Orden - 1) * 2f - 2.46f;
 
             // Offset of posZ around 1, with three nonlinear bands. For example posZ 0.5 gives
             // -0.5, which becomes -0.5 + 0.175 = -0.325; posZ 1.5 gives 0.5, which becomes 0.45.
@@ -73,12 +73,12 @@ public class ObjetoBoton : MonoBehaviour
             // Cancels the scenery rotation against the button's base rotation. For example scenery
             // 90 and base 0 gives 270, and scenery 0 gives 360, which wraps to 0. The cast back
             // only yields a valid ROT_POS if the enum values are these degree numbers.
-            float calc = 360f - (int)scenRot + (int)_data.baseRotationZ;
-            if (calc >= 360f)
+            float relativeAngle = 360f - (int)scenRot + (int)_data.baseRotationZ;
+            if (relativeAngle >= 360f)
             {
-                calc -= 360f;
+                relativeAngle -= 360f;
             }
-            return (BotonData.ROT_POS)(int)calc;
+            return (BotonData.ROT_POS)(int)relativeAngle;
         }
     }
 
