@@ -21,79 +21,79 @@ public class ObjetoControladorTriangulos : MonoBehaviour
         Sprite sprite = Resources.Load<Sprite>("Escenarios/elementos/bolaluz");
         foreach (string on in _puertaData.triggerOn)
         {
-            int result = 0;
+            int numero = 0;
             // Names are expected as "<n>_TRIANG"; "3_TRIANG" gives 3. A failed parse leaves 0, so
             // the lamp keeps its default position.
-            int.TryParse(on.Replace("_TRIANG", string.Empty), out result);
-            GameObject gameObject = new GameObject("LUZ_" + on);
-            gameObject.GetComponent<Transform>().SetParent(base.GetComponent<Transform>());
-            gameObject.GetComponent<Transform>().localScale = new Vector3(0.9f, 1.2f, 1f);
-            gameObject.AddComponent<SpriteRenderer>().sprite = sprite;
-            gameObject.GetComponent<SpriteRenderer>().sortingOrder = 1;
+            int.TryParse(on.Replace("_TRIANG", string.Empty), out numero);
+            GameObject luz = new GameObject("LUZ_" + on);
+            luz.GetComponent<Transform>().SetParent(GetComponent<Transform>());
+            luz.GetComponent<Transform>().localScale = new Vector3(0.9f, 1.2f, 1f);
+            luz.AddComponent<SpriteRenderer>().sprite = sprite;
+            luz.GetComponent<SpriteRenderer>().sortingOrder = 1;
             // A name present in both lists, or twice in one, makes Dictionary.Add throw.
-            _lucesDic.Add(on, gameObject);
-            if (result == 1)
+            _lucesDic.Add(on, luz);
+            if (numero == 1)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(-7.15f, -0.84f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-7.15f, -0.84f, 0f);
             }
-            else if (result == 2)
+            else if (numero == 2)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(-6.58f, 4.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-6.58f, 4.3f, 0f);
             }
-            else if (result == 3)
+            else if (numero == 3)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(-2.7f, 7.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-2.7f, 7.3f, 0f);
             }
-            else if (result == 4)
+            else if (numero == 4)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(2.57f, 7.32f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(2.57f, 7.32f, 0f);
             }
-            else if (result == 5)
+            else if (numero == 5)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(6.45f, 4.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(6.45f, 4.3f, 0f);
             }
-            else if (result == 6)
+            else if (numero == 6)
             {
-                gameObject.GetComponent<Transform>().localPosition = new Vector3(6.48f, -0.87f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(6.48f, -0.87f, 0f);
             }
             // All lamps start unlit regardless of list.
-            gameObject.SetActive(value: false);
+            luz.SetActive(false);
         }
         foreach (string off in _puertaData.triggerOff)
         {
-            int result2 = 0;
-            int.TryParse(off.Replace("_TRIANG", string.Empty), out result2);
-            GameObject gameObject2 = new GameObject("LUZ_" + off);
-            gameObject2.GetComponent<Transform>().SetParent(base.GetComponent<Transform>());
-            gameObject2.GetComponent<Transform>().localScale = new Vector3(0.9f, 1.2f, 1f);
-            gameObject2.AddComponent<SpriteRenderer>().sprite = sprite;
-            gameObject2.GetComponent<SpriteRenderer>().sortingOrder = 1;
-            _lucesDic.Add(off, gameObject2);
-            if (result2 == 1)
+            int numero = 0;
+            int.TryParse(off.Replace("_TRIANG", string.Empty), out numero);
+            GameObject luz = new GameObject("LUZ_" + off);
+            luz.GetComponent<Transform>().SetParent(GetComponent<Transform>());
+            luz.GetComponent<Transform>().localScale = new Vector3(0.9f, 1.2f, 1f);
+            luz.AddComponent<SpriteRenderer>().sprite = sprite;
+            luz.GetComponent<SpriteRenderer>().sortingOrder = 1;
+            _lucesDic.Add(off, luz);
+            if (numero == 1)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(-7.15f, -0.84f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-7.15f, -0.84f, 0f);
             }
-            else if (result2 == 2)
+            else if (numero == 2)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(-6.58f, 4.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-6.58f, 4.3f, 0f);
             }
-            else if (result2 == 3)
+            else if (numero == 3)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(-2.7f, 7.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(-2.7f, 7.3f, 0f);
             }
-            else if (result2 == 4)
+            else if (numero == 4)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(2.57f, 7.32f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(2.57f, 7.32f, 0f);
             }
-            else if (result2 == 5)
+            else if (numero == 5)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(6.45f, 4.3f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(6.45f, 4.3f, 0f);
             }
-            else if (result2 == 6)
+            else if (numero == 6)
             {
-                gameObject2.GetComponent<Transform>().localPosition = new Vector3(6.48f, -0.87f, 0f);
+                luz.GetComponent<Transform>().localPosition = new Vector3(6.48f, -0.87f, 0f);
             }
-            gameObject2.SetActive(value: false);
+            luz.SetActive(false);
         }
     }
 
@@ -123,30 +123,30 @@ public class ObjetoControladorTriangulos : MonoBehaviour
 
     private void CheckTriggers()
     {
-        bool flag = true;
+        bool resuelto = true;
         foreach (string on in _puertaData.triggerOn)
         {
             // activeInHierarchy also depends on parents, so a hidden door reads every lamp as off.
             if (!_lucesDic[on].activeInHierarchy)
             {
-                flag = false;
+                resuelto = false;
             }
         }
         foreach (string off in _puertaData.triggerOff)
         {
             if (_lucesDic[off].activeInHierarchy)
             {
-                flag = false;
+                resuelto = false;
             }
         }
-        if (flag)
+        if (resuelto)
         {
             SoundManager.PlayEffect(SoundManager.instance.sonidoPuzzleWin);
             GetComponent<ObjetoPuerta>().Abre(false, null);
             // After a win all lamps are switched off.
             foreach (KeyValuePair<string, GameObject> item in _lucesDic)
             {
-                item.Value.SetActive(value: false);
+                item.Value.SetActive(false);
             }
         }
     }
