@@ -25,89 +25,89 @@ public class ObjetoEntradaTeletransporte : ObjetoBoton
         dentro = true;
         Debug.Log("ENTRA ENTRADA TELETRANSPORTE");
         Escenario.instance.personaja.DisableButtons();
-        int num = 0;
-        bool flag = false;
-        JSONObject jSONObject = new JSONObject(_data.extraData);
-        if (jSONObject != null && jSONObject.HasField("tipo"))
+        int idSalida = 0;
+        bool lento = false;
+        JSONObject extra = new JSONObject(_data.extraData);
+        if (extra != null && extra.HasField("tipo"))
         {
             // "sencillo" uses a fixed id_salida; any other tipo checks a list of destinations.
-            if (jSONObject.GetField("tipo").str == "sencillo")
+            if (extra.GetField("tipo").str == "sencillo")
             {
-                num = (int)jSONObject.GetField("id_salida").i;
-                if (jSONObject.HasField("lento"))
+                idSalida = (int)extra.GetField("id_salida").i;
+                if (extra.HasField("lento"))
                 {
-                    flag = jSONObject.GetField("lento").b;
+                    lento = extra.GetField("lento").b;
                 }
             }
             else
             {
-                JSONObject field = jSONObject.GetField("destinos");
-                if (field != null && field.IsArray)
+                JSONObject destinos = extra.GetField("destinos");
+                if (destinos != null && destinos.IsArray)
                 {
                     Debug.Log("Es ARRAY");
                     // First destination whose conditions all hold wins; later ones are not
                     // checked.
-                    for (int i = 0; i < field.Count; i++)
+                    for (int i = 0; i < destinos.Count; i++)
                     {
-                        bool flag2 = true;
-                        JSONObject field2 = field[i].GetField("condicionesOn");
+                        bool cumple = true;
+                        JSONObject condicionesOn = destinos[i].GetField("condicionesOn");
                         int j;
                         // A destination without condicionesOn, or without condicionesOff, is
                         // always skipped, even if the other list passes.
-                        if ((bool)field2)
+                        if (condicionesOn)
                         {
-                            for (j = 0; j < field2.Count; j++)
+                            for (j = 0; j < condicionesOn.Count; j++)
                             {
                                 // A key missing from objectsStatus counts as false: it fails
                                 // condicionesOn and passes condicionesOff.
-                                if (!Escenario.instance.objectsStatus.ContainsKey(field2[j].str) || !Escenario.instance.objectsStatus[field2[j].str])
+                                if (!Escenario.instance.objectsStatus.ContainsKey(condicionesOn[j].str) || !Escenario.instance.objectsStatus[condicionesOn[j].str])
                                 {
-                                    flag2 = false;
+                                    cumple = false;
                                     break;
                                 }
                             }
                         }
                         else
                         {
-                            flag2 = false;
+                            cumple = false;
                         }
-                        if (!flag2)
+                        if (!cumple)
                         {
                             continue;
                         }
-                        JSONObject field3 = field[i].GetField("condicionesOff");
-                        if ((bool)field3)
+                        JSONObject condicionesOff = destinos[i].GetField("condicionesOff");
+                        if (condicionesOff)
                         {
-                            for (int k = 0; k < field3.Count; k++)
+                            for (int k = 0; k < condicionesOff.Count; k++)
                             {
-                                if (Escenario.instance.objectsStatus.ContainsKey(field3[k].str) && Escenario.instance.objectsStatus[field3[k].str])
+                                if (Escenario.instance.objectsStatus.ContainsKey(condicionesOff[k].str) && Escenario.instance.objectsStatus[condicionesOff[k].str])
                                 {
-                                    flag2 = false;
+                                    cumple = false;
                                     break;
                                 }
                             }
                         }
                         else
                         {
-                            flag2 = false;
+                            cumple = false;
                         }
-                        if (!flag2)
+                        if (!cumple)
                         {
                             continue;
                         }
-                        if (flag2)
+                        if (cumple)
                         {
-                            num = (int)field[i].GetField("id_salida").i;
+                            idSalida = (int)destinos[i].GetField("id_salida").i;
                             break;
                         }
                     }
                 }
             }
         }
-        if (num != 0)
+        if (idSalida != 0)
         {
-            Debug.LogWarning("[ SALIDA ENCONTRADA -> ] [" + num + "]");
-            Escenario.instance.GotoObjetoSalidaTeletransporte(num, flag);
+            Debug.LogWarning("[ SALIDA ENCONTRADA -> ] [" + idSalida + "]");
+            Escenario.instance.GotoObjetoSalidaTeletransporte(idSalida, lento);
         }
         else
         {
