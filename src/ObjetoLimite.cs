@@ -21,10 +21,10 @@ public class ObjetoLimite : MonoBehaviour
     {
         get
         {
-            BotonData.ROT_POS parentZ = GetComponentInParent<FondoEscenario>().Rotacion;
+            BotonData.ROT_POS rotacionParent = GetComponentInParent<FondoEscenario>().Rotacion;
             // Removes the parent's rotation from the marker's own, e.g. parent 90 and marker 180
             // give 270 + 180 = 450, wrapped to 90.
-            float rotacionActual = (360 - (int)parentZ) + (int)_data.rotacion;
+            float rotacionActual = (360 - (int)rotacionParent) + (int)_data.rotacion;
             if (rotacionActual >= 360) rotacionActual -= 360;
             return (BotonData.ROT_POS)rotacionActual;
         }
@@ -109,8 +109,7 @@ public class ObjetoLimite : MonoBehaviour
         if (_data.sentido == (LimiteData.SENTIDO)Personaja.POSICION.ESPALDAS) center.y += 0.5f;
         else if (_data.sentido == LimiteData.SENTIDO.DETRAS) center.y -= 0.5f;
 
-        Bounds bounds = new Bounds(center, size);
-        return bounds;
+        return new Bounds(center, size);
     }
 
     public LimiteData GetData()
