@@ -176,14 +176,14 @@ public class FondoEscenario : MonoBehaviour {
 				} else if (_data.objetos[i].tipo == BotonData.TIPO.ENTRADA_TELETRANSPORTE) {
 					// Teleport entries and exits come from prefabs in Resources, so a missing
 					// prefab fails here.
-					GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("EntradaTeletransporte"), gameObject.GetComponent<Transform>());
+					GameObject go = Instantiate(Resources.Load<GameObject>("EntradaTeletransporte"), gameObject.GetComponent<Transform>());
 					go.name = "EntradaTeletransporte_" + i;
 					go.GetComponent<Transform>().SetParent(gameObject.GetComponent<Transform>());
 					go.AddComponent<ObjetoEntradaTeletransporte>();
 					go.GetComponent<ObjetoEntradaTeletransporte>().Init(_data.objetos[i], Orden);
 					_botones.Add(go);
 				} else if (_data.objetos[i].tipo == BotonData.TIPO.SALIDA_TELETRANSPORTE) {
-					GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("SalidaTeletransporte"), gameObject.GetComponent<Transform>());
+					GameObject go = Instantiate(Resources.Load<GameObject>("SalidaTeletransporte"), gameObject.GetComponent<Transform>());
 					go.name = "SalidaTeletransporte_" + i;
 					go.GetComponent<Transform>().SetParent(gameObject.GetComponent<Transform>());
 					go.AddComponent<ObjetoSalidaTeletransporte>();
