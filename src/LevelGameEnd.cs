@@ -34,14 +34,14 @@ public class LevelGameEnd : MonoBehaviour {
 
     public void ResetMode()
     {
-        string sprite = "Escenarios/game_end_" + _nEnd;
+        string rutaSprite = "Escenarios/game_end_" + _nEnd;
 
 
         // Seven or more memories picks the _M artwork and shows the buttons; fewer hides them all.
         if (MainController.instance.userGameData.recuerdos >= 7) {
             _modeL = false;
             
-            sprite += "_M";
+            rutaSprite += "_M";
 			foreach (ObjetoBoton boton in GetComponentsInChildren<ObjetoBoton>(true) ) {
 				boton.gameObject.SetActive(true);
 			}
@@ -53,7 +53,7 @@ public class LevelGameEnd : MonoBehaviour {
 			}
         }
 
-        this.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(sprite);
+        this.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(rutaSprite);
     
 		// Only ending 1 with enough memories switches off the limit with this name.
 		if(_nEnd == 1 && MainController.instance.userGameData.recuerdos >= 7) {
