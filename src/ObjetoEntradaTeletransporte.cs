@@ -134,7 +134,7 @@ public class ObjetoEntradaTeletransporte : ObjetoBoton
         Gizmos.color = Color.red;
         Bounds bounds = GetBounds();
         Gizmos.DrawSphere(bounds.center, 0.1f);
-        if (base.GetComponent<Renderer>() != null)
+        if (GetComponent<Renderer>() != null)
         {
             Gizmos.DrawWireCube(bounds.center, bounds.size);
         }

@@ -28,7 +28,7 @@ public class ObjetoFragmento : ObjetoBoton
     {
         // pulsado is set before the action loop, so a second press never counts the fragment
         // again.
-        if (base.gameObject.activeInHierarchy && !_data.pulsado)
+        if (gameObject.activeInHierarchy && !_data.pulsado)
         {
             _data.pulsado = true;
             if (_data.actions.Length > 0)
@@ -66,7 +66,7 @@ public class ObjetoFragmento : ObjetoBoton
         Gizmos.color = Color.red;
         Bounds bounds = GetBounds();
         Gizmos.DrawSphere(bounds.center, 0.1f);
-        if (base.GetComponent<Renderer>() != null)
+        if (GetComponent<Renderer>() != null)
         {
             Gizmos.DrawWireCube(bounds.center, bounds.size);
         }

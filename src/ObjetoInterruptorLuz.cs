@@ -57,7 +57,7 @@ public class ObjetoInterruptorLuz : ObjetoBoton
     /// </summary>
     public void ChangeButtonState(string target)
     {
-        if (!(target == base.name))
+        if (!(target == name))
         {
             return;
         }
@@ -66,7 +66,7 @@ public class ObjetoInterruptorLuz : ObjetoBoton
             status = STATUS.ON;
             _data.pulsado = true;
             GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Escenarios/elementos/" + _data.spritePulsado);
-            Escenario.instance.SetObjectState(base.name, true);
+            Escenario.instance.SetObjectState(name, true);
             if (_data.actions.Length > 0)
             {
                 for (int i = 0; i < _data.actions.Length; i++)
@@ -89,7 +89,7 @@ public class ObjetoInterruptorLuz : ObjetoBoton
             status = STATUS.OFF;
             _data.pulsado = false;
             GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Escenarios/elementos/" + _data.spriteNormal);
-            Escenario.instance.SetObjectState(base.name, false);
+            Escenario.instance.SetObjectState(name, false);
             if (_data.actions.Length > 0)
             {
                 for (int j = 0; j < _data.actions.Length; j++)
@@ -127,7 +127,7 @@ public class ObjetoInterruptorLuz : ObjetoBoton
         Gizmos.color = Color.red;
         Bounds bounds = GetBounds();
         Gizmos.DrawSphere(bounds.center, 0.1f);
-        if (base.GetComponent<Renderer>() != null)
+        if (GetComponent<Renderer>() != null)
         {
             Gizmos.DrawWireCube(bounds.center, bounds.size);
         }
