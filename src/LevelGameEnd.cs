@@ -23,7 +23,7 @@ public class LevelGameEnd : MonoBehaviour {
 		dataId = dataId.Replace("_M", string.Empty);
 		_nEnd = int.Parse(dataId);
 
-		if (MainController.instance.userGameData.recuerdos >= 7) {
+		if (MainController.instance.userGameData.recuerdos >= IntefaceJuego.MAX_RECUERDOS) {
 			_modeL = false;
 		} else {
 			_modeL = true;
@@ -38,7 +38,7 @@ public class LevelGameEnd : MonoBehaviour {
 
 
         // Seven or more memories picks the _M artwork and shows the buttons; fewer hides them all.
-        if (MainController.instance.userGameData.recuerdos >= 7) {
+        if (MainController.instance.userGameData.recuerdos >= IntefaceJuego.MAX_RECUERDOS) {
             _modeL = false;
             
             rutaSprite += "_M";
@@ -56,7 +56,7 @@ public class LevelGameEnd : MonoBehaviour {
         this.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(rutaSprite);
     
 		// Only ending 1 with enough memories switches off the limit with this name.
-		if(_nEnd == 1 && MainController.instance.userGameData.recuerdos >= 7) {
+		if(_nEnd == 1 && MainController.instance.userGameData.recuerdos >= IntefaceJuego.MAX_RECUERDOS) {
 			ObjetoLimite[] limites = GetComponentsInChildren<ObjetoLimite>();
 
 			foreach (ObjetoLimite limite in limites) {
