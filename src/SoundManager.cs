@@ -512,37 +512,37 @@ public class SoundManager : MonoBehaviour
     public static void Update3DSound(AudioSource audioSource, float x, float z)
     {
         if (audioSource == null) return;
-        float xx = 0;
+        float offsetX = 0;
 
         // Panning is relative to the character's lane: the x offset is -5, -2.5, 0, 2.5 or 5
         // depending on the lanes of the sound and the character. Depth is 5 units per Z step, plus
         // 5.
         if (Escenario.instance.personaja.transform.position.x < 0)
         {
-            if (x < 0) xx = 0;
-            else if (x == 0) xx = 2.5f;
-            else if (x >= 0) xx = 5f;
+            if (x < 0) offsetX = 0;
+            else if (x == 0) offsetX = 2.5f;
+            else if (x >= 0) offsetX = 5f;
         }
         else
         {
             if (Escenario.instance.personaja.transform.position.x > 0)
             {
-                if (x < 0) xx = -5f;
-                else if (x == 0) xx = -2.5f;
-                else if (x >= 0) xx = 0;
+                if (x < 0) offsetX = -5f;
+                else if (x == 0) offsetX = -2.5f;
+                else if (x >= 0) offsetX = 0;
             }
             else
             {
                 if (Escenario.instance.personaja.transform.position.x == 0)
                 {
-                    if (x < 0) xx = -2.5f;
-                    else if (x == 0) xx = 0f;
-                    else if (x > 0) xx = 2.5f;
+                    if (x < 0) offsetX = -2.5f;
+                    else if (x == 0) offsetX = 0f;
+                    else if (x > 0) offsetX = 2.5f;
                 }
             }
         }
 
-        audioSource.transform.position = new Vector3(xx, -2.5f, (z - Escenario.instance.personaja.GlobalZ) * 5 + 5);
+        audioSource.transform.position = new Vector3(offsetX, -2.5f, (z - Escenario.instance.personaja.GlobalZ) * 5 + 5);
     }
 
     static FondoData currentFondoData;
