@@ -897,7 +897,7 @@ public class SoundManager : MonoBehaviour
 
     public static void OnPuzzle(int status)
     {
-        if (status == 0)
+        if (status == TipoEventosPuzzle.Puzzle_2_Entrar)
         {
             // Stops any fade running on the music source before switching to the puzzle track, so
             // an old fade-out cannot silence it.
@@ -912,20 +912,20 @@ public class SoundManager : MonoBehaviour
             instance.sourceMusica.Play();
             instance.sourceMusica.DOFade(1, 2f);
         }
-        else if (status == 1)
+        else if (status == TipoEventosPuzzle.Puzzle_Salir)
         {
             instance.sourceMusica.DOFade(0, 2f);
         }
-        else if (status == 2)
+        else if (status == TipoEventosPuzzle.Puzzle_Resuelto)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoPuzzleWin);
             instance.sourceMusica.DOFade(0, 1);
         }
-        else if (status == 3)
+        else if (status == TipoEventosPuzzle.Puzzle_2_Movimiento)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoPuzzleAciertaPosicion);
         }
-        else if (status == 4)
+        else if (status == TipoEventosPuzzle.Bola_Colocada)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoColocarBolaAzulPuzzle);
         }
