@@ -430,8 +430,7 @@ public class SoundManager : MonoBehaviour
             // intro chain is pending.
             initTween = DOVirtual.DelayedCall(delayVoiceOff, () =>
             {
-                const float delay = 0.5f;
-                initTween = DOVirtual.DelayedCall(delay, () =>
+                initTween = DOVirtual.DelayedCall(0.5f, () =>
                 {
                     float delayVoiceOff2 = PlayVoiceOff(2);
                     initTween = DOVirtual.DelayedCall(delayVoiceOff2, () =>
@@ -1200,8 +1199,7 @@ public class SoundManager : MonoBehaviour
             _delayedCallVoice26 = DOVirtual.DelayedCall(audio.length + 0.25f, () =>
             {
                 CancelVoiceOff26Repeat(false);
-                const float delay = 15f;
-                _delayedCallVoice26 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(26, true); });
+                _delayedCallVoice26 = DOVirtual.DelayedCall(15f, () => { PlayVoiceOff(26, true); });
             });
         }
         else if (voice == 27)
@@ -1236,14 +1234,12 @@ public class SoundManager : MonoBehaviour
         else if (voice == 33)
         {
             CancelVoiceOff40Repeat(false);
-            const float delay = 30f;
-            _delayedCallVoice40 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(40, true); });
+            _delayedCallVoice40 = DOVirtual.DelayedCall(30f, () => { PlayVoiceOff(40, true); });
         }
         else if (voice == 40)
         {
             CancelVoiceOff40Repeat(false);
-            const float delay = 30f;
-            _delayedCallVoice40 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(40, true); });
+            _delayedCallVoice40 = DOVirtual.DelayedCall(30f, () => { PlayVoiceOff(40, true); });
         }
 
         // Callers chain on this value, but the voice itself begins 0.2 s later. A caller waiting
