@@ -92,25 +92,25 @@ public class TutorialBase : MonoBehaviour {
     /// An id with no matching branch keeps the previous sprite set, which is null before any hint
     /// has been shown.
     /// </summary>
-    public void ShowTuto(int num)
+    public void ShowTuto(int tuto)
     {
         UnityEngine.Events.UnityAction action = () =>
         {
             
-            _currentTuto = num;
-            if (num == TUTO_AVANZAR_RETROCEDER)
+            _currentTuto = tuto;
+            if (tuto == TUTO_AVANZAR_RETROCEDER)
             {
                 _currentSprites = tuto1;
             }
-            else if(num == TUTO_SALTO)
+            else if(tuto == TUTO_SALTO)
             {
                 _currentSprites = tuto2;
             }
-            else if (num == TUTO_LADOS || num == TUTO_GIRO)
+            else if (tuto == TUTO_LADOS || tuto == TUTO_GIRO)
             {
                 _currentSprites = tuto3;
             }
-            else if (num == TUTO_RATON)
+            else if (tuto == TUTO_RATON)
             {
                 _currentSprites = tuto4;
             }
