@@ -9,7 +9,7 @@ using UnityEngine.Events;
 /// </summary>
 public class UISettings : MonoBehaviour {
 
-    private int currentIndex;
+    private int currentIndexLangs;
     public TMPro.TMP_Text txtLang;
     private int currentIndexResolutions;
     public TMPro.TMP_Text txtRes;
@@ -89,8 +89,8 @@ public class UISettings : MonoBehaviour {
         }
 
         // IndexOf returns -1 if the stored lang is not in langs.
-        currentIndex = System.Array.IndexOf(langs, MainController.instance.userSettingsData.lang);
-        txtLang.text = Textos.getText(langs[currentIndex]);
+        currentIndexLangs = System.Array.IndexOf(langs, MainController.instance.userSettingsData.lang);
+        txtLang.text = Textos.getText(langs[currentIndexLangs]);
 
         resolutionsStrings.Clear();
         _resolutions.ForEach(res =>
@@ -129,33 +129,33 @@ public class UISettings : MonoBehaviour {
 
     public void IncreaseLanguage()
     {
-        currentIndex++;
+        currentIndexLangs++;
 
         // Wraps around, so the last language is followed by the first.
-        if (currentIndex > langs.Length - 1)
+        if (currentIndexLangs > langs.Length - 1)
         {
-            currentIndex = 0;
+            currentIndexLangs = 0;
         }
 
-        txtLang.text = Textos.getText(langs[currentIndex]);
+        txtLang.text = Textos.getText(langs[currentIndexLangs]);
 
-        MainController.instance.userSettingsData.lang = langs[currentIndex];
+        MainController.instance.userSettingsData.lang = langs[currentIndexLangs];
 
         MainController.instance.UpdateTextos();
     }
 
     public void DecreaseLanguage()
     {
-        currentIndex--;
+        currentIndexLangs--;
 
-        if (currentIndex < 0)
+        if (currentIndexLangs < 0)
         {
-            currentIndex = langs.Length - 1;
+            currentIndexLangs = langs.Length - 1;
         }
 
-        txtLang.text = Textos.getText(langs[currentIndex]);
+        txtLang.text = Textos.getText(langs[currentIndexLangs]);
 
-        MainController.instance.userSettingsData.lang = langs[currentIndex];
+        MainController.instance.userSettingsData.lang = langs[currentIndexLangs];
 
         MainController.instance.UpdateTextos();
     }
