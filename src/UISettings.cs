@@ -171,9 +171,8 @@ public class UISettings : MonoBehaviour {
             currentIndexResolutions = 0;
         }
 
-        Resolution res = _resolutions[currentIndexResolutions];
         // Always switches to fullscreen at the chosen refresh rate.
-        Screen.SetResolution(res.width, _resolutions[currentIndexResolutions].height, true, _resolutions[currentIndexResolutions].refreshRate);
+        Screen.SetResolution(_resolutions[currentIndexResolutions].width, _resolutions[currentIndexResolutions].height, true, _resolutions[currentIndexResolutions].refreshRate);
 
         if (currentIndexResolutions >= 0 && currentIndexResolutions < resolutionsStrings.Count)
         {
@@ -201,8 +200,7 @@ public class UISettings : MonoBehaviour {
             currentIndexResolutions = resolutionsStrings.Count - 1;
         }
 
-        Resolution res = _resolutions[currentIndexResolutions];
-        Screen.SetResolution(res.width, _resolutions[currentIndexResolutions].height, true, _resolutions[currentIndexResolutions].refreshRate);
+        Screen.SetResolution(_resolutions[currentIndexResolutions].width, _resolutions[currentIndexResolutions].height, true, _resolutions[currentIndexResolutions].refreshRate);
 
         if (currentIndexResolutions >= 0 && currentIndexResolutions < resolutionsStrings.Count)
         {
