@@ -125,7 +125,7 @@ public class MenuPrincipal : MonoBehaviour {
                 gameObject.SetActive(false);
                 Escenario.instance.EnableGame();
                 Escenario.instance.personaja.Quieto(true);
-                CameraController.instance.zoomEnabled = true; ;
+                CameraController.instance.zoomEnabled = true;
 
                SoundManager.SetMenuMusic(false);
                return;
