@@ -430,8 +430,7 @@ public class SoundManager : MonoBehaviour
             // intro chain is pending.
             initTween = DOVirtual.DelayedCall(delayVoiceOff, () =>
             {
-                const float delay = 0.5f;
-                initTween = DOVirtual.DelayedCall(delay, () =>
+                initTween = DOVirtual.DelayedCall(0.5f, () =>
                 {
                     float delayVoiceOff2 = PlayVoiceOff(2);
                     initTween = DOVirtual.DelayedCall(delayVoiceOff2, () =>
@@ -512,37 +511,37 @@ public class SoundManager : MonoBehaviour
     public static void Update3DSound(AudioSource audioSource, float x, float z)
     {
         if (audioSource == null) return;
-        float xx = 0;
+        float offsetX = 0;
 
         // Panning is relative to the character's lane: the x offset is -5, -2.5, 0, 2.5 or 5
         // depending on the lanes of the sound and the character. Depth is 5 units per Z step, plus
         // 5.
         if (Escenario.instance.personaja.transform.position.x < 0)
         {
-            if (x < 0) xx = 0;
-            else if (x == 0) xx = 2.5f;
-            else if (x >= 0) xx = 5f;
+            if (x < 0) offsetX = 0;
+            else if (x == 0) offsetX = 2.5f;
+            else if (x >= 0) offsetX = 5f;
         }
         else
         {
             if (Escenario.instance.personaja.transform.position.x > 0)
             {
-                if (x < 0) xx = -5f;
-                else if (x == 0) xx = -2.5f;
-                else if (x >= 0) xx = 0;
+                if (x < 0) offsetX = -5f;
+                else if (x == 0) offsetX = -2.5f;
+                else if (x >= 0) offsetX = 0;
             }
             else
             {
                 if (Escenario.instance.personaja.transform.position.x == 0)
                 {
-                    if (x < 0) xx = -2.5f;
-                    else if (x == 0) xx = 0f;
-                    else if (x > 0) xx = 2.5f;
+                    if (x < 0) offsetX = -2.5f;
+                    else if (x == 0) offsetX = 0f;
+                    else if (x > 0) offsetX = 2.5f;
                 }
             }
         }
 
-        audioSource.transform.position = new Vector3(xx, -2.5f, (z - Escenario.instance.personaja.GlobalZ) * 5 + 5);
+        audioSource.transform.position = new Vector3(offsetX, -2.5f, (z - Escenario.instance.personaja.GlobalZ) * 5 + 5);
     }
 
     static FondoData currentFondoData;
@@ -897,7 +896,7 @@ public class SoundManager : MonoBehaviour
 
     public static void OnPuzzle(int status)
     {
-        if (status == 0)
+        if (status == TipoEventosPuzzle.Puzzle_2_Entrar)
         {
             // Stops any fade running on the music source before switching to the puzzle track, so
             // an old fade-out cannot silence it.
@@ -912,20 +911,20 @@ public class SoundManager : MonoBehaviour
             instance.sourceMusica.Play();
             instance.sourceMusica.DOFade(1, 2f);
         }
-        else if (status == 1)
+        else if (status == TipoEventosPuzzle.Puzzle_Salir)
         {
             instance.sourceMusica.DOFade(0, 2f);
         }
-        else if (status == 2)
+        else if (status == TipoEventosPuzzle.Puzzle_Resuelto)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoPuzzleWin);
             instance.sourceMusica.DOFade(0, 1);
         }
-        else if (status == 3)
+        else if (status == TipoEventosPuzzle.Puzzle_2_Movimiento)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoPuzzleAciertaPosicion);
         }
-        else if (status == 4)
+        else if (status == TipoEventosPuzzle.Bola_Colocada)
         {
             instance.sourceEfectos.PlayOneShot(instance.sonidoColocarBolaAzulPuzzle);
         }
@@ -1200,8 +1199,7 @@ public class SoundManager : MonoBehaviour
             _delayedCallVoice26 = DOVirtual.DelayedCall(audio.length + 0.25f, () =>
             {
                 CancelVoiceOff26Repeat(false);
-                const float delay = 15f;
-                _delayedCallVoice26 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(26, true); });
+                _delayedCallVoice26 = DOVirtual.DelayedCall(15f, () => { PlayVoiceOff(26, true); });
             });
         }
         else if (voice == 27)
@@ -1236,14 +1234,12 @@ public class SoundManager : MonoBehaviour
         else if (voice == 33)
         {
             CancelVoiceOff40Repeat(false);
-            const float delay = 30f;
-            _delayedCallVoice40 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(40, true); });
+            _delayedCallVoice40 = DOVirtual.DelayedCall(30f, () => { PlayVoiceOff(40, true); });
         }
         else if (voice == 40)
         {
             CancelVoiceOff40Repeat(false);
-            const float delay = 30f;
-            _delayedCallVoice40 = DOVirtual.DelayedCall(delay, () => { PlayVoiceOff(40, true); });
+            _delayedCallVoice40 = DOVirtual.DelayedCall(30f, () => { PlayVoiceOff(40, true); });
         }
 
         // Callers chain on this value, but the voice itself begins 0.2 s later. A caller waiting
