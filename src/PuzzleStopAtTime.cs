@@ -113,11 +113,11 @@ public class PuzzleStopAtTime : PuzzleBase
 		localPosition.y = -0.28f;
 		localPosition.z = 5.41f;
 		flashpuerta.GetComponent<Transform>().localPosition = localPosition;
-		localPosition = flashpuerta.GetComponent<Transform>().localScale;
-		localPosition.x = 0.65f;
-		localPosition.y = 0.65f;
-		localPosition.z = 0.65f;
-		flashpuerta.GetComponent<Transform>().localScale = localPosition;
+		Vector3 localScale = flashpuerta.GetComponent<Transform>().localScale;
+		localScale.x = 0.65f;
+		localScale.y = 0.65f;
+		localScale.z = 0.65f;
+		flashpuerta.GetComponent<Transform>().localScale = localScale;
 		fondoCuadricula = new GameObject("FondoCuadricula");
 		fondoCuadricula.layer = LayerMask.NameToLayer("PUZZLES");
 		fondoCuadricula.GetComponent<Transform>().parent = CameraPuzzle.instance.GetComponent<Transform>();
@@ -126,11 +126,11 @@ public class PuzzleStopAtTime : PuzzleBase
 		localPosition.y = -0.45f;
 		localPosition.z = 1f;
 		fondoCuadricula.GetComponent<Transform>().localPosition = localPosition;
-		localPosition = fondoCuadricula.GetComponent<Transform>().localScale;
-		localPosition.x = 1.5f;
-		localPosition.y = 1.5f;
-		localPosition.z = 1f;
-		fondoCuadricula.GetComponent<Transform>().localScale = localPosition;
+		localScale = fondoCuadricula.GetComponent<Transform>().localScale;
+		localScale.x = 1.5f;
+		localScale.y = 1.5f;
+		localScale.z = 1f;
+		fondoCuadricula.GetComponent<Transform>().localScale = localScale;
 		// Index = row * 6 + column, the same layout as bolas. Row 0 has the largest local y, so it
 		// is drawn at the top of the grid.
 		bolasStatus = new int[36];
@@ -139,126 +139,126 @@ public class PuzzleStopAtTime : PuzzleBase
 		{
 			bolasStatus[i] = 0;
 		}
-		int num = -1;
+		int row = -1;
 		// Horizontal links: 5 per row times 6 rows. Each one sits half a step (PALO_HALF_WIDTH) to
 		// the side of a ball, so x starts at 1.06 instead of 1.325. Link i of row r is palitosH[r
 		// * 5 + i].
 		for (i = 0; i < 30; i++)
 		{
-			int num2 = i % 5;
-			if (num2 == 0)
+			int column = i % 5;
+			if (column == 0)
 			{
-				num++;
+				row++;
 			}
-			GameObject gameObject = new GameObject("linea_" + num2 + "_" + num);
-			gameObject.layer = LayerMask.NameToLayer("PUZZLES");
-			gameObject.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
-			gameObject.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
-			gameObject.GetComponent<SpriteRenderer>().sortingOrder = 99;
-			Vector3 localPosition2 = gameObject.GetComponent<Transform>().localPosition;
-			localPosition2.x = 1.06f - (float)num2 * 0.53f;
-			localPosition2.y = 1.32499993f - (float)num * 0.53f;
-			localPosition2.z = 10f;
-			gameObject.GetComponent<Transform>().localPosition = localPosition2;
-			localPosition2 = gameObject.GetComponent<Transform>().localScale;
-			localPosition2.x = 1f;
-			localPosition2.y = 1f;
-			localPosition2.z = 1f;
-			gameObject.GetComponent<Transform>().localScale = localPosition2;
-			palitosH.Add(gameObject);
+			GameObject link = new GameObject("linea_" + column + "_" + row);
+			link.layer = LayerMask.NameToLayer("PUZZLES");
+			link.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
+			link.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
+			link.GetComponent<SpriteRenderer>().sortingOrder = 99;
+			Vector3 position = link.GetComponent<Transform>().localPosition;
+			position.x = 1.06f - column * PALO_WIDTH;
+			position.y = 1.32499993f - row * PALO_WIDTH;
+			position.z = 10f;
+			link.GetComponent<Transform>().localPosition = position;
+			Vector3 scale = link.GetComponent<Transform>().localScale;
+			scale.x = 1f;
+			scale.y = 1f;
+			scale.z = 1f;
+			link.GetComponent<Transform>().localScale = scale;
+			palitosH.Add(link);
 		}
-		num = -1;
+		row = -1;
 		// Vertical links: 6 per row gap times 5 gaps. Gap g lies between rows g and g + 1, so
 		// StartMove and PonLineas look up row n at (n - 1) * 6.
 		for (i = 0; i < 30; i++)
 		{
-			int num3 = i % 6;
-			if (num3 == 0)
+			int column = i % 6;
+			if (column == 0)
 			{
-				num++;
+				row++;
 			}
-			GameObject gameObject2 = new GameObject("linea_" + num3 + "_" + num);
-			gameObject2.layer = LayerMask.NameToLayer("PUZZLES");
-			gameObject2.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
-			gameObject2.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
-			gameObject2.GetComponent<SpriteRenderer>().sortingOrder = 99;
-			Vector3 localPosition3 = gameObject2.GetComponent<Transform>().localPosition;
-			localPosition3.x = 1.32499993f - (float)num3 * 0.53f;
-			localPosition3.y = 1.06f - (float)num * 0.53f;
-			localPosition3.z = 10f;
-			gameObject2.GetComponent<Transform>().localPosition = localPosition3;
-			localPosition3 = gameObject2.GetComponent<Transform>().localScale;
-			localPosition3.x = 1f;
-			localPosition3.y = 1f;
-			localPosition3.z = 1f;
-			gameObject2.GetComponent<Transform>().localScale = localPosition3;
-			gameObject2.GetComponent<Transform>().localRotation = Quaternion.Euler(0f, 0f, 90f);
-			palitosV.Add(gameObject2);
+			GameObject link = new GameObject("linea_" + column + "_" + row);
+			link.layer = LayerMask.NameToLayer("PUZZLES");
+			link.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
+			link.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
+			link.GetComponent<SpriteRenderer>().sortingOrder = 99;
+			Vector3 position = link.GetComponent<Transform>().localPosition;
+			position.x = 1.32499993f - column * PALO_WIDTH;
+			position.y = 1.06f - row * PALO_WIDTH;
+			position.z = 10f;
+			link.GetComponent<Transform>().localPosition = position;
+			Vector3 scale = link.GetComponent<Transform>().localScale;
+			scale.x = 1f;
+			scale.y = 1f;
+			scale.z = 1f;
+			link.GetComponent<Transform>().localScale = scale;
+			link.GetComponent<Transform>().localRotation = Quaternion.Euler(0f, 0f, 90f);
+			palitosV.Add(link);
 		}
-		foreach (GameObject item in palitosH)
+		foreach (GameObject link in palitosH)
 		{
-			item.SetActive(value: false);
+			link.SetActive(false);
 		}
-		foreach (GameObject item2 in palitosV)
+		foreach (GameObject link in palitosV)
 		{
-			item2.SetActive(value: false);
+			link.SetActive(false);
 		}
-		num = -1;
+		row = -1;
 		for (i = 0; i < 36; i++)
 		{
-			int num4 = i % 6;
-			if (num4 == 0)
+			int column = i % 6;
+			if (column == 0)
 			{
-				num++;
+				row++;
 			}
-			GameObject gameObject3 = new GameObject("bola(" + num4 + "," + num + ")");
-			gameObject3.layer = LayerMask.NameToLayer("PUZZLES");
-			gameObject3.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
-			gameObject3.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
-			gameObject3.GetComponent<SpriteRenderer>().sortingOrder = 100;
-			Vector3 localPosition4 = gameObject3.GetComponent<Transform>().localPosition;
-			localPosition4.x = 1.32499993f - (float)num4 * 0.53f;
-			localPosition4.y = 1.32499993f - (float)num * 0.53f;
-			localPosition4.z = 10f;
-			gameObject3.GetComponent<Transform>().localPosition = localPosition4;
-			localPosition4 = gameObject3.GetComponent<Transform>().localScale;
-			localPosition4.x = 1f;
-			localPosition4.y = 1f;
-			localPosition4.z = 1f;
-			gameObject3.GetComponent<Transform>().localScale = localPosition4;
-			bolas.Add(gameObject3);
+			GameObject ball = new GameObject("bola(" + column + "," + row + ")");
+			ball.layer = LayerMask.NameToLayer("PUZZLES");
+			ball.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
+			ball.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
+			ball.GetComponent<SpriteRenderer>().sortingOrder = 100;
+			Vector3 position = ball.GetComponent<Transform>().localPosition;
+			position.x = 1.32499993f - column * PALO_WIDTH;
+			position.y = 1.32499993f - row * PALO_WIDTH;
+			position.z = 10f;
+			ball.GetComponent<Transform>().localPosition = position;
+			Vector3 scale = ball.GetComponent<Transform>().localScale;
+			scale.x = 1f;
+			scale.y = 1f;
+			scale.z = 1f;
+			ball.GetComponent<Transform>().localScale = scale;
+			bolas.Add(ball);
 		}
-		// One white target per ball that is not yet placed. num5 counts down, so the names run
+		// One white target per ball that is not yet placed. missing counts down, so the names run
 		// from ballN down to ball1, matching the colocado flags that are still false.
-		int num5 = 0;
+		int missing = 0;
 		if (!colocado1)
 		{
-			num5++;
+			missing++;
 		}
 		if (!colocado2)
 		{
-			num5++;
+			missing++;
 		}
 		if (!colocado3)
 		{
-			num5++;
+			missing++;
 		}
-		List<int> list = new List<int>();
-		while (num5 > 0)
+		List<int> takenCells = new List<int>();
+		while (missing > 0)
 		{
-			int num6;
+			int cell;
 			// Draws again until the index is new, so no two targets share a cell. The loop ends
 			// because at most 3 of the 36 cells are ever taken.
 			do
 			{
-				num6 = BrireTec.Math.Random.randRange(0, bolas.Count - 1);
+				cell = BrireTec.Math.Random.randRange(0, bolas.Count - 1);
 			}
-			while (list.Contains(num6));
-			list.Add(num6);
-			bolas[num6].name = "ball" + num5;
-			bolas[num6].GetComponentInChildren<SpriteRenderer>().sprite = sprBolaBlanca;
-			bolas[num6].AddComponent<BoxCollider>();
-			num5--;
+			while (takenCells.Contains(cell));
+			takenCells.Add(cell);
+			bolas[cell].name = "ball" + missing;
+			bolas[cell].GetComponentInChildren<SpriteRenderer>().sprite = sprBolaBlanca;
+			bolas[cell].AddComponent<BoxCollider>();
+			missing--;
 		}
 		// Voice line 7 is picked only when the puzzle is incomplete and the player holds fewer
 		// balls than requiredBalls. Otherwise line 8 is picked.
