@@ -304,10 +304,10 @@ public class PuzzleStopAtTime : PuzzleBase
 
 	public void Update()
 	{
-		bool flag = false;
+		bool pointerDown;
 		// The pointer is read before the pause check, so it is sampled every frame even while
 		// paused.
-		flag = GameInputManager.GetPointerDown();
+		pointerDown = GameInputManager.GetPointerDown();
 		if (disableUpdate || Escenario.instance.Paused)
 		{
 			return;
@@ -327,7 +327,7 @@ public class PuzzleStopAtTime : PuzzleBase
 				_timerNextMove -= 0.15f;
 				DoMove();
 			}
-			if (flag)
+			if (pointerDown)
 			{
 				// moveIndex is -1 only on the step where every ball of the row is blue. That is
 				// the only step where a tap counts as a hit.
@@ -352,8 +352,8 @@ public class PuzzleStopAtTime : PuzzleBase
 			// RaycastAll can return several colliders. Each target's colocado flag stops it from
 			// being counted twice. Destroying its collider keeps it from being hit again on later
 			// frames.
-			RaycastHit[] array = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
-			foreach (RaycastHit raycastHit in array)
+			RaycastHit[] hits = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
+			foreach (RaycastHit raycastHit in hits)
 			{
 				Debug.Log("Hit -> " + raycastHit.collider.name);
 				if (!raycastHit.collider.name.Equals("ball1") && !raycastHit.collider.name.Equals("ball2") && !raycastHit.collider.name.Equals("ball3"))
@@ -412,15 +412,15 @@ public class PuzzleStopAtTime : PuzzleBase
 		{
 			bola.GetComponent<SpriteRenderer>().sprite = sprBolaGris;
 		}
-		foreach (GameObject item in palitosH)
+		foreach (GameObject link in palitosH)
 		{
-			item.GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
-			item.SetActive(value: false);
+			link.GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
+			link.SetActive(false);
 		}
-		foreach (GameObject item2 in palitosV)
+		foreach (GameObject link in palitosV)
 		{
-			item2.GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
-			item2.SetActive(value: false);
+			link.GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
+			link.SetActive(false);
 		}
 		// Wait half a second with the grid cleared, then the sweep starts over from row 0.
 		DOVirtual.DelayedCall(0.5f, delegate
@@ -575,13 +575,12 @@ public class PuzzleStopAtTime : PuzzleBase
 		SoundManager.OnPuzzle(1);
 		MainController.instance.DisableCursor();
 		// Time spent in the puzzle, in minutes, for the analytics event.
-		float value = (Time.realtimeSinceStartup - _initTime) / 60f;
-		string eventName = "EXIT_PUZZLE";
+		float minutes = (Time.realtimeSinceStartup - _initTime) / 60f;
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary.Add("Solved", solved);
 		dictionary.Add("Name", "PuzzleStopAtTime");
-		dictionary.Add("Time", value);
-		Analytics.CustomEvent(eventName, dictionary);
+		dictionary.Add("Time", minutes);
+		Analytics.CustomEvent("EXIT_PUZZLE", dictionary);
 		started = false;
 		if (!solved)
 		{
