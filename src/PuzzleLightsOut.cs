@@ -88,82 +88,82 @@ public class PuzzleLightsOut : PuzzleBase
 		// The seed is reset before choosing empty slots, so the same tiles are picked each time
 		// the puzzle opens for the same number of missing balls.
 		BrireTec.Math.Random.resetSeed();
-		int num = -1;
+		int row = -1;
 		for (int i = 0; i < 25; i++)
 		{
-			int num2 = i % 5;
-			if (num2 == 0)
+			int column = i % 5;
+			if (column == 0)
 			{
-				num++;
+				row++;
 			}
-			GameObject gameObject = new GameObject(string.Concat(new object[]
+			GameObject tile = new GameObject(string.Concat(new object[]
 			{
 				"bola(",
-				num2,
+				column,
 				",",
-				num,
+				row,
 				")"
 			}));
-			gameObject.layer = LayerMask.NameToLayer("PUZZLES");
-			gameObject.GetComponent<Transform>().parent = CameraPuzzle.instance.GetComponent<Transform>();
+			tile.layer = LayerMask.NameToLayer("PUZZLES");
+			tile.GetComponent<Transform>().parent = CameraPuzzle.instance.GetComponent<Transform>();
 			if (this.bolasStatus[i] == 0)
 			{
-				gameObject.AddComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
+				tile.AddComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
 			}
 			else
 			{
-				gameObject.AddComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
+				tile.AddComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
 			}
-			gameObject.GetComponent<SpriteRenderer>().sortingOrder = 100;
-			localPosition = gameObject.GetComponent<Transform>().localPosition;
+			tile.GetComponent<SpriteRenderer>().sortingOrder = 100;
+			localPosition = tile.GetComponent<Transform>().localPosition;
 			// The grid is centred on the camera. Column 0 sits at x=-1.65 and column 4 at x=1.65.
 			// Row 0 sits at y=1.5 and row 4 at y=-1.5.
-			localPosition.x = -1.65f + (float)num2 * 0.825f;
-			localPosition.y = 1.5f - (float)num * 0.75f;
+			localPosition.x = -1.65f + column * 0.825f;
+			localPosition.y = 1.5f - row * 0.75f;
 			localPosition.z = 10f;
-			gameObject.GetComponent<Transform>().localPosition = localPosition;
-			localScale = gameObject.GetComponent<Transform>().localScale;
+			tile.GetComponent<Transform>().localPosition = localPosition;
+			localScale = tile.GetComponent<Transform>().localScale;
 			localScale.x = 1.5f;
 			localScale.y = 1.5f;
 			localScale.z = 1.5f;
-			gameObject.GetComponent<Transform>().localScale = localScale;
-			gameObject.AddComponent<BoxCollider>();
-			this.bolas.Add(gameObject);
+			tile.GetComponent<Transform>().localScale = localScale;
+			tile.AddComponent<BoxCollider>();
+			this.bolas.Add(tile);
 		}
-		List<int> list = new List<int>();
+		List<int> litTiles = new List<int>();
 		for (int i = 0; i < this.bolasStatus.Length; i++)
 		{
 			if (this.bolasStatus[i] == 1)
 			{
-				list.Add(i);
+				litTiles.Add(i);
 			}
 		}
-		// j counts the balls still missing, from 0 to 3. The loop below names the slots "ball"+j
+		// Counts the balls still missing, from 0 to 3. The loop below names the slots "ball"+missing
 		// counting down. With one ball already placed (colocado3 true), only "ball2" and "ball1"
 		// exist, which matches the flags Update checks.
-		int j = 0;
+		int missing = 0;
 		if (!this.colocado1)
 		{
-			j++;
+			missing++;
 		}
 		if (!this.colocado2)
 		{
-			j++;
+			missing++;
 		}
 		if (!this.colocado3)
 		{
-			j++;
+			missing++;
 		}
-		while (j > 0)
+		while (missing > 0)
 		{
-			// Each pick is removed from list, so two missing balls never share a tile. Only lit
+			// Each pick is removed from litTiles, so two missing balls never share a tile. Only lit
 			// tiles (status 1) are candidates. With the centre off, there are 24 of them.
-			int index = BrireTec.Math.Random.randRange(0, list.Count - 1);
-			int index2 = list[index];
-			list.Remove(index2);
-			this.bolas[index2].name = "ball" + j;
-			this.bolas[index2].GetComponentInChildren<SpriteRenderer>().sprite = this.sprBolaGris;
-			j--;
+			int pick = BrireTec.Math.Random.randRange(0, litTiles.Count - 1);
+			int tileIndex = litTiles[pick];
+			litTiles.Remove(tileIndex);
+			this.bolas[tileIndex].name = "ball" + missing;
+			this.bolas[tileIndex].GetComponentInChildren<SpriteRenderer>().sprite = this.sprBolaGris;
+			missing--;
 		}
 		if (this._data.ballsPositioned != this._data.requiredBalls && MainController.instance.userGameData.balls < this._data.requiredBalls)
 		{
