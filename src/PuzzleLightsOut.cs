@@ -220,16 +220,16 @@ public class PuzzleLightsOut : PuzzleBase
 		}
 		if (this.started && GameInputManager.GetPointerUp())
 		{
-			RaycastHit[] array = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
-			for (int i = 0; i < array.Length; i++)
+			RaycastHit[] hits = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (this.bolas.IndexOf(array[i].collider.gameObject) > -1)
+				if (this.bolas.IndexOf(hits[i].collider.gameObject) > -1)
 				{
 					// This blocks further input until FlipItem finishes and clears it. FlipItem
 					// clears it before ExitPuzzle, so input is not stuck on the solving tap.
 					this.disableUpdate = true;
 					SoundManager.PlayEffect(SoundManager.instance.sonidoPulsarTiles);
-					this.FlipItem(array[i].collider.gameObject);
+					this.FlipItem(hits[i].collider.gameObject);
 					// The break makes one tap flip one tile, even when the ray crosses several
 					// colliders.
 					break;
@@ -242,57 +242,57 @@ public class PuzzleLightsOut : PuzzleBase
 		{
 			if (MainController.instance.interfaceJuego.dragging)
 			{
-				RaycastHit[] array = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
-				for (int i = 0; i < array.Length; i++)
+				RaycastHit[] hits = Physics.RaycastAll(CameraPuzzle.instance.camara.ScreenPointToRay(GameInputManager.GetPointerPosition()), 100f);
+				for (int i = 0; i < hits.Length; i++)
 				{
-					Debug.Log("Hit -> " + array[i].collider.name);
-					if (array[i].collider.name.Equals("ball1") || array[i].collider.name.Equals("ball2") || array[i].collider.name.Equals("ball3"))
+					Debug.Log("Hit -> " + hits[i].collider.name);
+					if (hits[i].collider.name.Equals("ball1") || hits[i].collider.name.Equals("ball2") || hits[i].collider.name.Equals("ball3"))
 					{
-						if (array[i].collider.name.Equals("ball1") && !this.colocado1)
+						if (hits[i].collider.name.Equals("ball1") && !this.colocado1)
 						{
 							this.colocado1 = true;
 							this._data.ballsPositioned++;
 							MainController.instance.userGameData.balls--;
 							// Once a ball is placed, the slot shows that tile's real on/off state.
-							if (this.bolasStatus[this.bolas.IndexOf(array[i].collider.gameObject)] == 0)
+							if (this.bolasStatus[this.bolas.IndexOf(hits[i].collider.gameObject)] == 0)
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
 							}
 							else
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
 							}
 							MainController.instance.interfaceJuego.Colocabola();
 							SoundManager.OnPuzzle(Cases.PONER_BOLA);
 						}
-						if (array[i].collider.name.Equals("ball2") && !this.colocado2)
+						if (hits[i].collider.name.Equals("ball2") && !this.colocado2)
 						{
 							this.colocado2 = true;
 							this._data.ballsPositioned++;
 							MainController.instance.userGameData.balls--;
-							if (this.bolasStatus[this.bolas.IndexOf(array[i].collider.gameObject)] == 0)
+							if (this.bolasStatus[this.bolas.IndexOf(hits[i].collider.gameObject)] == 0)
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
 							}
 							else
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
 							}
 							MainController.instance.interfaceJuego.Colocabola();
 							SoundManager.OnPuzzle(Cases.PONER_BOLA);
 						}
-						if (array[i].collider.name.Equals("ball3") && !this.colocado3)
+						if (hits[i].collider.name.Equals("ball3") && !this.colocado3)
 						{
 							this.colocado3 = true;
 							this._data.ballsPositioned++;
 							MainController.instance.userGameData.balls--;
-							if (this.bolasStatus[this.bolas.IndexOf(array[i].collider.gameObject)] == 0)
+							if (this.bolasStatus[this.bolas.IndexOf(hits[i].collider.gameObject)] == 0)
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaBlanca;
 							}
 							else
 							{
-								array[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
+								hits[i].collider.GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
 							}
 							MainController.instance.interfaceJuego.Colocabola();
 							SoundManager.OnPuzzle(Cases.PONER_BOLA);
@@ -311,8 +311,7 @@ public class PuzzleLightsOut : PuzzleBase
 
 	private bool EsResoluble(int[] array)
 	{
-		bool result = false;
-		return result;
+		return false;
 	}
 
 	/// <summary>
@@ -320,12 +319,12 @@ public class PuzzleLightsOut : PuzzleBase
 	/// </summary>
 	private bool EstaResuelto(int[] array)
 	{
-		int num = 0;
+		int sum = 0;
 		for (int i = 0; i < array.Length; i++)
 		{
-			num += array[i];
+			sum += array[i];
 		}
-		if (num == 0)
+		if (sum == 0)
 		{
 			return true;
 		}
@@ -341,7 +340,7 @@ public class PuzzleLightsOut : PuzzleBase
 	/// </summary>
 	private void FlipInArray(int position, ref int[] array)
 	{
-		int num = position % 5;
+		int column = position % 5;
 		if (array[position] == 0)
 		{
 			array[position] = 1;
@@ -350,57 +349,57 @@ public class PuzzleLightsOut : PuzzleBase
 		{
 			array[position] = 0;
 		}
-		// The num > 0 check keeps position 0 from toggling index -1. It also keeps column 0 from
+		// The column > 0 check keeps position 0 from toggling index -1. It also keeps column 0 from
 		// toggling the previous row's last tile.
-		int num2 = position - 1;
-		if (num > 0 && num2 >= 0 && num2 < array.Length)
+		int neighbour = position - 1;
+		if (column > 0 && neighbour >= 0 && neighbour < array.Length)
 		{
-			if (array[num2] == 0)
+			if (array[neighbour] == 0)
 			{
-				array[num2] = 1;
+				array[neighbour] = 1;
 			}
 			else
 			{
-				array[num2] = 0;
+				array[neighbour] = 0;
 			}
 		}
-		if (num < 4)
+		if (column < 4)
 		{
-			num2 = position + 1;
-			if (num2 >= 0 && num2 < array.Length)
+			neighbour = position + 1;
+			if (neighbour >= 0 && neighbour < array.Length)
 			{
-				if (array[num2] == 0)
+				if (array[neighbour] == 0)
 				{
-					array[num2] = 1;
+					array[neighbour] = 1;
 				}
 				else
 				{
-					array[num2] = 0;
+					array[neighbour] = 0;
 				}
 			}
 		}
-		num2 = position - 5;
-		if (num2 >= 0 && num2 < array.Length)
+		neighbour = position - 5;
+		if (neighbour >= 0 && neighbour < array.Length)
 		{
-			if (array[num2] == 0)
+			if (array[neighbour] == 0)
 			{
-				array[num2] = 1;
+				array[neighbour] = 1;
 			}
 			else
 			{
-				array[num2] = 0;
+				array[neighbour] = 0;
 			}
 		}
-		num2 = position + 5;
-		if (num2 >= 0 && num2 < array.Length)
+		neighbour = position + 5;
+		if (neighbour >= 0 && neighbour < array.Length)
 		{
-			if (array[num2] == 0)
+			if (array[neighbour] == 0)
 			{
-				array[num2] = 1;
+				array[neighbour] = 1;
 			}
 			else
 			{
-				array[num2] = 0;
+				array[neighbour] = 0;
 			}
 		}
 	}
@@ -410,7 +409,7 @@ public class PuzzleLightsOut : PuzzleBase
 		// go must be one of the tiles in bolas. The whole board is repainted after the flip
 		// because up to five tiles change.
 		this.FlipInArray(this.bolas.IndexOf(go), ref this.bolasStatus);
-		bool flag = false;
+		bool anyLit = false;
 		for (int i = 0; i < this.bolasStatus.Length; i++)
 		{
 			if (this.bolasStatus[i] == 0)
@@ -420,11 +419,11 @@ public class PuzzleLightsOut : PuzzleBase
 			else
 			{
 				this.bolas[i].GetComponent<SpriteRenderer>().sprite = this.sprBolaAzul;
-				flag = true;
+				anyLit = true;
 			}
 		}
 		this.disableUpdate = false;
-		if (!flag)
+		if (!anyLit)
 		{
 			this._data.solved = true;
 			this.fondoCuadricula.GetComponent<SpriteRenderer>().sprite = this.sprCuadriculaAzul;
@@ -449,14 +448,13 @@ public class PuzzleLightsOut : PuzzleBase
 		SoundManager.OnPuzzle(Cases.SALIR_PUZZLE);
 		MainController.instance.DisableCursor();
 		// The elapsed real time is sent in minutes. For example, 90 s is sent as 1.5.
-		float num = Time.realtimeSinceStartup - this._initTime;
-		num /= 60f;
-		string eventName = "EXIT_PUZZLE";
+		float minutes = Time.realtimeSinceStartup - this._initTime;
+		minutes /= 60f;
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary.Add("Solved", solved);
 		dictionary.Add("Name", "LightsOut");
-		dictionary.Add("Time", num);
-		UnityEngine.Analytics.Analytics.CustomEvent(eventName, dictionary);
+		dictionary.Add("Time", minutes);
+		UnityEngine.Analytics.Analytics.CustomEvent("EXIT_PUZZLE", dictionary);
 		this.started = false;
 		if (!solved)
 		{
@@ -480,9 +478,9 @@ public class PuzzleLightsOut : PuzzleBase
 			SoundManager.OnPuzzle(Cases.PUZZLE_RESUELTO);
 			SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_OK_0, false);
 			SpriteRenderer[] componentsInChildren = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-			foreach (SpriteRenderer spriteRenderer2 in componentsInChildren)
+			foreach (SpriteRenderer spriteRenderer in componentsInChildren)
 			{
-				spriteRenderer2.DOFade(0f, 2.5f);
+				spriteRenderer.DOFade(0f, 2.5f);
 			}
 			// The solved sequence runs in order. First a 2.5 s fade, then 1 s before the linked
 			// door is set, then 2 s before the flashback. The camera is disabled only when the
