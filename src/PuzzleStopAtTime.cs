@@ -493,7 +493,7 @@ public class PuzzleStopAtTime : PuzzleBase
 			{
 				_currentPalosH[j].GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
 			}
-			_currentPalosH[j].SetActive(value: true);
+			_currentPalosH[j].SetActive(true);
 		}
 		// Hides the two horizontal links touching the gap ball. Index 5 has no right-hand link and
 		// index 0 has no left-hand link, which is why both bounds are checked.
@@ -501,11 +501,11 @@ public class PuzzleStopAtTime : PuzzleBase
 		{
 			if (moveIndex <= 4)
 			{
-				_currentPalosH[moveIndex].SetActive(value: false);
+				_currentPalosH[moveIndex].SetActive(false);
 			}
 			if (moveIndex >= 1)
 			{
-				_currentPalosH[moveIndex - 1].SetActive(value: false);
+				_currentPalosH[moveIndex - 1].SetActive(false);
 			}
 		}
 		if (_currentPalosV.Count <= 0)
@@ -522,11 +522,11 @@ public class PuzzleStopAtTime : PuzzleBase
 			{
 				_currentPalosV[k].GetComponent<SpriteRenderer>().sprite = sprLineaNegra;
 			}
-			_currentPalosV[k].SetActive(value: true);
+			_currentPalosV[k].SetActive(true);
 		}
 		if (moveIndex >= 0)
 		{
-			_currentPalosV[moveIndex].SetActive(value: false);
+			_currentPalosV[moveIndex].SetActive(false);
 		}
 	}
 
@@ -550,7 +550,7 @@ public class PuzzleStopAtTime : PuzzleBase
 		// Ignores lin and reads currentLinea, which CheckBien has not yet moved forward.
 		for (int i = 0; i < 5; i++)
 		{
-			palitosH[currentLinea * 5 + i].SetActive(value: true);
+			palitosH[currentLinea * 5 + i].SetActive(true);
 		}
 		if (currentLinea <= 0)
 		{
@@ -558,7 +558,7 @@ public class PuzzleStopAtTime : PuzzleBase
 		}
 		for (int j = 0; j < 6; j++)
 		{
-			palitosV[(currentLinea - 1) * 6 + j].SetActive(value: true);
+			palitosV[(currentLinea - 1) * 6 + j].SetActive(true);
 		}
 	}
 
@@ -600,10 +600,10 @@ public class PuzzleStopAtTime : PuzzleBase
 		}
 		SoundManager.OnPuzzle(2);
 		SoundManager.PlayVoiceOff(9);
-		SpriteRenderer[] componentsInChildren2 = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-		foreach (SpriteRenderer spriteRenderer2 in componentsInChildren2)
+		SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
+		foreach (SpriteRenderer spriteRenderer in renderers)
 		{
-			spriteRenderer2.DOFade(0f, 2.5f);
+			spriteRenderer.DOFade(0f, 2.5f);
 		}
 		// Solved sequence: fade out over 2.5 s, then wait 1 s before the door object is set, then
 		// wait 2 s before flashback 4. The camera is disabled only when the flashback's callback
