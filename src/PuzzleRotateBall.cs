@@ -98,15 +98,14 @@ public class PuzzleRotateBall : PuzzleBase
         // 360 wrap, so 412 acts as 52.
         bola.transform.localRotation = Quaternion.Euler(412, 131, 569);
 
-        // Despite its name, this counts the slots still empty: with ballsPositioned 1 it ends at
-        // 2.
-        int bolascolocadas = 0;
+        // Counts the slots still empty: with ballsPositioned 1 it ends at 2.
+        int bolasPorColocar = 0;
         if (!colocado1)
-            bolascolocadas++;
+            bolasPorColocar++;
         if (!colocado2)
-            bolascolocadas++;
+            bolasPorColocar++;
         if (!colocado3)
-            bolascolocadas++;
+            bolasPorColocar++;
 
         RecuerdoGravedad[] bolitas = bola.GetComponentsInChildren<RecuerdoGravedad>();
         for (int i = 0; i < bolitas.Length; i++)
