@@ -74,7 +74,7 @@ public class PuzzleRotateBall : PuzzleBase
         }
 
 
-        SoundManager.OnPuzzle(0);
+        SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_2_Entrar);
         // Spawned under the puzzle camera so it follows that camera; the local position and scale
         // below are relative to it.
         flashpuerta = GameObject.Instantiate(CameraPuzzle.instance.prefabFlashPuerta, CameraPuzzle.instance.transform);
@@ -145,11 +145,11 @@ public class PuzzleRotateBall : PuzzleBase
         // ZONA GRAVEDAD
         if(_data.ballsPositioned != _data.requiredBalls && MainController.instance.userGameData.balls < _data.requiredBalls)
         {
-            SoundManager.PlayVoiceOff(7);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_NECESITAS_BOLAS);
         }
         else
         {
-            SoundManager.PlayVoiceOff(8);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_MOVER_BOLAS);
         }
         
 
@@ -248,7 +248,7 @@ public class PuzzleRotateBall : PuzzleBase
                                 MainController.instance.userGameData.balls--;
                                 hit.collider.GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
                                 MainController.instance.interfaceJuego.Colocabola();
-                                SoundManager.OnPuzzle(4);
+                                SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
                             }
                             if (hit.collider.name.Equals("bolica_7") && !colocado2)
                             {
@@ -257,7 +257,7 @@ public class PuzzleRotateBall : PuzzleBase
                                 MainController.instance.userGameData.balls--;
                                 hit.collider.GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
                                 MainController.instance.interfaceJuego.Colocabola();
-                                SoundManager.OnPuzzle(4);
+                                SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
                             }
                             if (hit.collider.name.Equals("bolica_4") && !colocado3)
                             {
@@ -266,7 +266,7 @@ public class PuzzleRotateBall : PuzzleBase
                                 MainController.instance.userGameData.balls--;
                                 hit.collider.GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
                                 MainController.instance.interfaceJuego.Colocabola();
-                                SoundManager.OnPuzzle(4);
+                                SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
                             }
                             // The !started guard stops StartGame from running twice when other
                             // hits in the same frame pass through again.
@@ -367,7 +367,7 @@ public class PuzzleRotateBall : PuzzleBase
         // Kills the intro clip tween so its OnComplete cannot re-enable dragging or the cursor
         // after exit has begun.
         CameraPuzzle.instance.camara.DOKill();
-        SoundManager.OnPuzzle(1);
+        SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Salir);
         MainController.instance.DisableCursor();
 
         // Elapsed time is reported in minutes; 90 real seconds is sent as 1.5.
@@ -402,8 +402,8 @@ public class PuzzleRotateBall : PuzzleBase
         {
             bola.GetComponent<Renderer>().material = CameraPuzzle.instance.bolaPuzzle5Bien;
 
-            SoundManager.OnPuzzle(2);
-            SoundManager.PlayVoiceOff(9);
+            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Resuelto);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_OK_0);
 
             SpriteRenderer[] texturasEntrada = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
             foreach (SpriteRenderer sprite in texturasEntrada)

@@ -34,7 +34,7 @@ public class PuzzleRotation : PuzzleBase
         base.Init(data);
 
         exiting = false;
-        SoundManager.OnPuzzle(0);
+        SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_2_Entrar);
 
         _initTime = Time.realtimeSinceStartup;
 
@@ -115,11 +115,11 @@ public class PuzzleRotation : PuzzleBase
         // ZONA GRAVEDAD
         if(_data.ballsPositioned != _data.requiredBalls && MainController.instance.userGameData.balls < _data.requiredBalls)
         {
-            SoundManager.PlayVoiceOff(7);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_NECESITAS_BOLAS);
         }
         else
         {
-            SoundManager.PlayVoiceOff(8);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_MOVER_BOLAS);
         }
 
         
@@ -204,7 +204,7 @@ public class PuzzleRotation : PuzzleBase
                             bolas[0].GetComponent<Renderer>().material.DOKill(false);
                             bolas[0].GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
                             MainController.instance.interfaceJuego.Colocabola();
-                            SoundManager.OnPuzzle(4);
+                            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
                         }
 
                         if (hit.collider.name.Equals(bolas[1].name) && !colocado2)
@@ -215,7 +215,7 @@ public class PuzzleRotation : PuzzleBase
                             bolas[1].GetComponent<Renderer>().material.DOKill(false);
                             bolas[1].GetComponent<Renderer>().material = CameraPuzzle.instance.materialBolaBien;
                             MainController.instance.interfaceJuego.Colocabola();
-                            SoundManager.OnPuzzle(4);
+                            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
                         }
 
                         if (colocado1 && colocado2)
@@ -235,7 +235,7 @@ public class PuzzleRotation : PuzzleBase
         exiting = true;
 
         CameraPuzzle.instance.camara.DOKill();
-        SoundManager.OnPuzzle(1);
+        SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Salir);
         MainController.instance.DisableCursor();
 
         float totalTime = (Time.realtimeSinceStartup - _initTime) / 60f;
@@ -262,8 +262,8 @@ public class PuzzleRotation : PuzzleBase
         }
         else
         {
-            SoundManager.OnPuzzle(2);
-            SoundManager.PlayVoiceOff(9);
+            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Resuelto);
+            SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_OK_0);
 
             // The solved sequence runs like PuzzleRotateBall's but plays flashback 1. Each delay
             // adds to the one before, and Escenario.ExitPuzzle runs only after the flashback
@@ -307,7 +307,7 @@ public class PuzzleRotation : PuzzleBase
             // BroadcastMessage reaches every component under Escenario. DontRequireReceiver keeps
             // it from logging an error when nobody handles the message.
             Escenario.instance.BroadcastMessage("Puzzle1On", _data.id, SendMessageOptions.DontRequireReceiver);
-            SoundManager.OnPuzzle(3);
+            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_2_Movimiento);
 
             DOVirtual.DelayedCall(1f, () =>
             {
@@ -320,7 +320,7 @@ public class PuzzleRotation : PuzzleBase
             PonPalosOn();
             _data.solved2 = true;
             Escenario.instance.BroadcastMessage("Puzzle2On", _data.id, SendMessageOptions.DontRequireReceiver);
-            SoundManager.OnPuzzle(3);
+            SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_2_Movimiento);
 
             DOVirtual.DelayedCall(1f, () =>
             {

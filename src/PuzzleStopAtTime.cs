@@ -100,7 +100,7 @@ public class PuzzleStopAtTime : PuzzleBase
 			colocado2 = true;
 			colocado3 = true;
 		}
-		SoundManager.OnPuzzle(0);
+		SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_2_Entrar);
 		sprBolaAzul = Resources.Load<Sprite>("Puzzles/Stop/bola_azul_puzzle4");
 		sprBolaBlanca = Resources.Load<Sprite>("Puzzles/Stop/bola_blanca_puzzle4");
 		sprBolaGris = Resources.Load<Sprite>("Puzzles/Stop/bola_gris_puzzle4");
@@ -264,11 +264,11 @@ public class PuzzleStopAtTime : PuzzleBase
 		// balls than requiredBalls. Otherwise line 8 is picked.
 		if (_data.ballsPositioned != _data.requiredBalls && MainController.instance.userGameData.balls < _data.requiredBalls)
 		{
-			SoundManager.PlayVoiceOff(7);
+			SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_NECESITAS_BOLAS);
 		}
 		else
 		{
-			SoundManager.PlayVoiceOff(8);
+			SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_TIP_MOVER_BOLAS);
 		}
 		CameraPuzzle.instance.EnableCamera();
 		CameraPuzzle.instance.camara.farClipPlane = 50f;
@@ -368,7 +368,7 @@ public class PuzzleStopAtTime : PuzzleBase
 					raycastHit.collider.GetComponent<SpriteRenderer>().sprite = sprBolaGris;
 					UnityEngine.Object.Destroy(raycastHit.collider);
 					MainController.instance.interfaceJuego.Colocabola();
-					SoundManager.OnPuzzle(4);
+					SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
 				}
 				if (raycastHit.collider.name.Equals("ball2") && !colocado2)
 				{
@@ -378,7 +378,7 @@ public class PuzzleStopAtTime : PuzzleBase
 					raycastHit.collider.GetComponent<SpriteRenderer>().sprite = sprBolaGris;
 					UnityEngine.Object.Destroy(raycastHit.collider);
 					MainController.instance.interfaceJuego.Colocabola();
-					SoundManager.OnPuzzle(4);
+					SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
 				}
 				if (raycastHit.collider.name.Equals("ball3") && !colocado3)
 				{
@@ -388,7 +388,7 @@ public class PuzzleStopAtTime : PuzzleBase
 					raycastHit.collider.GetComponent<SpriteRenderer>().sprite = sprBolaGris;
 					UnityEngine.Object.Destroy(raycastHit.collider);
 					MainController.instance.interfaceJuego.Colocabola();
-					SoundManager.OnPuzzle(4);
+					SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
 				}
 				// Starts the sweep as soon as the third ball lands during the drag. The !started
 				// check stops it from starting a second time.
@@ -532,7 +532,7 @@ public class PuzzleStopAtTime : PuzzleBase
 
 	private void CheckBien()
 	{
-		SoundManager.OnPuzzle(4);
+		SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Bola_Colocada);
 		PonLineas(currentLinea);
 		// Rows run 0 to 5. Filling row 5 solves the puzzle.
 		if (currentLinea < 5)
@@ -572,7 +572,7 @@ public class PuzzleStopAtTime : PuzzleBase
 		}
 		exiting = true;
 		DOTween.Kill(CameraPuzzle.instance.camara);
-		SoundManager.OnPuzzle(1);
+		SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Salir);
 		MainController.instance.DisableCursor();
 		// Time spent in the puzzle, in minutes, for the analytics event.
 		float minutes = (Time.realtimeSinceStartup - _initTime) / 60f;
@@ -598,8 +598,8 @@ public class PuzzleStopAtTime : PuzzleBase
 			});
 			return;
 		}
-		SoundManager.OnPuzzle(2);
-		SoundManager.PlayVoiceOff(9);
+		SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Resuelto);
+		SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_OK_0);
 		SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
 		foreach (SpriteRenderer spriteRenderer in renderers)
 		{

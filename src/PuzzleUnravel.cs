@@ -104,9 +104,9 @@ public class PuzzleUnravel : PuzzleBase
 		// Voice line 7 plays only when the puzzle is not complete and the player lacks enough
 		// balls; otherwise line 8 plays.
 		if(_data.ballsPositioned != _data.requiredBalls && MainController.instance.userGameData.balls < _data.requiredBalls){
-			SoundManager.PlayVoiceOff (7);
+			SoundManager.PlayVoiceOff (VoiceOff.PUZZLE_TIP_NECESITAS_BOLAS);
 		}else{
-			SoundManager.PlayVoiceOff (8);
+			SoundManager.PlayVoiceOff (VoiceOff.PUZZLE_TIP_MOVER_BOLAS);
 		}
 
 		CameraPuzzle.instance.EnableCamera ();
@@ -245,7 +245,7 @@ public class PuzzleUnravel : PuzzleBase
 
 			//Sonidos
 			SoundManager.OnPuzzle(SoundManager.TipoEventosPuzzle.Puzzle_Resuelto);
-			SoundManager.PlayVoiceOff (9);
+			SoundManager.PlayVoiceOff (VoiceOff.PUZZLE_OK_0);
 
 			CameraPuzzle.instance.camara.DOFarClipPlane (1, 2.5f).SetEase (Ease.OutCirc).OnComplete (delegate {
 			
