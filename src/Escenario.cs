@@ -95,8 +95,7 @@ public class Escenario : MonoBehaviour
 
         // Snaps the scene rotation to the nearest quarter turn so float drift such as 89.99 still
         // counts as 90.
-        float aux = Mathf.Round(rot_z / 90f) * 90;
-        rot_z = aux;
+        rot_z = Mathf.Round(rot_z / 90f) * 90;
 
         _rotation = Mathf.Round(rot_z / 90f) * 90;
         if(_rotation != _lastAng)
@@ -1398,8 +1397,7 @@ public class Escenario : MonoBehaviour
                         // Order i + 1 starts at z = i * 2; the door's own posZ is added and 2.5 is
                         // taken off so the camera stops in front of it. For i 10 and posZ 1: 20 +
                         // 1 - 2.5 = 18.5.
-                        float indexZ = i + 1 - 1;
-                        float zz = (indexZ * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
+                        float zz = (i * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
                         float currZ = personaja.z;
                         personaja.DisableButtons();
                         personaja.Quieto(true);
@@ -1500,8 +1498,7 @@ public class Escenario : MonoBehaviour
                             var dataPalo = GetPaloData(td.actions[i].target);
                             if (dataPalo != null)
                             {
-                                float indexZ = dataPalo.Value.Key + 1 - 1;
-                                float zz = (indexZ * 2) + dataPalo.Value.Value.posZ - 3f;
+                                float zz = (dataPalo.Value.Key * 2) + dataPalo.Value.Value.posZ - 3f;
 
                                 float dist = Mathf.Abs(zz - personaja.z);
 
