@@ -1397,13 +1397,13 @@ public class Escenario : MonoBehaviour
                         // Order i + 1 starts at z = i * 2; the door's own posZ is added and 2.5 is
                         // taken off so the camera stops in front of it. For i 10 and posZ 1: 20 +
                         // 1 - 2.5 = 18.5.
-                        float zz = (i * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
+                        float puertaZ = (i * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
                         float currZ = personaja.z;
                         personaja.DisableButtons();
                         personaja.Quieto(true);
                         personaja.Hide(() => {
                             CameraController.instance.zoomEnabled = false;
-                            GoToZ(zz, () => {
+                            GoToZ(puertaZ, () => {
                                 DOVirtual.DelayedCall(1.5f, () => {
                                     GoToZ(currZ, () => {
                                         ObjetoBoton[] botones = GetBotonesCercanos();
@@ -1498,15 +1498,15 @@ public class Escenario : MonoBehaviour
                             var dataPalo = GetPaloData(td.actions[i].target);
                             if (dataPalo != null)
                             {
-                                float zz = (dataPalo.Value.Key * 2) + dataPalo.Value.Value.posZ - 3f;
+                                float paloZ = (dataPalo.Value.Key * 2) + dataPalo.Value.Value.posZ - 3f;
 
-                                float dist = Mathf.Abs(zz - personaja.z);
+                                float dist = Mathf.Abs(paloZ - personaja.z);
 
                                 // Jumps shorter than two units are skipped.
                                 if (dist > 2)
                                 {
                                     personaja.DisableButtons();
-                                    Escenario.instance.GotoZAndBack(zz, () => {
+                                    Escenario.instance.GotoZAndBack(paloZ, () => {
                                         Escenario.instance.personaja.EnableButtons();
                                     }, false);
                                 }
