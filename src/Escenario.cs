@@ -2001,17 +2001,17 @@ public class Escenario : MonoBehaviour
                 personaja.EntraTeletrasporte(() => {
                     BotonData.ROT_POS rotDest = BotonData.ROT_POS.NORMAL;
 
-                    float runro = (int)containerFondoData.rotation;
-                    float rbotonr = (int)objetoSalida.baseRotationZ;
+                    float rotFondo = (int)containerFondoData.rotation;
+                    float rotSalida = (int)objetoSalida.baseRotationZ;
                     // The exit's rotation relative to its background's saved rotation, kept in [0,
                     // 360). The cast to ROT_POS assumes the enum values equal these angles.
-                    float aaaa = 360 - runro + rbotonr;
-                    if (aaaa >= 360)
+                    float rotRelativa = 360 - rotFondo + rotSalida;
+                    if (rotRelativa >= 360)
                     {
-                        aaaa -= 360;
+                        rotRelativa -= 360;
                     }
 
-                    rotDest = (BotonData.ROT_POS)((int)aaaa);
+                    rotDest = (BotonData.ROT_POS)((int)rotRelativa);
 
                     personaja.Hide(() =>
                     {
