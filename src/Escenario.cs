@@ -1296,12 +1296,12 @@ public class Escenario : MonoBehaviour
 
     public void SetTriggerMusic(string target, string sender, string data)
     {
-        ObjetoMusicTrigger[] triples = GetComponentsInChildren<ObjetoMusicTrigger>();
-        for (int i = 0; i < triples.Length; i++)
+        ObjetoMusicTrigger[] musicTriggers = GetComponentsInChildren<ObjetoMusicTrigger>();
+        for (int i = 0; i < musicTriggers.Length; i++)
         {
-            if (triples[i].name == target)
+            if (musicTriggers[i].name == target)
             {
-                triples[i].SetTrigger(sender, data);
+                musicTriggers[i].SetTrigger(sender, data);
                 return;
             }
         }
@@ -1319,12 +1319,12 @@ public class Escenario : MonoBehaviour
     }
     public void PlayTriggerMusic(string target, string sender)
     {
-        ObjetoMusicTrigger[] triples = GetComponentsInChildren<ObjetoMusicTrigger>();
-        for (int i = 0; i < triples.Length; i++)
+        ObjetoMusicTrigger[] musicTriggers = GetComponentsInChildren<ObjetoMusicTrigger>();
+        for (int i = 0; i < musicTriggers.Length; i++)
         {
-            if (triples[i].name == target)
+            if (musicTriggers[i].name == target)
             {
-                triples[i].PlayTriggerMusic(sender);
+                musicTriggers[i].PlayTriggerMusic(sender);
                 return;
             }
         }
