@@ -1332,12 +1332,12 @@ public class Escenario : MonoBehaviour
 
     public void PlayVoiceOff(string target, string sender)
     {
-        int value = 0;
-        int.TryParse(target, out value);
+        int voiceId = 0;
+        int.TryParse(target, out voiceId);
 
-        if (value > 0)
+        if (voiceId > 0)
         {
-            SoundManager.PlayVoiceOff(value, false);
+            SoundManager.PlayVoiceOff(voiceId, false);
         }
     }
 
@@ -1352,19 +1352,19 @@ public class Escenario : MonoBehaviour
         parameters.status = status;
 
         ObjetoPuerta[] puertas = GetComponentsInChildren<ObjetoPuerta>();
-        bool amigo = false;
+        bool encontrada = false;
         for (int i = 0; i < puertas.Length; i++)
         {
             if (puertas[i].name == target)
             {
                 puertas[i].TriggerPuerta(parameters);
-                amigo = true;
+                encontrada = true;
                 break;
             }
         }
 
         // Caso portal
-        if (!amigo)
+        if (!encontrada)
         {
             for (int i = 0; i < _fondosBase.Length; i++)
             {
@@ -2347,8 +2347,8 @@ public class Escenario : MonoBehaviour
     public void SetSpriteLoopRelative(FondoEscenario fe)
     {
         int fondoIndex = _fondos.IndexOf(escenarioLoop.gameObject);
-        int persoIndex = _fondos.IndexOf(fe.gameObject);
-        int nuevoOrden = escenarioLoop.Orden + (persoIndex - fondoIndex);
+        int feIndex = _fondos.IndexOf(fe.gameObject);
+        int nuevoOrden = escenarioLoop.Orden + (feIndex - fondoIndex);
         fe.GetComponent<SpriteRenderer>().sprite = GetSpriteAtOrder(nuevoOrden);
     }
 
