@@ -241,9 +241,9 @@ public class Escenario : MonoBehaviour
         // Fractional position within the current two-unit order, in [0, 2): z 5.3 gives 5.3 - 4 =
         // 1.3.
         z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-        // GetZ turns that fraction into the foreground scale, so it must be refreshed after every
+        // GetScalaPrimerPlano turns that fraction into the foreground scale, so it must be refreshed after every
         // change to z before SetScales runs.
-        _scalaPrimerPlano = GetZ();
+        _scalaPrimerPlano = GetScalaPrimerPlano();
 
         CheckFondosOrder();
         SetScales();
@@ -567,7 +567,7 @@ public class Escenario : MonoBehaviour
             personaja.z += _speedScale;
 
             z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-            _scalaPrimerPlano = GetZ();
+            _scalaPrimerPlano = GetScalaPrimerPlano();
 
             CheckFondosOrder();
             SetScales();
@@ -662,7 +662,7 @@ public class Escenario : MonoBehaviour
             personaja.z += _speedScale;
 
             z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-            _scalaPrimerPlano = GetZ();
+            _scalaPrimerPlano = GetScalaPrimerPlano();
 
             CheckFondosOrder();
             SetScales();
@@ -1214,7 +1214,7 @@ public class Escenario : MonoBehaviour
         return true;
     }
 
-    public float GetZ()
+    public float GetScalaPrimerPlano()
     {
         // Scale grows exponentially with depth inside one order: fraction 0 gives 1, 1 gives 2,
         // 1.9 gives about 3.73. Since z_primer_plano stays below 2, the % 4 never changes the
@@ -2231,7 +2231,7 @@ public class Escenario : MonoBehaviour
                 personaja.z = personaja.z + 2;
 
                 z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-                _scalaPrimerPlano = GetZ();
+                _scalaPrimerPlano = GetScalaPrimerPlano();
 
                 CheckFondosOrder();
                 SetScales();
@@ -2306,7 +2306,7 @@ public class Escenario : MonoBehaviour
                 personaja.z = personaja.z - 2;
 
                 z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-                _scalaPrimerPlano = GetZ();
+                _scalaPrimerPlano = GetScalaPrimerPlano();
 
                 CheckFondosOrder();
                 SetScales();
