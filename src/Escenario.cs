@@ -1551,11 +1551,11 @@ public class Escenario : MonoBehaviour
     /// </summary>
     public void SetTriggerGroup(string groupId, bool status, string sender)
     {
-        ObjetoInterruptorLuz[] ils = GetComponentsInChildren<ObjetoInterruptorLuz>();
+        ObjetoInterruptorLuz[] interruptores = GetComponentsInChildren<ObjetoInterruptorLuz>();
         bool canTriggerGroup = true;
-        for (int i = 0; i < ils.Length; i++)
+        for (int i = 0; i < interruptores.Length; i++)
         {
-            if (ils[i].Data.groupId == groupId && !ils[i].Data.pulsado)
+            if (interruptores[i].Data.groupId == groupId && !interruptores[i].Data.pulsado)
             {
                 canTriggerGroup = false;
             }
@@ -1563,11 +1563,11 @@ public class Escenario : MonoBehaviour
 
         if (canTriggerGroup)
         {
-            for (int i = 0; i < ils.Length; i++)
+            for (int i = 0; i < interruptores.Length; i++)
             {
-                if (ils[i].Data.groupId == groupId)
+                if (interruptores[i].Data.groupId == groupId)
                 {
-                    SetObjectInactive(ils[i].Data.name);
+                    SetObjectInactive(interruptores[i].Data.name);
                 }
             }
 
@@ -1933,7 +1933,7 @@ public class Escenario : MonoBehaviour
     {
         BotonData objetoSalida = null;
         FondoData containerFondoData = null;
-        int realIndex = -1;
+        int containerIndex = -1;
 
         if (lento)
         {
@@ -1952,18 +1952,18 @@ public class Escenario : MonoBehaviour
                     if (_fondosBase[i].objetos[j].tipo == BotonData.TIPO.SALIDA_TELETRANSPORTE && _fondosBase[i].objetos[j].extraData == numSalida.ToString())
                     {
                         containerFondoData = _fondosBase[i];
-                        realIndex = i;
+                        containerIndex = i;
                         objetoSalida = _fondosBase[i].objetos[j];
                         break;
                     }
                 }
-                if (realIndex != -1)
+                if (containerIndex != -1)
                 {
                     break;
                 }
             }
 
-            if (realIndex != -1)
+            if (containerIndex != -1)
             {
                 personaja.DisableButtons();
                 float containerSizeZ = 2;
@@ -1971,7 +1971,7 @@ public class Escenario : MonoBehaviour
 
                 // Each background spans 2 z units; the exit's position is taken from its index,
                 // minus 2.46 to centre on it.
-                float containerZ = realIndex * containerSizeZ - (containerSizeZ + containerCenter);
+                float containerZ = containerIndex * containerSizeZ - (containerSizeZ + containerCenter);
                 float objectZ = objetoSalida.posZ - 1;
 
                 // Empirical corrections for the exit's own depth: -2 becomes -1.7, 0.5 becomes
