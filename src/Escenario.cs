@@ -787,7 +787,7 @@ public class Escenario : MonoBehaviour
                         {
                             if (limites[i].Actions[a].type == ActionData.ACTION_TYPE.PICK_BALL)
                             {
-                                base.BroadcastMessage("PickBall", limites[i].Actions[a].target, SendMessageOptions.DontRequireReceiver);
+                                BroadcastMessage("PickBall", limites[i].Actions[a].target, SendMessageOptions.DontRequireReceiver);
                             }
                             else if (limites[i].Actions[a].type == ActionData.ACTION_TYPE.START_PUZZLE && limites[i].gameObject.activeInHierarchy)
                             {
@@ -1241,7 +1241,7 @@ public class Escenario : MonoBehaviour
 
     public void SetObjectInactive(string name)
     {
-        base.BroadcastMessage("SetObjectInactiveZ", name, SendMessageOptions.DontRequireReceiver);
+        BroadcastMessage("SetObjectInactiveZ", name, SendMessageOptions.DontRequireReceiver);
     }
 
     public void SetObjectState(string name, bool value)
@@ -1268,17 +1268,17 @@ public class Escenario : MonoBehaviour
 
         if (status)
         {
-            base.BroadcastMessage("TurnOnObject", name, SendMessageOptions.DontRequireReceiver);
+            BroadcastMessage("TurnOnObject", name, SendMessageOptions.DontRequireReceiver);
         }
         else
         {
-            base.BroadcastMessage("TurnOffObject", name, SendMessageOptions.DontRequireReceiver);
+            BroadcastMessage("TurnOffObject", name, SendMessageOptions.DontRequireReceiver);
         }
     }
 
     public void ChangeState(string target)
     {
-        base.BroadcastMessage("ChangeButtonState", target, SendMessageOptions.DontRequireReceiver);
+        BroadcastMessage("ChangeButtonState", target, SendMessageOptions.DontRequireReceiver);
     }
 
     public void SetTriggerTriple(string target, string sender)
@@ -1514,7 +1514,7 @@ public class Escenario : MonoBehaviour
                         }
                         else if (td.actions[i].type == ActionData.ACTION_TYPE.TRIGGER_PUERTA_CARA)
                         {
-                            base.BroadcastMessage("TriggerPuertaCara", td.name, SendMessageOptions.DontRequireReceiver);
+                            BroadcastMessage("TriggerPuertaCara", td.name, SendMessageOptions.DontRequireReceiver);
                         }
                     }
                 }
