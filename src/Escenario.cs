@@ -95,8 +95,7 @@ public class Escenario : MonoBehaviour
 
         // Snaps the scene rotation to the nearest quarter turn so float drift such as 89.99 still
         // counts as 90.
-        float aux = Mathf.Round(rot_z / 90f) * 90;
-        rot_z = aux;
+        rot_z = Mathf.Round(rot_z / 90f) * 90;
 
         _rotation = Mathf.Round(rot_z / 90f) * 90;
         if(_rotation != _lastAng)
@@ -242,9 +241,9 @@ public class Escenario : MonoBehaviour
         // Fractional position within the current two-unit order, in [0, 2): z 5.3 gives 5.3 - 4 =
         // 1.3.
         z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-        // GetZ turns that fraction into the foreground scale, so it must be refreshed after every
+        // GetScalaPrimerPlano turns that fraction into the foreground scale, so it must be refreshed after every
         // change to z before SetScales runs.
-        _scalaPrimerPlano = GetZ();
+        _scalaPrimerPlano = GetScalaPrimerPlano();
 
         CheckFondosOrder();
         SetScales();
@@ -568,7 +567,7 @@ public class Escenario : MonoBehaviour
             personaja.z += _speedScale;
 
             z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-            _scalaPrimerPlano = GetZ();
+            _scalaPrimerPlano = GetScalaPrimerPlano();
 
             CheckFondosOrder();
             SetScales();
@@ -663,7 +662,7 @@ public class Escenario : MonoBehaviour
             personaja.z += _speedScale;
 
             z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-            _scalaPrimerPlano = GetZ();
+            _scalaPrimerPlano = GetScalaPrimerPlano();
 
             CheckFondosOrder();
             SetScales();
@@ -788,7 +787,7 @@ public class Escenario : MonoBehaviour
                         {
                             if (limites[i].Actions[a].type == ActionData.ACTION_TYPE.PICK_BALL)
                             {
-                                base.BroadcastMessage("PickBall", limites[i].Actions[a].target, SendMessageOptions.DontRequireReceiver);
+                                BroadcastMessage("PickBall", limites[i].Actions[a].target, SendMessageOptions.DontRequireReceiver);
                             }
                             else if (limites[i].Actions[a].type == ActionData.ACTION_TYPE.START_PUZZLE && limites[i].gameObject.activeInHierarchy)
                             {
@@ -1215,7 +1214,7 @@ public class Escenario : MonoBehaviour
         return true;
     }
 
-    public float GetZ()
+    public float GetScalaPrimerPlano()
     {
         // Scale grows exponentially with depth inside one order: fraction 0 gives 1, 1 gives 2,
         // 1.9 gives about 3.73. Since z_primer_plano stays below 2, the % 4 never changes the
@@ -1242,7 +1241,7 @@ public class Escenario : MonoBehaviour
 
     public void SetObjectInactive(string name)
     {
-        base.BroadcastMessage("SetObjectInactiveZ", name, SendMessageOptions.DontRequireReceiver);
+        BroadcastMessage("SetObjectInactiveZ", name, SendMessageOptions.DontRequireReceiver);
     }
 
     public void SetObjectState(string name, bool value)
@@ -1269,17 +1268,17 @@ public class Escenario : MonoBehaviour
 
         if (status)
         {
-            base.BroadcastMessage("TurnOnObject", name, SendMessageOptions.DontRequireReceiver);
+            BroadcastMessage("TurnOnObject", name, SendMessageOptions.DontRequireReceiver);
         }
         else
         {
-            base.BroadcastMessage("TurnOffObject", name, SendMessageOptions.DontRequireReceiver);
+            BroadcastMessage("TurnOffObject", name, SendMessageOptions.DontRequireReceiver);
         }
     }
 
     public void ChangeState(string target)
     {
-        base.BroadcastMessage("ChangeButtonState", target, SendMessageOptions.DontRequireReceiver);
+        BroadcastMessage("ChangeButtonState", target, SendMessageOptions.DontRequireReceiver);
     }
 
     public void SetTriggerTriple(string target, string sender)
@@ -1297,12 +1296,12 @@ public class Escenario : MonoBehaviour
 
     public void SetTriggerMusic(string target, string sender, string data)
     {
-        ObjetoMusicTrigger[] triples = GetComponentsInChildren<ObjetoMusicTrigger>();
-        for (int i = 0; i < triples.Length; i++)
+        ObjetoMusicTrigger[] musicTriggers = GetComponentsInChildren<ObjetoMusicTrigger>();
+        for (int i = 0; i < musicTriggers.Length; i++)
         {
-            if (triples[i].name == target)
+            if (musicTriggers[i].name == target)
             {
-                triples[i].SetTrigger(sender, data);
+                musicTriggers[i].SetTrigger(sender, data);
                 return;
             }
         }
@@ -1320,12 +1319,12 @@ public class Escenario : MonoBehaviour
     }
     public void PlayTriggerMusic(string target, string sender)
     {
-        ObjetoMusicTrigger[] triples = GetComponentsInChildren<ObjetoMusicTrigger>();
-        for (int i = 0; i < triples.Length; i++)
+        ObjetoMusicTrigger[] musicTriggers = GetComponentsInChildren<ObjetoMusicTrigger>();
+        for (int i = 0; i < musicTriggers.Length; i++)
         {
-            if (triples[i].name == target)
+            if (musicTriggers[i].name == target)
             {
-                triples[i].PlayTriggerMusic(sender);
+                musicTriggers[i].PlayTriggerMusic(sender);
                 return;
             }
         }
@@ -1333,12 +1332,12 @@ public class Escenario : MonoBehaviour
 
     public void PlayVoiceOff(string target, string sender)
     {
-        int value = 0;
-        int.TryParse(target, out value);
+        int voiceId = 0;
+        int.TryParse(target, out voiceId);
 
-        if (value > 0)
+        if (voiceId > 0)
         {
-            SoundManager.PlayVoiceOff(value, false);
+            SoundManager.PlayVoiceOff(voiceId, false);
         }
     }
 
@@ -1353,19 +1352,19 @@ public class Escenario : MonoBehaviour
         parameters.status = status;
 
         ObjetoPuerta[] puertas = GetComponentsInChildren<ObjetoPuerta>();
-        bool amigo = false;
+        bool encontrada = false;
         for (int i = 0; i < puertas.Length; i++)
         {
             if (puertas[i].name == target)
             {
                 puertas[i].TriggerPuerta(parameters);
-                amigo = true;
+                encontrada = true;
                 break;
             }
         }
 
         // Caso portal
-        if (!amigo)
+        if (!encontrada)
         {
             for (int i = 0; i < _fondosBase.Length; i++)
             {
@@ -1398,14 +1397,13 @@ public class Escenario : MonoBehaviour
                         // Order i + 1 starts at z = i * 2; the door's own posZ is added and 2.5 is
                         // taken off so the camera stops in front of it. For i 10 and posZ 1: 20 +
                         // 1 - 2.5 = 18.5.
-                        float indexZ = i + 1 - 1;
-                        float zz = (indexZ * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
+                        float puertaZ = (i * 2) + _fondosBase[i].puerta[0].posZ - 2.5f;
                         float currZ = personaja.z;
                         personaja.DisableButtons();
                         personaja.Quieto(true);
                         personaja.Hide(() => {
                             CameraController.instance.zoomEnabled = false;
-                            GoToZ(zz, () => {
+                            GoToZ(puertaZ, () => {
                                 DOVirtual.DelayedCall(1.5f, () => {
                                     GoToZ(currZ, () => {
                                         ObjetoBoton[] botones = GetBotonesCercanos();
@@ -1500,16 +1498,15 @@ public class Escenario : MonoBehaviour
                             var dataPalo = GetPaloData(td.actions[i].target);
                             if (dataPalo != null)
                             {
-                                float indexZ = dataPalo.Value.Key + 1 - 1;
-                                float zz = (indexZ * 2) + dataPalo.Value.Value.posZ - 3f;
+                                float paloZ = (dataPalo.Value.Key * 2) + dataPalo.Value.Value.posZ - 3f;
 
-                                float dist = Mathf.Abs(zz - personaja.z);
+                                float dist = Mathf.Abs(paloZ - personaja.z);
 
                                 // Jumps shorter than two units are skipped.
                                 if (dist > 2)
                                 {
                                     personaja.DisableButtons();
-                                    Escenario.instance.GotoZAndBack(zz, () => {
+                                    Escenario.instance.GotoZAndBack(paloZ, () => {
                                         Escenario.instance.personaja.EnableButtons();
                                     }, false);
                                 }
@@ -1517,7 +1514,7 @@ public class Escenario : MonoBehaviour
                         }
                         else if (td.actions[i].type == ActionData.ACTION_TYPE.TRIGGER_PUERTA_CARA)
                         {
-                            base.BroadcastMessage("TriggerPuertaCara", td.name, SendMessageOptions.DontRequireReceiver);
+                            BroadcastMessage("TriggerPuertaCara", td.name, SendMessageOptions.DontRequireReceiver);
                         }
                     }
                 }
@@ -1554,11 +1551,11 @@ public class Escenario : MonoBehaviour
     /// </summary>
     public void SetTriggerGroup(string groupId, bool status, string sender)
     {
-        ObjetoInterruptorLuz[] ils = GetComponentsInChildren<ObjetoInterruptorLuz>();
+        ObjetoInterruptorLuz[] interruptores = GetComponentsInChildren<ObjetoInterruptorLuz>();
         bool canTriggerGroup = true;
-        for (int i = 0; i < ils.Length; i++)
+        for (int i = 0; i < interruptores.Length; i++)
         {
-            if (ils[i].Data.groupId == groupId && !ils[i].Data.pulsado)
+            if (interruptores[i].Data.groupId == groupId && !interruptores[i].Data.pulsado)
             {
                 canTriggerGroup = false;
             }
@@ -1566,11 +1563,11 @@ public class Escenario : MonoBehaviour
 
         if (canTriggerGroup)
         {
-            for (int i = 0; i < ils.Length; i++)
+            for (int i = 0; i < interruptores.Length; i++)
             {
-                if (ils[i].Data.groupId == groupId)
+                if (interruptores[i].Data.groupId == groupId)
                 {
-                    SetObjectInactive(ils[i].Data.name);
+                    SetObjectInactive(interruptores[i].Data.name);
                 }
             }
 
@@ -1936,7 +1933,7 @@ public class Escenario : MonoBehaviour
     {
         BotonData objetoSalida = null;
         FondoData containerFondoData = null;
-        int realIndex = -1;
+        int containerIndex = -1;
 
         if (lento)
         {
@@ -1955,18 +1952,18 @@ public class Escenario : MonoBehaviour
                     if (_fondosBase[i].objetos[j].tipo == BotonData.TIPO.SALIDA_TELETRANSPORTE && _fondosBase[i].objetos[j].extraData == numSalida.ToString())
                     {
                         containerFondoData = _fondosBase[i];
-                        realIndex = i;
+                        containerIndex = i;
                         objetoSalida = _fondosBase[i].objetos[j];
                         break;
                     }
                 }
-                if (realIndex != -1)
+                if (containerIndex != -1)
                 {
                     break;
                 }
             }
 
-            if (realIndex != -1)
+            if (containerIndex != -1)
             {
                 personaja.DisableButtons();
                 float containerSizeZ = 2;
@@ -1974,7 +1971,7 @@ public class Escenario : MonoBehaviour
 
                 // Each background spans 2 z units; the exit's position is taken from its index,
                 // minus 2.46 to centre on it.
-                float containerZ = realIndex * containerSizeZ - (containerSizeZ + containerCenter);
+                float containerZ = containerIndex * containerSizeZ - (containerSizeZ + containerCenter);
                 float objectZ = objetoSalida.posZ - 1;
 
                 // Empirical corrections for the exit's own depth: -2 becomes -1.7, 0.5 becomes
@@ -2004,17 +2001,17 @@ public class Escenario : MonoBehaviour
                 personaja.EntraTeletrasporte(() => {
                     BotonData.ROT_POS rotDest = BotonData.ROT_POS.NORMAL;
 
-                    float runro = (int)containerFondoData.rotation;
-                    float rbotonr = (int)objetoSalida.baseRotationZ;
+                    float rotFondo = (int)containerFondoData.rotation;
+                    float rotSalida = (int)objetoSalida.baseRotationZ;
                     // The exit's rotation relative to its background's saved rotation, kept in [0,
                     // 360). The cast to ROT_POS assumes the enum values equal these angles.
-                    float aaaa = 360 - runro + rbotonr;
-                    if (aaaa >= 360)
+                    float rotRelativa = 360 - rotFondo + rotSalida;
+                    if (rotRelativa >= 360)
                     {
-                        aaaa -= 360;
+                        rotRelativa -= 360;
                     }
 
-                    rotDest = (BotonData.ROT_POS)((int)aaaa);
+                    rotDest = (BotonData.ROT_POS)((int)rotRelativa);
 
                     personaja.Hide(() =>
                     {
@@ -2234,7 +2231,7 @@ public class Escenario : MonoBehaviour
                 personaja.z = personaja.z + 2;
 
                 z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-                _scalaPrimerPlano = GetZ();
+                _scalaPrimerPlano = GetScalaPrimerPlano();
 
                 CheckFondosOrder();
                 SetScales();
@@ -2309,7 +2306,7 @@ public class Escenario : MonoBehaviour
                 personaja.z = personaja.z - 2;
 
                 z_primer_plano = personaja.z - (Mathf.Floor(personaja.z / 2) * 2);
-                _scalaPrimerPlano = GetZ();
+                _scalaPrimerPlano = GetScalaPrimerPlano();
 
                 CheckFondosOrder();
                 SetScales();
@@ -2350,8 +2347,8 @@ public class Escenario : MonoBehaviour
     public void SetSpriteLoopRelative(FondoEscenario fe)
     {
         int fondoIndex = _fondos.IndexOf(escenarioLoop.gameObject);
-        int persoIndex = _fondos.IndexOf(fe.gameObject);
-        int nuevoOrden = escenarioLoop.Orden + (persoIndex - fondoIndex);
+        int feIndex = _fondos.IndexOf(fe.gameObject);
+        int nuevoOrden = escenarioLoop.Orden + (feIndex - fondoIndex);
         fe.GetComponent<SpriteRenderer>().sprite = GetSpriteAtOrder(nuevoOrden);
     }
 
