@@ -183,8 +183,6 @@ public class ObjetoPaloBola : MonoBehaviour
         centerCopy.z = 0.1f;
 
         boundsTemp.center = centerCopy;
-        Vector3 sizeCopy = boundsTemp.size;
-        boundsTemp.size = sizeCopy;
 
         return boundsTemp;
     }
