@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>Issue 11, jobs 1–5: the intro, the first start, the pause menu, new game and exit.</summary>
+/// <summary>The intro, the first start, the pause menu, new game and exit.</summary>
 public class MenuTests
 {
     const string UserKey = "YOUR_COOKIE_KEY", LevelKey = "<save-data-key>";
@@ -46,7 +46,7 @@ public class MenuTests
         finally { CultureInfo.CurrentUICulture = culture; }
     }
 
-    // ---- job 1: the intro ----
+    // ---- the intro ----
 
     [Fact]
     public void IntroFadesTheLoaderPlaysTheVideoThenLoadsTheLevelBehindTheOpaqueLoader()
@@ -71,7 +71,7 @@ public class MenuTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 2: the first start ----
+    // ---- the first start ----
 
     [Fact]
     public void FirstStartWritesSettingsInTheSystemLanguageAndTheLargestMode()
@@ -88,7 +88,7 @@ public class MenuTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 3: the pause menu ----
+    // ---- the pause menu ----
 
     [Fact]
     public void EscapePausesWithTheCursorShownAndContinueResumes()
@@ -119,7 +119,7 @@ public class MenuTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 4: new game ----
+    // ---- new game ----
 
     [Fact]
     public void NewGameAsksThenCancelReturnsAndOkDeletesTheProgressAndStartsOverAtTheTitle()
@@ -153,7 +153,7 @@ public class MenuTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 5: exit ----
+    // ---- exit ----
 
     [Fact]
     public void ExitAsksThenOkSavesTheLevelAndQuitsAndTheNextStartResumesThere()

@@ -1,4 +1,4 @@
-// Issue 8, jobs 7-12: teleports, balls, memory fragments and flashbacks, music and triple triggers, sound, tutorial
+// Teleports, balls, memory fragments and flashbacks, music and triple triggers, sound, tutorial
 // hints, played through the player's scenes on the shipped level with the keys a player gives.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 8, jobs 1-6: the title menu, walking, jumping, buttons, sidesteps and turns, lights and doors, played
+// The title menu, walking, jumping, buttons, sidesteps and turns, lights and doors, played
 // through the player's scenes on the shipped level with the keys a player gives.
 using System.Linq;
 using BrireTec.Textos;

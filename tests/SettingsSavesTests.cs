@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Issue 11, jobs 6–9: the settings panel, the saves and the focus helpers (the achievements, job 8, are
+/// <summary>The settings panel, the saves and the focus helpers (the achievements are
 /// checked with the flashbacks in PlayObjectsTests).</summary>
 public class SettingsSavesTests
 {
@@ -25,7 +25,7 @@ public class SettingsSavesTests
     static UserData ReadSettings() =>
         JsonUtility.FromJson<UserData>(DGCookie.LoadCookieFromFile(Path.Combine(DataDir, "datau.json"), true, true, UserKey));
 
-    // ---- job 6: the settings panel ----
+    // ---- the settings panel ----
 
     [Fact]
     public void SettingsPanelCyclesLanguagesAndResolutionsSetsTheMixerAndSavesOnClose()
@@ -124,7 +124,7 @@ public class SettingsSavesTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 7: the saves ----
+    // ---- the saves ----
 
     /// <summary>Walks over the first buttons (background 6–7) and saves as leaving the game does.</summary>
     static void WalkAndSave()
@@ -198,7 +198,7 @@ public class SettingsSavesTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- job 9: focus helpers ----
+    // ---- focus helpers ----
 
     static string Marked()
     {
