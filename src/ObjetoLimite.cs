@@ -58,11 +58,11 @@ public class ObjetoLimite : MonoBehaviour
         Vector3 pos = new Vector3();
         Vector3 scale = Vector3.one;
 
-        // posZ 2 gives xTemp 0 and posZ 0 gives xTemp 1; y then runs from -3 to -10 and scale from
+        // posZ 2 gives depthFactor 0 and posZ 0 gives depthFactor 1; y then runs from -3 to -10 and scale from
         // 0.4 to 1.4.
-        float xTemp = (2f - _data.posZ) / 2f;
+        float depthFactor = (2f - _data.posZ) / 2f;
 
-        pos.y = -(3 + (6 * xTemp) + xTemp * 1);
+        pos.y = -(3 + (6 * depthFactor) + depthFactor * 1);
         pos.x = 0;
         pos.z = -1;
 
@@ -77,7 +77,7 @@ public class ObjetoLimite : MonoBehaviour
         else if (_data.rotacion == BotonData.ROT_POS.BOCABAJO)
             transform.localPosition = new Vector3(pos.x, - pos.y, pos.z);
 
-        scale.x = scale.y = scale.z = 0.4f + (xTemp * 1f);
+        scale.x = scale.y = scale.z = 0.4f + (depthFactor * 1f);
         transform.localScale = scale;
 
         // A renderer with no sprite gives the object a Renderer without drawing anything.

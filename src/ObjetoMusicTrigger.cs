@@ -68,13 +68,13 @@ public class ObjetoMusicTrigger : MonoBehaviour
         Vector3 pos = new Vector3();
         Vector3 scale = Vector3.one;
 
-        // posZ 2 gives xTemp 0 and posZ 0 gives xTemp 1, so x runs from 2.6 to 8.3 and y from -3
+        // posZ 2 gives depthFactor 0 and posZ 0 gives depthFactor 1, so x runs from 2.6 to 8.3 and y from -3
         // to -10.
-        float xTemp = (2f - _data.posZ) / 2f;
+        float depthFactor = (2f - _data.posZ) / 2f;
 
-        pos.y = -(3 + (6 * xTemp) + xTemp * 1);
+        pos.y = -(3 + (6 * depthFactor) + depthFactor * 1);
 
-        pos.x = 2.6f + (5.7f * xTemp);
+        pos.x = 2.6f + (5.7f * depthFactor);
 
         // Only the sign of posX is used: it places the trigger left, right, or at zero for a
         // centered trigger.
@@ -85,7 +85,7 @@ public class ObjetoMusicTrigger : MonoBehaviour
 
         transform.localPosition = pos;
 
-        scale.x = scale.y = scale.z = 0.4f + (xTemp * 1f);
+        scale.x = scale.y = scale.z = 0.4f + (depthFactor * 1f);
         transform.localScale = scale;
     }
 
