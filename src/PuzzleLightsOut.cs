@@ -178,8 +178,8 @@ public class PuzzleLightsOut : PuzzleBase
 		// Every sprite under the puzzle camera starts transparent and fades in over 1 s after a 1
 		// s delay. That includes the door flash and the grid. Input is enabled 2 s in, once the
 		// fade ends.
-		SpriteRenderer[] componentsInChildren = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-		foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+		SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
+		foreach (SpriteRenderer spriteRenderer in renderers)
 		{
 			Color color = spriteRenderer.color;
 			color.a = 0f;
@@ -458,8 +458,8 @@ public class PuzzleLightsOut : PuzzleBase
 		this.started = false;
 		if (!solved)
 		{
-			SpriteRenderer[] componentsInChildren = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-			foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+			SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
+			foreach (SpriteRenderer spriteRenderer in renderers)
 			{
 				spriteRenderer.DOFade(0f, 0.5f);
 			}
@@ -477,8 +477,8 @@ public class PuzzleLightsOut : PuzzleBase
 		{
 			SoundManager.OnPuzzle(Cases.PUZZLE_RESUELTO);
 			SoundManager.PlayVoiceOff(VoiceOff.PUZZLE_OK_0, false);
-			SpriteRenderer[] componentsInChildren = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-			foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+			SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
+			foreach (SpriteRenderer spriteRenderer in renderers)
 			{
 				spriteRenderer.DOFade(0f, 2.5f);
 			}

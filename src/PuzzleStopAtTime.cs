@@ -211,22 +211,22 @@ public class PuzzleStopAtTime : PuzzleBase
 			{
 				row++;
 			}
-			GameObject ball = new GameObject("bola(" + column + "," + row + ")");
-			ball.layer = LayerMask.NameToLayer("PUZZLES");
-			ball.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
-			ball.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
-			ball.GetComponent<SpriteRenderer>().sortingOrder = 100;
-			Vector3 position = ball.GetComponent<Transform>().localPosition;
+			GameObject bola = new GameObject("bola(" + column + "," + row + ")");
+			bola.layer = LayerMask.NameToLayer("PUZZLES");
+			bola.GetComponent<Transform>().parent = fondoCuadricula.GetComponent<Transform>();
+			bola.AddComponent<SpriteRenderer>().sprite = sprBolaGris;
+			bola.GetComponent<SpriteRenderer>().sortingOrder = 100;
+			Vector3 position = bola.GetComponent<Transform>().localPosition;
 			position.x = 1.32499993f - column * PALO_WIDTH;
 			position.y = 1.32499993f - row * PALO_WIDTH;
 			position.z = 10f;
-			ball.GetComponent<Transform>().localPosition = position;
-			Vector3 scale = ball.GetComponent<Transform>().localScale;
+			bola.GetComponent<Transform>().localPosition = position;
+			Vector3 scale = bola.GetComponent<Transform>().localScale;
 			scale.x = 1f;
 			scale.y = 1f;
 			scale.z = 1f;
-			ball.GetComponent<Transform>().localScale = scale;
-			bolas.Add(ball);
+			bola.GetComponent<Transform>().localScale = scale;
+			bolas.Add(bola);
 		}
 		// One white target per ball that is not yet placed. missing counts down, so the names run
 		// from ballN down to ball1, matching the colocado flags that are still false.
@@ -272,8 +272,8 @@ public class PuzzleStopAtTime : PuzzleBase
 		}
 		CameraPuzzle.instance.EnableCamera();
 		CameraPuzzle.instance.camara.farClipPlane = 50f;
-		SpriteRenderer[] componentsInChildren = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
-		foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+		SpriteRenderer[] renderers = CameraPuzzle.instance.GetComponentsInChildren<SpriteRenderer>();
+		foreach (SpriteRenderer spriteRenderer in renderers)
 		{
 			Color color = spriteRenderer.color;
 			color.a = 0f;
